@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+
+namespace Assets.Scripts.Extensions
+{
+	public static class ObjectExtensions
+	{
+		/// <summary>
+		/// A negative amount throws. Zero gives an empty array.
+		/// </summary>
+		public static T[] CreateAndPopulateArray<T>(this T item, int amount)
+		{
+			T[] arr = new T[amount];
+			arr.Populate(item);
+
+			return arr;
+		}
+
+		public static int FirstIndexMatch<TItem>(this IEnumerable<TItem> items, Func<TItem, bool> matchCondition)
+		{
+			int memoryIndexAddress = 0;
+			foreach (var memoryItem in items)
+			{
+				if (matchCondition(memoryItem))
+				{
+					return memoryIndexAddress;
+				}
+				memoryIndexAddress++;
+			}
+
+			return -1;
+		}
+		
+		/// <summary>
+		/// For a general sequence, this returns the first match, not the last, the same as
+		/// FirstIndexMatch.
+		/// </summary>
+		public static int LastIndexMatch<TItem>(this IEnumerable<TItem> items, Func<TItem, bool> matchCondition)
+		{
+			int memoryIndexAddress = 0;
+			foreach (var memoryItem in items)
+			{
+				if (matchCondition(memoryItem))
+				{
+					return memoryIndexAddress;
+				}
+				memoryIndexAddress++;
+			}
+
+			return -1;
+		}
+		
+		public static int FirstIndexMatch<TItem>(this TItem[] items, Func<TItem, bool> matchCondition)
+		{
+			for (int i = 0; i < items.Length; i++)
+			{
+				if (matchCondition(items[i]))
+				{
+					return i;
+				}
+			}
+			
+			return -1;
+		}
+		
+		public static int LastIndexMatch<TItem>(this TItem[] items, Func<TItem, bool> matchCondition)
+		{
+			for (int i = items.Length - 1; i >= 0; i--)
+			{
+				if (matchCondition(items[i]))
+				{
+					return i;
+				}
+			}
+			
+			return -1;
+		}
+	}
+}

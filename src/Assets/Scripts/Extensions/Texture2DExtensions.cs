@@ -1,0 +1,57 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Assets.Scripts.Extensions
+{
+	public static class Texture2DExtensions
+	{
+		/// <summary>
+		/// Recolours the texture in 11 horizontal bands, one per frame, keeping each pixel's alpha.
+		/// Pure black pixels are left unchanged, which keeps outlines.
+		/// </summary>
+		public static IEnumerator FloodFillOverTime(this Texture2D texture, SpriteRenderer spriteRenderer, Color newColor)
+		{
+			Color[] pixels = texture.GetPixels();
+			int width = texture.width;
+			int height = texture.height;
+
+			// Example: height 105 gives bands of 10 rows. Rows past 110 are never painted, and
+			// band edges are painted twice. Height below 10 gives bands of 0 rows, so only rows 0
+			// and 1 change.
+			int heightBatchSize = height/10;
+			int widthBatchSize = width/10;
+
+			int tempHeight = 0;
+			int tempWidth = 0;
+
+			for (int batch = 0; batch <= 10; batch++)
+			{
+				tempHeight += heightBatchSize;
+				tempWidth += widthBatchSize;
+
+				for (int h = tempHeight - heightBatchSize; h <= tempHeight && h < height; h++)
+				{
+					for (int w = 0; w < width; w++)
+					{
+						if (pixels[w + (h*width)] == Color.black)
+						{
+							continue;
+						}
+
+						newColor.a = pixels[w + (h*width)].a;
+						pixels[w + (h*width)] = newColor;
+					}
+				}
+
+				// A new sprite is created every frame so the renderer shows the changed pixels.
+				// The texture must be readable.
+				texture.SetPixels(pixels);
+				texture.Apply();
+				spriteRenderer.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
+					new Vector2(0.5f, 0.5f));
+
+				yield return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Helpers
+{
+    public class DebugEvents : MonoBehaviour
+    {
+     
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+namespace Assets.Scripts.Helpers
+{
+    public class IgnoreSpriteAggregate : MonoBehaviour
+    {
+      
+    }
+}
