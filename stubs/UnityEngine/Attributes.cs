@@ -31,7 +31,6 @@ namespace UnityEngine
 		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
 	}
 
-	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]

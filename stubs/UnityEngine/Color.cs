@@ -130,6 +130,10 @@ namespace UnityEngine
 		public bool Intersects(Bounds other) =>
 			min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
 
+		public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
+		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
+		public override bool Equals(object other) => other is Bounds b && this == b;
+		public override int GetHashCode() => _center.GetHashCode() ^ (_extents.GetHashCode() << 2);
 		public override string ToString() => $"Center: {_center}, Extents: {_extents}";
 	}
 }

@@ -31,12 +31,6 @@ namespace UnityEngine
 		internal static bool InFrame { get; private set; }
 		internal static string ActiveScene { get; private set; } = "";
 
-		/// <summary>The 2D physics step, run after each FixedUpdate.</summary>
-		internal static Action PhysicsStep;
-
-		/// <summary>Run at the start of each frame, before Start and Update (input dispatch).</summary>
-		internal static Action BeforeUpdate;
-
 		/// <summary>Cleared with the engine's state (physics, input, UI).</summary>
 		internal static Action OnReset;
 
@@ -514,7 +508,7 @@ namespace UnityEngine
 				float scaled = dt * Time.timeScale;
 				Time.time += scaled;
 				Time.timeSinceLevelLoad += scaled;
-				BeforeUpdate?.Invoke();
+				Canvas.Layout();
 				RunStarts();
 				while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1E-6f)
 				{
@@ -522,7 +516,7 @@ namespace UnityEngine
 					Time.deltaTime = Time.fixedDeltaTime;
 					Time.inFixedTimeStep = true;
 					Broadcast("FixedUpdate", true);
-					PhysicsStep?.Invoke();
+					Physics2D.Step();
 					_fixedStep++;
 					ResumeCoroutines(true, false);
 					Time.inFixedTimeStep = false;
@@ -530,6 +524,7 @@ namespace UnityEngine
 				Time.deltaTime = scaled;
 				RunStarts();
 				Broadcast("Update", true);
+				foreach (Animator animator in SceneComponents<Animator>().ToArray()) animator.Advance();
 				RunInvokes();
 				ResumeCoroutines(false, false);
 				Broadcast("LateUpdate", true);
@@ -591,6 +586,7 @@ namespace UnityEngine
 			_loading = 0;
 			ActiveScene = "";
 			Time.ResetClock();
+			Physics2D.Clear();
 			OnReset?.Invoke();
 		}
 	}

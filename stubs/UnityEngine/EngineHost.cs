@@ -2,6 +2,10 @@
 // register scenes, prefabs and resources, and to run frames on the simulated clock.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -39,6 +43,53 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in Engine.SceneComponents<MonoBehaviour>())
 				Engine.SendMessage(mb, "OnApplicationPause", paused, true);
+		}
+
+		/// <summary>A finger or mouse goes down at a screen point.</summary>
+		public static void Press(Vector2 screenPoint) => EventSystem.current?.Press(screenPoint);
+
+		/// <summary>The pressed finger moves to a screen point.</summary>
+		public static void Move(Vector2 screenPoint) => EventSystem.current?.Move(screenPoint);
+
+		/// <summary>The finger lifts at a screen point.</summary>
+		public static void Release(Vector2 screenPoint) => EventSystem.current?.Release(screenPoint);
+
+		/// <summary>Where an object shows on the screen: a UI rectangle's centre, or a world object through the main camera.</summary>
+		public static Vector2 ScreenPointOf(GameObject go)
+		{
+			Canvas.Layout();
+			if (go.transform is RectTransform rt) return rt.TransformPoint(rt.rect.center);
+			Vector3 world = go.GetComponent<Collider2D>() is Collider2D c ? c.bounds.center : go.transform.position;
+			return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(world) : (Vector2)world;
+		}
+
+		/// <summary>What a renderer would show: the active UI with its texts and images, and the world's sprites.</summary>
+		public static string Describe()
+		{
+			Canvas.Layout();
+			var text = new StringBuilder();
+			foreach (Canvas canvas in Engine.SceneComponents<Canvas>().Where(c => c.enabled && c.isRootCanvas).OrderBy(c => c.sortingOrder))
+				DescribeUI(canvas.transform, 0, text);
+			foreach (SpriteRenderer sr in Engine.SceneComponents<SpriteRenderer>().Where(r => r.enabled && r.GetComponentInParent<Canvas>() == null))
+			{
+				Vector3 p = sr.transform.position;
+				text.AppendLine($"sprite {sr.name} at ({p.x:F2}, {p.y:F2}) colour {(Color32)sr.color}");
+			}
+			return text.ToString();
+		}
+
+		private static void DescribeUI(Transform t, int depth, StringBuilder text)
+		{
+			if (!t.gameObject.activeInHierarchy) return;
+			var parts = new List<string>();
+			if (t.GetComponent<Text>() is Text label && label.enabled) parts.Add($"\"{label.text}\"");
+			if (t.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) parts.Add($"image {image.sprite.name}");
+			if (t.GetComponent<Button>() is Button button && button.enabled) parts.Add(button.IsInteractable() ? "button" : "button (off)");
+			if (t.GetComponent<Slider>() is Slider slider && slider.enabled) parts.Add($"slider {slider.value:0.##}");
+			text.Append(new string(' ', depth * 2)).Append(t.name);
+			if (parts.Count > 0) text.Append(": ").Append(string.Join(", ", parts));
+			text.AppendLine();
+			foreach (Transform child in t._children.ToArray()) DescribeUI(child, depth + 1, text);
 		}
 
 		/// <summary>The objects of the loaded scenes, for a host that lists or finds them.</summary>

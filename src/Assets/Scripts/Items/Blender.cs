@@ -9,7 +9,6 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Misc;
 using UnityEngine;
-using UnityEngine.Experimental.Director;
 using Object = UnityEngine.Object;
 
 namespace Assets.Scripts.Items

@@ -5,7 +5,6 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Managers;
-using Assets.Scripts.Records;
 
 namespace Assets.Scripts.Items
 {

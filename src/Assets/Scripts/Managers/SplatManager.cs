@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Blobs;
 using Assets.Scripts.Components;
-using Assets.Scripts.Constants;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Items;
 using Assets.Scripts.Misc;
 using Assets.Scripts.Splats;
-using Assets.Scripts.WallTypes;
 using UnityEngine;
 
 namespace Assets.Scripts.Managers

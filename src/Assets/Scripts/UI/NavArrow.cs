@@ -1,6 +1,5 @@
 namespace Assets.Scripts.UI
 {
-    using Entities;
 
     using Enums;
 

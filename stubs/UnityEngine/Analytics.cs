@@ -1,0 +1,21 @@
+// Stand-in for Unity Analytics (UnityEngine.Analytics): no analytics service; events are recorded.
+using System.Collections.Generic;
+
+namespace UnityEngine.Analytics
+{
+	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled }
+
+	public static class Analytics
+	{
+		/// <summary>The events sent, oldest first.</summary>
+		public static readonly List<(string name, IDictionary<string, object> data)> sent = new List<(string, IDictionary<string, object>)>();
+
+		public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, null);
+
+		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		{
+			sent.Add((customEventName, eventData));
+			return AnalyticsResult.Ok;
+		}
+	}
+}

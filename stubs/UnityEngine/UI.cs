@@ -1,0 +1,519 @@
+// Stand-in for the Unity engine (UnityEngine.UI, UnityEngine.Events, RectTransform and Canvas):
+// UI components keep their state; canvases are laid out in screen space, with the root canvas
+// filling the screen (Screen.width x Screen.height) as an overlay canvas does.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	[Serializable]
+	public class UnityEvent
+	{
+		private List<UnityAction> _listeners = new List<UnityAction>();
+
+		public void AddListener(UnityAction call) => _listeners.Add(call);
+		public void RemoveListener(UnityAction call) => _listeners.Remove(call);
+		public void RemoveAllListeners() => _listeners.Clear();
+		public int GetPersistentEventCount() => _listeners.Count;
+
+		public void Invoke()
+		{
+			foreach (UnityAction call in _listeners.ToArray()) call();
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0>
+	{
+		private List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+		public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
+		public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
+		public void RemoveAllListeners() => _listeners.Clear();
+
+		public void Invoke(T0 arg0)
+		{
+			foreach (UnityAction<T0> call in _listeners.ToArray()) call(arg0);
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public class RectTransform : Transform
+	{
+		private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
+		private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
+		private Vector2 _sizeDelta = new Vector2(100f, 100f);
+		private Vector2 _pivot = new Vector2(0.5f, 0.5f);
+
+		public enum Axis { Horizontal, Vertical }
+
+		private Canvas RootCanvas => GetComponent<Canvas>() is Canvas c && c.isRootCanvas ? c : null;
+
+		private Rect ParentRect => parent is RectTransform p ? p.rect : new Rect(0f, 0f, Screen.width, Screen.height);
+
+		private Vector2 AnchorReference
+		{
+			get
+			{
+				Rect pr = ParentRect;
+				Vector2 a = new Vector2(Mathf.LerpUnclamped(_anchorMin.x, _anchorMax.x, _pivot.x), Mathf.LerpUnclamped(_anchorMin.y, _anchorMax.y, _pivot.y));
+				return pr.position + Vector2.Scale(pr.size, a);
+			}
+		}
+
+		private void Keep(Action change)
+		{
+			Vector2 anchored = anchoredPosition;
+			change();
+			anchoredPosition = anchored;
+		}
+
+		public Vector2 anchorMin { get => _anchorMin; set => Keep(() => _anchorMin = value); }
+		public Vector2 anchorMax { get => _anchorMax; set => Keep(() => _anchorMax = value); }
+		public Vector2 pivot { get => _pivot; set => _pivot = value; }
+		public Vector2 sizeDelta { get => RootCanvas != null ? new Vector2(Screen.width, Screen.height) : _sizeDelta; set => _sizeDelta = value; }
+
+		public Vector2 anchoredPosition
+		{
+			get => (Vector2)localPosition - AnchorReference;
+			set
+			{
+				Vector2 p = value + AnchorReference;
+				localPosition = new Vector3(p.x, p.y, localPosition.z);
+			}
+		}
+
+		public Vector3 anchoredPosition3D
+		{
+			get => new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z);
+			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+		}
+
+		public Rect rect
+		{
+			get
+			{
+				Vector2 size = RootCanvas != null ? new Vector2(Screen.width, Screen.height) : _sizeDelta + Vector2.Scale(_anchorMax - _anchorMin, ParentRect.size);
+				return new Rect(-Vector2.Scale(_pivot, size), size);
+			}
+		}
+
+		public Vector2 offsetMin
+		{
+			get => anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
+			set
+			{
+				Vector2 offset = value - offsetMin;
+				_sizeDelta -= offset;
+				anchoredPosition += Vector2.Scale(offset, Vector2.one - _pivot);
+			}
+		}
+
+		public Vector2 offsetMax
+		{
+			get => anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot);
+			set
+			{
+				Vector2 offset = value - offsetMax;
+				_sizeDelta += offset;
+				anchoredPosition += Vector2.Scale(offset, _pivot);
+			}
+		}
+
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			Vector2 s = _sizeDelta;
+			s[(int)axis] = size - ParentRect.size[(int)axis] * (_anchorMax[(int)axis] - _anchorMin[(int)axis]);
+			_sizeDelta = s;
+		}
+
+		public void GetWorldCorners(Vector3[] fourCornersArray)
+		{
+			Rect r = rect;
+			fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
+			fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
+			fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
+			fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+		}
+
+		/// <summary>Whether a screen point falls inside this rectangle.</summary>
+		internal bool Contains(Vector2 screenPoint) => rect.Contains((Vector2)InverseTransformPoint(screenPoint));
+	}
+
+	public class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
+		public int sortingOrder { get; set; }
+		public bool overrideSorting { get; set; }
+		public float scaleFactor { get; set; } = 1f;
+		public float planeDistance { get; set; } = 100f;
+		public bool pixelPerfect { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+
+		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+
+		public Canvas rootCanvas
+		{
+			get
+			{
+				Canvas root = this;
+				for (Transform t = transform.parent; t != null; t = t.parent)
+					if (t.GetComponent<Canvas>() is Canvas c) root = c;
+				return root;
+			}
+		}
+
+		/// <summary>Places each root canvas over the screen, as Unity drives a screen-space canvas.</summary>
+		internal static void Layout()
+		{
+			foreach (Canvas canvas in Engine.SceneComponents<Canvas>())
+			{
+				if (!canvas.isRootCanvas || canvas.renderMode == RenderMode.WorldSpace) continue;
+				canvas.transform.localRotation = Quaternion.identity;
+				canvas.transform.localScale = Vector3.one * canvas.scaleFactor;
+				canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+			}
+		}
+
+		public static void ForceUpdateCanvases() => Layout();
+	}
+
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
+	}
+
+	public class CanvasRenderer : Component
+	{
+		public float GetAlpha() => 1f;
+		public void SetAlpha(float alpha) { }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Graphic : UIBehaviour
+	{
+		[SerializeField] private Color m_Color = Color.white;
+
+		public virtual Color color { get => m_Color; set => m_Color = value; }
+		public bool raycastTarget { get; set; } = true;
+		public virtual Material material { get; set; }
+		public RectTransform rectTransform => transform as RectTransform;
+		public Canvas canvas => GetComponentInParent<Canvas>();
+		public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
+
+		public virtual void SetAllDirty() { }
+		public virtual void SetVerticesDirty() { }
+		public virtual void SetMaterialDirty() { }
+		public virtual void SetNativeSize() { }
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
+		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = targetColor;
+	}
+
+	public class MaskableGraphic : Graphic
+	{
+		public bool maskable { get; set; } = true;
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+		public Sprite sprite { get; set; }
+		public Sprite overrideSprite { get => _overrideSprite ?? sprite; set => _overrideSprite = value; }
+		private Sprite _overrideSprite;
+		public Type type { get; set; }
+		public FillMethod fillMethod { get; set; }
+		public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
+		private float _fillAmount = 1f;
+		public bool preserveAspect { get; set; }
+		public bool fillClockwise { get; set; } = true;
+		public int fillOrigin { get; set; }
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		public Texture texture { get; set; }
+		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+	}
+
+	public class Font : Object { }
+
+	public class Text : MaskableGraphic
+	{
+		public virtual string text { get; set; } = "";
+		public Font font { get; set; }
+		public int fontSize { get; set; } = 14;
+		public TextAnchor alignment { get; set; }
+		public bool supportRichText { get; set; } = true;
+		public bool resizeTextForBestFit { get; set; }
+		public float lineSpacing { get; set; } = 1f;
+		public float preferredWidth => text.Length * fontSize * 0.5f;
+		public float preferredHeight => fontSize * 1.2f * (text.Count(c => c == '\n') + 1);
+	}
+
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+	{
+		public bool interactable { get; set; } = true;
+		public Graphic targetGraphic { get; set; }
+		public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+
+		public virtual bool IsInteractable()
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+				if (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled)
+				{
+					if (!g.interactable) return false;
+					if (g.ignoreParentGroups) break;
+				}
+			return interactable;
+		}
+
+		public virtual void OnPointerDown(PointerEventData eventData) { }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
+		public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+	}
+
+	public class Button : Selectable, IPointerClickHandler
+	{
+		[Serializable]
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) onClick.Invoke();
+		}
+	}
+
+	public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
+	{
+		[Serializable]
+		public class SliderEvent : UnityEvent<float> { }
+
+		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+
+		private float _value;
+
+		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+		public float minValue { get; set; }
+		public float maxValue { get; set; } = 1f;
+		public bool wholeNumbers { get; set; }
+		public Direction direction { get; set; }
+
+		public float value
+		{
+			get => wholeNumbers ? Mathf.Round(_value) : _value;
+			set
+			{
+				float v = Mathf.Clamp(value, minValue, maxValue);
+				if (wholeNumbers) v = Mathf.Round(v);
+				if (v == _value) return;
+				_value = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+
+		public float normalizedValue
+		{
+			get => Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value);
+			set => this.value = Mathf.Lerp(minValue, maxValue, value);
+		}
+
+		private void SetFromPointer(PointerEventData eventData)
+		{
+			if (!(transform is RectTransform rt)) return;
+			Rect r = rt.rect;
+			Vector2 local = rt.InverseTransformPoint(eventData.position);
+			bool vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
+			float t = vertical ? Mathf.InverseLerp(r.yMin, r.yMax, local.y) : Mathf.InverseLerp(r.xMin, r.xMax, local.x);
+			if (direction == Direction.RightToLeft || direction == Direction.TopToBottom) t = 1f - t;
+			normalizedValue = t;
+		}
+
+		public override void OnPointerDown(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) SetFromPointer(eventData);
+		}
+
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) SetFromPointer(eventData);
+		}
+
+		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => eventData.useDragThreshold = false;
+	}
+
+	public class Toggle : Selectable, IPointerClickHandler
+	{
+		[Serializable]
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		private bool _isOn;
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+		public bool isOn
+		{
+			get => _isOn;
+			set
+			{
+				if (_isOn == value) return;
+				_isOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) isOn = !isOn;
+		}
+	}
+
+	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		[Serializable]
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+		private Vector2 _pointerStart;
+		private Vector2 _contentStart;
+		private bool _dragging;
+
+		public RectTransform content { get; set; }
+		public RectTransform viewport { get; set; }
+		public bool horizontal { get; set; } = true;
+		public bool vertical { get; set; } = true;
+		public bool inertia { get; set; } = true;
+		public Vector2 velocity { get; set; }
+		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+		private RectTransform ViewRect => viewport != null ? viewport : transform as RectTransform;
+
+		public Vector2 normalizedPosition
+		{
+			get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
+			set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
+		}
+
+		public float horizontalNormalizedPosition { get => Normalized(0); set => SetNormalized(value, 0); }
+		public float verticalNormalizedPosition { get => Normalized(1); set => SetNormalized(value, 1); }
+
+		private float Normalized(int axis)
+		{
+			if (content == null) return 0f;
+			float hidden = content.rect.size[axis] - ViewRect.rect.size[axis];
+			if (hidden <= 0f) return 0f;
+			Vector3 offset = ViewRect.InverseTransformPoint(content.TransformPoint(content.rect.min));
+			return Mathf.Clamp01((ViewRect.rect.min[axis] - offset[axis]) / hidden);
+		}
+
+		private void SetNormalized(float value, int axis)
+		{
+			if (content == null) return;
+			float hidden = content.rect.size[axis] - ViewRect.rect.size[axis];
+			Vector3 offset = ViewRect.InverseTransformPoint(content.TransformPoint(content.rect.min));
+			float wanted = ViewRect.rect.min[axis] - value * Mathf.Max(hidden, 0f);
+			Vector2 position = content.anchoredPosition;
+			position[axis] += wanted - offset[axis];
+			content.anchoredPosition = position;
+			onValueChanged.Invoke(normalizedPosition);
+		}
+
+		public void StopMovement() => velocity = Vector2.zero;
+
+		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => velocity = Vector2.zero;
+
+		public virtual void OnBeginDrag(PointerEventData eventData)
+		{
+			if (content == null || !IsActive()) return;
+			_pointerStart = eventData.position;
+			_contentStart = content.anchoredPosition;
+			_dragging = true;
+		}
+
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (!_dragging || content == null || !IsActive()) return;
+			Vector2 delta = eventData.position - _pointerStart;
+			if (!horizontal) delta.x = 0f;
+			if (!vertical) delta.y = 0f;
+			content.anchoredPosition = _contentStart + delta;
+			onValueChanged.Invoke(normalizedPosition);
+		}
+
+		public virtual void OnEndDrag(PointerEventData eventData) => _dragging = false;
+	}
+
+	public struct UIVertex
+	{
+		public Vector3 position;
+		public Vector3 normal;
+		public Vector4 tangent;
+		public Color32 color;
+		public Vector2 uv0;
+		public Vector2 uv1;
+
+		public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f) };
+	}
+
+	public class VertexHelper
+	{
+		private readonly List<UIVertex> _vertices = new List<UIVertex>();
+		private readonly List<int> _indices = new List<int>();
+
+		public int currentVertCount => _vertices.Count;
+		public int currentIndexCount => _indices.Count;
+
+		public void Clear() { _vertices.Clear(); _indices.Clear(); }
+		public void AddVert(UIVertex v) => _vertices.Add(v);
+		public void AddTriangle(int idx0, int idx1, int idx2) { _indices.Add(idx0); _indices.Add(idx1); _indices.Add(idx2); }
+		public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = _vertices[i];
+		public void SetUIVertex(UIVertex vertex, int i) => _vertices[i] = vertex;
+
+		public void GetUIVertexStream(List<UIVertex> stream)
+		{
+			stream.Clear();
+			foreach (int i in _indices) stream.Add(_vertices[i]);
+		}
+
+		public void AddUIVertexTriangleStream(List<UIVertex> verts)
+		{
+			foreach (UIVertex v in verts)
+			{
+				_indices.Add(_vertices.Count);
+				_vertices.Add(v);
+			}
+		}
+	}
+
+	public interface IMeshModifier
+	{
+		void ModifyMesh(VertexHelper verts);
+	}
+
+	public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
+	{
+		protected Graphic graphic => GetComponent<Graphic>();
+		public abstract void ModifyMesh(VertexHelper vh);
+	}
+}
