@@ -168,3 +168,31 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>A web request. There is no network here: a file:// address is read, any other answers an error.</summary>
+	public class WWW : CustomYieldInstruction
+	{
+		public WWW(string url)
+		{
+			this.url = url;
+			try
+			{
+				if (url.StartsWith("file://")) bytes = System.IO.File.ReadAllBytes(new System.Uri(url).LocalPath);
+				else error = "Cannot resolve destination host";
+			}
+			catch (System.Exception e)
+			{
+				error = e.Message;
+			}
+		}
+
+		public string url { get; }
+		public string error { get; }
+		public byte[] bytes { get; } = System.Array.Empty<byte>();
+		public string text => System.Text.Encoding.UTF8.GetString(bytes);
+		public bool isDone => true;
+		public override bool keepWaiting => false;
+	}
+}

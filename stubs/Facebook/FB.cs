@@ -1,0 +1,96 @@
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity), a sign-in service that is not
+// rebuilt: logging in signs in the local player whose id the setting GAME_FACEBOOK_ID gives
+// (and first name GAME_FACEBOOK_NAME); without it, the login is cancelled. Shares are recorded.
+using System;
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+	public delegate void InitDelegate();
+	public delegate void HideUnityDelegate(bool isUnityShown);
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public interface IResult
+	{
+		string Error { get; }
+		bool Cancelled { get; }
+		IDictionary<string, object> ResultDictionary { get; }
+		string RawResult { get; }
+	}
+
+	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface IGraphResult : IResult { }
+	public interface IShareResult : IResult { string PostId { get; } }
+
+	internal class Result : ILoginResult, IGraphResult, IShareResult
+	{
+		public string Error { get; set; }
+		public bool Cancelled { get; set; }
+		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
+		public string RawResult => string.Join(",", ResultDictionary);
+		public AccessToken AccessToken { get; set; }
+		public string PostId { get; set; }
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string TokenString { get; internal set; }
+		public string UserId { get; internal set; }
+		public IEnumerable<string> Permissions { get; internal set; }
+	}
+
+	public static class FB
+	{
+		/// <summary>The shares made: link name, caption and description.</summary>
+		public static readonly List<(string name, string caption, string description)> shares = new List<(string, string, string)>();
+
+		public static bool IsInitialized { get; private set; }
+		public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+
+		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		{
+			IsInitialized = true;
+			onInitComplete?.Invoke();
+		}
+
+		public static void ActivateApp() { }
+
+		public static void LogOut() => AccessToken.CurrentAccessToken = null;
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			string id = Environment.GetEnvironmentVariable("GAME_FACEBOOK_ID");
+			var result = new Result();
+			if (string.IsNullOrEmpty(id)) result.Cancelled = true;
+			else
+			{
+				AccessToken.CurrentAccessToken = new AccessToken { UserId = id, TokenString = "local-token-" + id, Permissions = permissions };
+				result.AccessToken = AccessToken.CurrentAccessToken;
+				result.ResultDictionary["user_id"] = id;
+			}
+			callback?.Invoke(result);
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		{
+			var result = new Result();
+			if (!IsLoggedIn) result.Error = "Not logged in";
+			else if (query.StartsWith("/me"))
+			{
+				result.ResultDictionary["id"] = AccessToken.CurrentAccessToken.UserId;
+				result.ResultDictionary["first_name"] = Environment.GetEnvironmentVariable("GAME_FACEBOOK_NAME") ?? "Player";
+			}
+			else result.Error = "Unsupported query " + query;
+			callback?.Invoke(result);
+		}
+
+		public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback)
+		{
+			shares.Add((linkName, linkCaption, linkDescription));
+			callback?.Invoke(new Result { PostId = "local-post-" + shares.Count });
+		}
+	}
+}
