@@ -106,7 +106,7 @@ namespace Assets.Scripts.UI {
 			creatorPrompt.SetActive(show);
         }
 
-		public void ShowLevelUI(bool[] enabledPowerups) {
+		public void ShowLevelUI(params bool[] enabledPowerups) {
 			HideAll();
 			Manager.LevelManager.levelUI.UpdateProductButtons();
 			Manager.LevelManager.levelUI.SetPowerUpsEnabled(enabledPowerups);

@@ -801,8 +801,11 @@ namespace Assets.Scripts.Walkthrough
 
         public void ReportAreaSwap(int swapToAreaId)
         {
-            // Swap steps are added even when recording is off. This requires StartRecording to
-            // have been called first, or the list is null.
+            if (!_recordingActivated)
+            {
+                return;
+            }
+
             WalkthroughStep step = new WalkthroughStep();
             step.timeInteracted = Time.timeSinceLevelLoad;
             step.swapToAreaId = swapToAreaId;
