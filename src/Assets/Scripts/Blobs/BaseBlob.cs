@@ -87,7 +87,7 @@ namespace Assets.Scripts.Blobs
                         transform.localScale = Vector3.one * 0.75f;
                         uiInput.transform.localScale = Vector3.one / 0.75f;
                     }
-                    else if (_size == BlobSize.Normal)
+                    else if (_size == BlobSize.Regular)
                     {
                         transform.localScale = Vector3.one;
                         uiInput.transform.localScale = Vector3.one;
@@ -860,7 +860,7 @@ namespace Assets.Scripts.Blobs
             return waypoint.point;
         }
 
-        public void SetDormant(bool isDormant, bool setRegistered)
+        public void SetDormant(bool isDormant, bool setRegistered = false)
         {
             Collider.enabled = !isDormant;
             // Dormant blobs are kinematic with no collider, so they neither fall nor collide;

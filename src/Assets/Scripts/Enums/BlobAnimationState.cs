@@ -16,6 +16,7 @@ namespace Assets.Scripts.Enums
         Fly_UpsideCurve,
         Fly_Apex,
         Fly_DownsideCurve,
-        Fly_Down
+        Fly_Down,
+        CatchRope
     }
 }

@@ -15,6 +15,7 @@ namespace Assets.Scripts.Enums
         Brown,
         Water,
         White,
-        Ninja
+        Ninja,
+        Any
     }
 }

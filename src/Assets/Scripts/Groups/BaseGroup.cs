@@ -579,7 +579,7 @@ namespace Assets.Scripts.Groups
 		/// The collider gets points local to the line object, while renderer and waypoint use world
 		/// positions.
 		/// </summary>
-		internal void AddPosition(LineRenderer lRenderer, List<Vector2> eCollider, int index, Vector3 pos, Vector3 offset, Transform relativeTo, BaseAnchor ba)
+		internal void AddPosition(LineRenderer lRenderer, List<Vector2> eCollider, int index, Vector3 pos, Vector3 offset, Transform relativeTo, BaseAnchor ba = null)
 		{
 			if (groupType == GroupType.Rope)
 				pos.z = ZIndexManager.GetZIndex(ObjectName.Rope);
