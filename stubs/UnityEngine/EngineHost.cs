@@ -54,6 +54,13 @@ namespace UnityEngine
 		/// <summary>The finger lifts at a screen point.</summary>
 		public static void Release(Vector2 screenPoint) => EventSystem.current?.Release(screenPoint);
 
+		/// <summary>Types text into the input field that has the focus (the last one tapped).</summary>
+		public static void Type(string text)
+		{
+			GameObject focused = EventSystem.current?.currentSelectedGameObject;
+			if (focused != null && focused.GetComponent<InputField>() is InputField field) field.Type(text);
+		}
+
 		/// <summary>Where an object shows on the screen: a UI rectangle's centre, or a world object through the main camera.</summary>
 		public static Vector2 ScreenPointOf(GameObject go)
 		{
@@ -86,6 +93,7 @@ namespace UnityEngine
 			if (t.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) parts.Add($"image {image.sprite.name}");
 			if (t.GetComponent<Button>() is Button button && button.enabled) parts.Add(button.IsInteractable() ? "button" : "button (off)");
 			if (t.GetComponent<Slider>() is Slider slider && slider.enabled) parts.Add($"slider {slider.value:0.##}");
+			if (t.GetComponent<InputField>() is InputField input && input.enabled) parts.Add($"input \"{input.text}\"");
 			text.Append(new string(' ', depth * 2)).Append(t.name);
 			if (parts.Count > 0) text.Append(": ").Append(string.Join(", ", parts));
 			text.AppendLine();

@@ -390,6 +390,45 @@ namespace UnityEngine.UI
 		}
 	}
 
+	public class InputField : Selectable, IPointerClickHandler
+	{
+		[Serializable]
+		public class SubmitEvent : UnityEvent<string> { }
+
+		public Text textComponent { get; set; }
+		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		public SubmitEvent onValueChanged { get; set; } = new SubmitEvent();
+		public int characterLimit { get; set; }
+
+		private string _text = "";
+
+		public string text
+		{
+			get => _text;
+			set
+			{
+				_text = value ?? "";
+				if (characterLimit > 0 && _text.Length > characterLimit) _text = _text.Substring(0, characterLimit);
+				if (textComponent != null) textComponent.text = _text;
+				onValueChanged.Invoke(_text);
+			}
+		}
+
+		public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (IsActive() && IsInteractable()) Select();
+		}
+
+		/// <summary>What typing does: the text is replaced, then editing ends.</summary>
+		internal void Type(string value)
+		{
+			text = value;
+			onEndEdit.Invoke(_text);
+		}
+	}
+
 	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		[Serializable]

@@ -1155,7 +1155,7 @@ namespace Assets.Scripts.Managers
 					case "CreatorVersion":
 						lvl.creatorVersion = int.Parse(kvp.Value.N);
 						break;
-					case "Day":
+					case "DayOfYear":
 						lvl.dayOfYear = int.Parse(kvp.Value.N);
 						break;
 					case "Week":
