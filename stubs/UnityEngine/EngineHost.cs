@@ -85,9 +85,17 @@ namespace UnityEngine
 			return text.ToString();
 		}
 
+		private static bool OffScreen(Transform t)
+		{
+			if (!(t is RectTransform rt) || rt.GetComponent<Canvas>() != null) return false;
+			var corners = new Vector3[4];
+			rt.GetWorldCorners(corners);
+			return corners[2].x < 0f || corners[0].x > Screen.width || corners[2].y < 0f || corners[0].y > Screen.height;
+		}
+
 		private static void DescribeUI(Transform t, int depth, StringBuilder text)
 		{
-			if (!t.gameObject.activeInHierarchy) return;
+			if (!t.gameObject.activeInHierarchy || OffScreen(t)) return;
 			var parts = new List<string>();
 			if (t.GetComponent<Text>() is Text label && label.enabled) parts.Add($"\"{label.text}\"");
 			if (t.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) parts.Add($"image {image.sprite.name}");

@@ -250,8 +250,25 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get => mesh; set => mesh = value; }
+		private Mesh _mesh;
+		private bool _ownMesh;
+
+		public Mesh sharedMesh { get => _mesh; set { _mesh = value; _ownMesh = false; } }
+
+		/// <summary>The filter's own copy of its mesh, made on first use as Unity does.</summary>
+		public Mesh mesh
+		{
+			get
+			{
+				if (_mesh != null && !_ownMesh)
+				{
+					_mesh = new Mesh { vertices = (Vector3[])_mesh.vertices.Clone(), triangles = (int[])_mesh.triangles.Clone(), uv = (Vector2[])_mesh.uv.Clone(), colors = (Color[])_mesh.colors.Clone(), name = _mesh.name };
+					_ownMesh = true;
+				}
+				return _mesh;
+			}
+			set { _mesh = value; _ownMesh = true; }
+		}
 	}
 
 	public class Renderer : Component
