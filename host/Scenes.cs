@@ -630,8 +630,8 @@ namespace Host
 			levelUI.levelMessage = Label("LevelMessage", levelPanel.transform, "", new Vector2(0, 300), new Vector2(900, 80));
 			levelUI.imgTap = Ui("ImageTap", levelPanel.transform, new Vector2(0, 200), new Vector2(100, 100), false).gameObject;
 			levelUI.imgDrag = Ui("ImageDrag", levelPanel.transform, new Vector2(0, 200), new Vector2(100, 100), false).gameObject;
-			UiButton("Pause", levelPanel.transform, new Vector2(850, 480), "Pause", () => Manager.LevelManager.OnPauseClick());
-			UiButton("Retry", levelPanel.transform, new Vector2(580, 480), "Retry", () => Manager.LevelManager.OnRetryClick());
+			UiButton("PauseButton", levelPanel.transform, new Vector2(850, 480), "Pause", () => Manager.LevelManager.OnPauseClick());
+			UiButton("RetryButton", levelPanel.transform, new Vector2(580, 480), "Retry", () => Manager.LevelManager.OnRetryClick());
 
 			menu.panels = panels.ToArray();
 

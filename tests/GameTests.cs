@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Blobs;
+using Assets.Scripts.Enums;
+using Assets.Scripts.Items;
+using Assets.Scripts.Managers;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The player's jobs, each played through the host's scenes and the game's own managers, each
+/// with its own data folder.
+/// </summary>
+public class GameTests : IDisposable
+{
+	/// <summary>Pulling back this way from the rope's right end drops the blob in the can.</summary>
+	private static readonly Vector2 GoalPull = new Vector2(-1.153f, 0.203f);
+	/// <summary>Pulling back this way sends the blob at the wall.</summary>
+	private static readonly Vector2 WallPull = new Vector2(-2f, -0.6f);
+
+	private readonly string _data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
+
+	public GameTests() => GameHost.Start(_data);
+
+	public void Dispose()
+	{
+		Assert.Empty(Debug.exceptions);
+		Directory.Delete(_data, true);
+	}
+
+	private static bool Shown(string name) => GameHost.Find(name) is GameObject go && go.activeInHierarchy;
+
+	private static void OpenLevelOne()
+	{
+		GameHost.Tap("Play");
+		GameHost.Wait(8f);
+		GameHost.Tap("Level_001");
+		GameHost.Wait(4f);
+	}
+
+	/// <summary>Waits for the blob to walk to the rope's right end, so its shots start from one place.</summary>
+	private static void Fire(string blob, Vector2 pull)
+	{
+		GameObject go = GameHost.Find(blob);
+		for (int i = 0; i < 600 && go.transform.position.x < -3.2f; i++) EngineHost.Frame();
+		GameHost.Drag(blob, pull, 0.5f);
+	}
+
+	[Fact]
+	public void StartsAtTheTitleScreen()
+	{
+		Assert.Equal("MenuMain", SceneManager.GetActiveScene().name);
+		Assert.True(Shown("Title"));
+		Assert.True(Shown("Play"));
+		Assert.False(Shown("LevelSelector"));
+	}
+
+	[Fact]
+	public void LevelSelectLoadsOnlyUnlockedLevels()
+	{
+		GameHost.Tap("Play");
+		GameHost.Wait(8f);
+		Assert.True(Shown("LevelSelector"));
+		Assert.True(GameHost.Find("Level_002").transform.Find("Lock").gameObject.activeSelf);
+
+		GameHost.Tap("Level_002");
+		GameHost.Wait(2f);
+		Assert.Equal("MenuMain", SceneManager.GetActiveScene().name);
+
+		GameHost.Tap("Level_001");
+		GameHost.Wait(4f);
+		Assert.Equal("Level_001", SceneManager.GetActiveScene().name);
+		Assert.Equal(2, Manager.LevelManager.RemainingBlobs);
+		Assert.True(Shown("LevelUI"));
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void ABlobFiredAtTheWallSplatsItsColour()
+	{
+		OpenLevelOne();
+		Fire("Blob", WallPull);
+		GameHost.Wait(2f);
+
+		PaintSplashPortal splat = UnityEngine.Object.FindObjectOfType<PaintSplashPortal>();
+		Assert.NotNull(splat);
+		Assert.Equal(BlobColor.Red, splat.CurrentColor);
+		Assert.True(splat.transform.position.x > 6f);
+		Assert.False(GameHost.Find("Blob").activeSelf);
+		Assert.Equal(1, Manager.LevelManager.RemainingBlobs);
+		Assert.False(Manager.LevelManager.GameOver);
+	}
+
+	[Fact]
+	public void ABlobInItsCanWinsAndTheNextLevelStaysUnlockedAfterARestart()
+	{
+		OpenLevelOne();
+		Fire("Blob", GoalPull);
+		GameHost.Wait(6f);
+
+		Assert.True(Shown("GO Success"));
+		Assert.True(Shown("Next"));
+		var progress = Manager.Data.Player.Progress;
+		Assert.Equal(LevelStatus.Completed, progress.GetLevel(0).Status);
+		Assert.Equal(LevelStatus.Unlocked, progress.GetLevel(1).Status);
+
+		GameHost.Start(_data);
+		Assert.Equal(LevelStatus.Unlocked, Manager.Data.Player.Progress.GetLevel(1).Status);
+		GameHost.Tap("Play");
+		GameHost.Wait(2f);
+		Assert.False(GameHost.Find("Level_002").transform.Find("Lock").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void LosingEveryBlobFailsTheLevel()
+	{
+		OpenLevelOne();
+		Fire("Blob", WallPull);
+		GameHost.Wait(1f);
+		Fire("Blob2", WallPull);
+		GameHost.Wait(6f);
+
+		Assert.True(Shown("GO Failure"));
+		Assert.False(Shown("Next"));
+		Assert.Equal(LevelStatus.Unlocked, Manager.Data.Player.Progress.GetLevel(0).Status);
+		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(1).Status);
+	}
+
+	[Fact]
+	public void PauseStopsTimeAndResumeStartsIt()
+	{
+		OpenLevelOne();
+		GameHost.Tap("PauseButton");
+		GameHost.Wait(3f);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Shown("Pause"));
+		Vector3 blob = GameHost.Find("Blob").transform.position;
+		GameHost.Wait(1f);
+		Assert.Equal(blob, GameHost.Find("Blob").transform.position);
+
+		GameHost.Tap("Resume");
+		GameHost.Wait(3f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(Shown("Pause"));
+		Assert.NotEqual(blob, GameHost.Find("Blob").transform.position);
+	}
+
+	[Fact]
+	public void TheSoundSwitchMutesEverySoundAndIsKept()
+	{
+		GameHost.Tap("Options");
+		GameHost.Wait(1f);
+		Assert.True(Shown("SoundOff"));
+		GameHost.Tap("SoundOff");
+		Assert.False(Manager.Audio.SoundOn);
+		Assert.True(Shown("SoundOn"));
+
+		int played = AudioSource.played.Count;
+		GameHost.Tap("Options");
+		GameHost.Wait(1f);
+		Assert.Equal(played, AudioSource.played.Count);
+
+		GameHost.Start(_data);
+		Assert.False(Manager.Audio.SoundOn);
+	}
+}
