@@ -241,8 +241,8 @@ namespace Host
 					new WalkthroughStep
 					{
 						blobId = 1, timeInteracted = 1f,
-						fireFrom = new WalkthroughPosition(Level1.BlobStart),
-						pullbackLocation = new WalkthroughPosition(Level1.BlobStart + Level1.GoalPull),
+						fireFrom = new WalkthroughPosition(Level1.FireFrom),
+						pullbackLocation = new WalkthroughPosition(Level1.FireFrom + Level1.GoalPull),
 						targetPoint = new WalkthroughPosition(Level1.GoalPosition)
 					}
 				}
@@ -262,9 +262,11 @@ namespace Host
 			public static readonly Vector2 WallPosition = new Vector2(7f, 0f);
 			public static readonly Vector2 GoalPosition = new Vector2(0f, -4f);
 			public static readonly Vector2 StarPosition = new Vector2(-1.5f, 1.5f);
-			/// <summary>Pulling back this way puts the blob in the can, through the star.</summary>
-			public static readonly Vector2 GoalPull = new Vector2(-1.6f, -1.3f);
-			/// <summary>Pulling back this way sends the blob at the wall.</summary>
+			/// <summary>The rope's right end, where the shots below start.</summary>
+			public static readonly Vector2 FireFrom = new Vector2(-3f, -1f);
+			/// <summary>Pulling back this way from FireFrom drops the blob in the can.</summary>
+			public static readonly Vector2 GoalPull = new Vector2(-1.153f, 0.203f);
+			/// <summary>Pulling back this way from FireFrom sends the blob at the wall.</summary>
 			public static readonly Vector2 WallPull = new Vector2(-2f, -0.6f);
 		}
 

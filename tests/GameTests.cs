@@ -18,11 +18,6 @@ using Xunit;
 /// </summary>
 public class GameTests : IDisposable
 {
-	/// <summary>Pulling back this way from the rope's right end drops the blob in the can.</summary>
-	private static readonly Vector2 GoalPull = new Vector2(-1.153f, 0.203f);
-	/// <summary>Pulling back this way sends the blob at the wall.</summary>
-	private static readonly Vector2 WallPull = new Vector2(-2f, -0.6f);
-
 	private readonly string _data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
 
 	public GameTests() => GameHost.Start(_data);
@@ -47,7 +42,7 @@ public class GameTests : IDisposable
 	private static void Fire(string blob, Vector2 pull)
 	{
 		GameObject go = GameHost.Find(blob);
-		for (int i = 0; i < 600 && go.transform.position.x < -3.2f; i++) EngineHost.Frame();
+		for (int i = 0; i < 600 && go.transform.position.x < Scenes.Level1.FireFrom.x - 0.2f; i++) EngineHost.Frame();
 		GameHost.Drag(blob, pull, 0.5f);
 	}
 
@@ -84,7 +79,7 @@ public class GameTests : IDisposable
 	public void ABlobFiredAtTheWallSplatsItsColour()
 	{
 		OpenLevelOne();
-		Fire("Blob", WallPull);
+		Fire("Blob", Scenes.Level1.WallPull);
 		GameHost.Wait(2f);
 
 		PaintSplashPortal splat = UnityEngine.Object.FindObjectOfType<PaintSplashPortal>();
@@ -100,7 +95,7 @@ public class GameTests : IDisposable
 	public void ABlobInItsCanWinsAndTheNextLevelStaysUnlockedAfterARestart()
 	{
 		OpenLevelOne();
-		Fire("Blob", GoalPull);
+		Fire("Blob", Scenes.Level1.GoalPull);
 		GameHost.Wait(6f);
 
 		Assert.True(Shown("GO Success"));
@@ -120,9 +115,9 @@ public class GameTests : IDisposable
 	public void LosingEveryBlobFailsTheLevel()
 	{
 		OpenLevelOne();
-		Fire("Blob", WallPull);
+		Fire("Blob", Scenes.Level1.WallPull);
 		GameHost.Wait(1f);
-		Fire("Blob2", WallPull);
+		Fire("Blob2", Scenes.Level1.WallPull);
 		GameHost.Wait(6f);
 
 		Assert.True(Shown("GO Failure"));

@@ -328,7 +328,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		private List<Vector3> _positions = new List<Vector3>();
+		private List<Vector3> _positions = new List<Vector3> { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
 		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
