@@ -364,6 +364,7 @@ namespace Host
 				DragPanel drag = icon.gameObject.AddComponent<DragPanel>();
 				drag.dragPrefab = Resources.Load<GameObject>(LevelSerializer.PrefabFolder + item);
 				drag.icon = icon;
+				drag.unlocksAtLevel = -1;
 				drag.lockImage = Ui(item + "Lock", icon.transform, Vector2.zero, new Vector2(50, 50), false).gameObject;
 			}
 			UiButton("Test", canvas, new Vector2(800, 480), "Test", manager.OnTestClick);

@@ -339,6 +339,16 @@ namespace UnityEngine
 			}
 			Type type = value.GetType();
 			if (type.IsValueType) return value;
+			if (value is Delegate call)
+			{
+				// A listener wired to an object in the copied tree calls that object's copy, as a
+				// persistent listener of a prefab does.
+				Delegate[] calls = call.GetInvocationList();
+				for (int i = 0; i < calls.Length; i++)
+					if (calls[i].Target is Object target && map.TryGetValue(target, out Object copy))
+						calls[i] = Delegate.CreateDelegate(calls[i].GetType(), copy, calls[i].Method);
+				return Delegate.Combine(calls);
+			}
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var list = (IList)Activator.CreateInstance(type);
