@@ -112,6 +112,42 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
+	public void ABlobOfTheSplatsColourPassesThroughTheWallThere()
+	{
+		OpenLevelOne();
+		Fire("Blob", Scenes.Level1.WallPull);
+		GameHost.Wait(2f);
+		GameObject second = GameHost.Find("Blob2");
+		Fire("Blob2", Scenes.Level1.WallPull);
+		float furthest = 0f;
+		for (int i = 0; i < 60 && second.activeSelf; i++)
+		{
+			EngineHost.Frame();
+			furthest = Mathf.Max(furthest, second.transform.position.x);
+		}
+		Assert.True(furthest > Scenes.Level1.WallPosition.x + 0.5f);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<PaintSplashPortal>());
+	}
+
+	[Fact]
+	public void AnotherColourMixesThePaintCanAndBrownFailsTheLevel()
+	{
+		OpenLevelOne();
+		Goal can = UnityEngine.Object.FindObjectOfType<Goal>();
+		GameHost.Find("Blob").GetComponent<BaseBlob>().SetColor(BlobColor.Blue);
+		Fire("Blob", Scenes.Level1.GoalPull);
+		GameHost.Wait(2f);
+		Assert.Equal(BlobColor.Purple, can.CurrentColor);
+		Assert.False(Manager.LevelManager.GameOver);
+
+		Fire("Blob2", Scenes.Level1.GoalPull);
+		GameHost.Wait(6f);
+		Assert.Equal(BlobColor.Brown, can.CurrentColor);
+		Assert.True(Shown("GO Failure"));
+		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(1).Status);
+	}
+
+	[Fact]
 	public void LosingEveryBlobFailsTheLevel()
 	{
 		OpenLevelOne();

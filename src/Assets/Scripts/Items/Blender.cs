@@ -221,6 +221,7 @@ namespace Assets.Scripts.Items
                 elapsedTime += Time.deltaTime;
                 blendColorA.speed = Mathf.Lerp(blendColorA.speed, 1f, elapsedTime / TimeSpeed);
                 blendColorB.speed = blendColorA.speed;
+                yield return null;
             }
 
             blendColorA.speed = startSpeed;

@@ -80,6 +80,7 @@ namespace Assets.Scripts.Items
             if (_hasWon)
             {
                 collidingBlob.Kill(false);
+                return;
             }
             
             CheckWinCondition(collidingBlob);

@@ -38,6 +38,7 @@ namespace Assets.Scripts.Managers {
 		private float        _timeLevelWasLoaded;
 		private float        _targetTime;
 		private LevelTutorial        _levelTutorial;
+		private Coroutine    _slowTime;
 		private List<Goal> _goals = new List<Goal>();
 		private List<BaseBlob> _blobsInLevel = new List<BaseBlob>();
 
@@ -225,7 +226,7 @@ namespace Assets.Scripts.Managers {
 		/// </summary>
 		public IEnumerator OnNextClick () {
 			// These flags apply only when the game is over. A dynamic level sets neither and
-			// handles its navigation through the rating panel or the creator menu.
+			// goes on through the rating panel or the creator menu.
 			bool lastLevelOfPack = false;
 			bool tryNextLevel = false;
 
@@ -259,6 +260,8 @@ namespace Assets.Scripts.Managers {
 						} else {
 							StartCoroutine (LoadLevel ("LevelCreatorMenu", true));
 						}
+					} else {
+						StartCoroutine (LoadLevel ("LevelCreatorMenu", true));
 					}
 				}
 
@@ -618,16 +621,16 @@ namespace Assets.Scripts.Managers {
 				if (!Manager.Playback.hasTimescaleControl) {
 					Time.timeScale = _previousTime;
 				}
-				StopCoroutine (SlowTime ());
-				StartCoroutine (SlowTime ());
+				if (_slowTime != null) StopCoroutine (_slowTime);
+				_slowTime = StartCoroutine (SlowTime ());
 			} else if (!lerpTime) {
-				StopCoroutine (SlowTime ());
+				if (_slowTime != null) StopCoroutine (_slowTime);
 				if (!Manager.Playback.hasTimescaleControl) {
 					Time.timeScale = timeValue;
 				}
 			} else {
-				StopCoroutine (SlowTime ());
-				StartCoroutine (SlowTime ());
+				if (_slowTime != null) StopCoroutine (_slowTime);
+				_slowTime = StartCoroutine (SlowTime ());
 			}
 		}
 
