@@ -557,9 +557,7 @@ namespace Host
 			// Level select
 			CanvasSwitcher selector = Panel("LevelSelector", root, panels);
 			MenuLevel menuLevel = selector.gameObject.AddComponent<MenuLevel>();
-			Button back = UiButton("LevelSelectBack", selector.transform, new Vector2(-800, 450), "Back", null);
-			back.onClick.AddListener(() => menuLevel.OnClick(back));
-			Set(menuLevel, "_buttonBack", back);
+			BackButton("LevelSelectBack", menuLevel, menuLevel.OnClick);
 			RectTransform view = Ui("LevelScroll", selector.transform, new Vector2(0, -50), new Vector2(800, 900));
 			ScrollRect scroll = view.gameObject.AddComponent<ScrollRect>();
 			scroll.horizontal = false;
@@ -585,9 +583,7 @@ namespace Host
 			CanvasSwitcher options = Panel("Options", root, panels);
 			MenuOptions menuOptions = options.gameObject.AddComponent<MenuOptions>();
 			Set(menuOptions, "_parent", menu);
-			Button optionsBack = UiButton("OptionsBack", options.transform, new Vector2(-800, 450), "Back", null);
-			optionsBack.onClick.AddListener(() => menuOptions.OnClick(optionsBack));
-			Set(menuOptions, "_buttonBack", optionsBack);
+			BackButton("OptionsBack", menuOptions, menuOptions.OnClick);
 
 			// Store
 			CanvasSwitcher store = Panel("Store", root, panels);
@@ -613,9 +609,7 @@ namespace Host
 			CanvasSwitcher leaderboard = Panel("Leaderboard", root, panels);
 			MenuLeaderboard menuLeaderboard = leaderboard.gameObject.AddComponent<MenuLeaderboard>();
 			Set(menuLeaderboard, "_parent", menu);
-			Button leaderboardBack = UiButton("LeaderboardBack", leaderboard.transform, new Vector2(-800, 450), "Back", null);
-			leaderboardBack.onClick.AddListener(() => menuLeaderboard.OnClick(leaderboardBack));
-			Set(menuLeaderboard, "_buttonBack", leaderboardBack);
+			BackButton("LeaderboardBack", menuLeaderboard, menuLeaderboard.OnClick);
 
 			// The level's HUD
 			CanvasSwitcher levelPanel = Panel("LevelUI", root, panels);
@@ -688,6 +682,14 @@ namespace Host
 			menu.fadeImage = Img("Fade", root, null, null, new Color(0f, 0f, 0f, 0f));
 			menu.fadeImage.raycastTarget = false;
 			return menu;
+		}
+
+		/// <summary>A screen's back button, wired to the screen's OnClick(Button) as its _buttonBack.</summary>
+		private static void BackButton(string name, MonoBehaviour screen, System.Action<Button> onClick)
+		{
+			Button back = UiButton(name, screen.transform, new Vector2(-800, 450), "Back", null);
+			back.onClick.AddListener(() => onClick(back));
+			Set(screen, "_buttonBack", back);
 		}
 
 		private static StorePanelUI StorePanel(string name, Transform parent, bool special)
