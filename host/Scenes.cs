@@ -351,8 +351,9 @@ namespace Host
 			manager.propertiesPanel.subPanelShown = properties.anchoredPosition;
 			manager.propertiesPanel.subPanelHidden = properties.anchoredPosition + new Vector2(400, 0);
 			PropertyButton("Delete", properties, new Vector2(0, 300), p => p.DeleteObject());
-			PropertyButton("AddAnchor", properties, new Vector2(0, 180), p => p.AddAnchor());
-			PropertyButton("RemoveAnchor", properties, new Vector2(0, 60), p => p.RemoveAnchor());
+			PropertyButton("Invert", properties, new Vector2(0, 180), p => p.InvertObject());
+			PropertyButton("AddAnchor", properties, new Vector2(0, 60), p => p.AddAnchor());
+			PropertyButton("RemoveAnchor", properties, new Vector2(0, -60), p => p.RemoveAnchor());
 
 			RectTransform palette = Img("Palette", canvas, new Vector2(-840, 0), new Vector2(240, 1080)).rectTransform;
 			ScrollRect scroll = palette.gameObject.AddComponent<ScrollRect>();

@@ -148,6 +148,37 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
+	public void NextAfterAWinPlaysTheNextLevelAndTheGameOverIsReported()
+	{
+		OpenLevelOne();
+		Fire("Blob", Scenes.Level1.GoalPull);
+		GameHost.Wait(6f);
+		Assert.Contains(UnityEngine.Analytics.Analytics.sent, e => e.name == "LevelComplete" && (string)e.data["levelId"] == "Level_001" && (bool)e.data["won"]);
+
+		GameHost.Tap("Next");
+		GameHost.Wait(5f);
+		Assert.Equal("Level_002", SceneManager.GetActiveScene().name);
+		Assert.Equal(1, Manager.Data.Player.Progress.CurrentLevel);
+		Assert.True(Shown("LevelUI"));
+		Assert.False(Shown("GO Success"));
+	}
+
+	[Fact]
+	public void LeavingTheAppSavesAndComingBackPausesTheLevel()
+	{
+		OpenLevelOne();
+		Manager.Data.Player.Progress.SetLevelSplat(0, 2, 45f);
+		EngineHost.Pause(true);
+		EngineHost.Pause(false);
+		GameHost.Wait(3f);
+		Assert.True(Shown("Pause"));
+		Assert.Equal(0f, Time.timeScale);
+
+		GameHost.Start(_data);
+		Assert.True(Manager.Data.Player.Progress.HasLevelSplat(0));
+	}
+
+	[Fact]
 	public void LosingEveryBlobFailsTheLevel()
 	{
 		OpenLevelOne();
