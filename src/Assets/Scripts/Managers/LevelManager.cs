@@ -226,7 +226,7 @@ namespace Assets.Scripts.Managers {
 		/// </summary>
 		public IEnumerator OnNextClick () {
 			// These flags apply only when the game is over. A dynamic level sets neither and
-			// goes on through the rating panel or the creator menu.
+			// handles its navigation through the rating panel or the creator menu.
 			bool lastLevelOfPack = false;
 			bool tryNextLevel = false;
 
