@@ -325,17 +325,12 @@ namespace UnityEngine
 
 		// ---- the step ----
 
-		private static bool Simulated(Collider2D c, out Rigidbody2D body)
-		{
-			body = c.attachedRigidbody;
-			return body == null || body.simulated;
-		}
-
-		/// <summary>Whether a pair of colliders interacts at all, and whether it only triggers.</summary>
-		private static bool Interacts(Collider2D a, Collider2D b, out bool trigger)
+		/// <summary>Whether a pair of colliders interacts at all, and whether it only triggers; bodyOf holds each collider's body.</summary>
+		private static bool Interacts(Collider2D a, Collider2D b, Dictionary<Collider2D, Rigidbody2D> bodyOf, out bool trigger)
 		{
 			trigger = a.isTrigger || b.isTrigger;
-			if (!Simulated(a, out Rigidbody2D ba) || !Simulated(b, out Rigidbody2D bb)) return false;
+			Rigidbody2D ba = bodyOf[a], bb = bodyOf[b];
+			if ((ba != null && !ba.simulated) || (bb != null && !bb.simulated)) return false;
 			if (ba == null && bb == null) return false;
 			if (ba != null && ba == bb) return false;
 			if (_ignored.Contains(Key(a, b))) return false;
@@ -347,6 +342,8 @@ namespace UnityEngine
 		{
 			float dt = Time.fixedDeltaTime;
 			List<Collider2D> colliders = Engine.SceneComponents<Collider2D>().Where(c => c.enabled).ToList();
+			// A collider's body doesn't change during a step, so it is looked up once.
+			Dictionary<Collider2D, Rigidbody2D> bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
 			foreach (Rigidbody2D body in Engine.SceneComponents<Rigidbody2D>().ToList())
 			{
 				if (!body.simulated) continue;
@@ -365,23 +362,23 @@ namespace UnityEngine
 				if ((frozen & RigidbodyConstraints2D.FreezePositionY) != 0) velocity.y = 0f;
 				if ((frozen & RigidbodyConstraints2D.FreezeRotation) == 0 && body.angularVelocity != 0f)
 					body.rotation += body.angularVelocity * dt;
-				if (velocity != Vector2.zero) Move(body, velocity * dt, colliders);
+				if (velocity != Vector2.zero) Move(body, velocity * dt, colliders, bodyOf);
 			}
-			FindContacts(colliders);
+			FindContacts(colliders, bodyOf);
 			ParticleSystem.Collide();
 		}
 
 		/// <summary>Moves a body in small steps and stops it where it first touches a solid collider it wasn't touching.</summary>
-		private static void Move(Rigidbody2D body, Vector2 displacement, List<Collider2D> colliders)
+		private static void Move(Rigidbody2D body, Vector2 displacement, List<Collider2D> colliders, Dictionary<Collider2D, Rigidbody2D> bodyOf)
 		{
-			List<Collider2D> own = colliders.Where(c => c.attachedRigidbody == body).ToList();
+			List<Collider2D> own = colliders.Where(c => bodyOf[c] == body).ToList();
 			float size = own.Count == 0 ? 0.25f : Mathf.Max(0.05f, own.Min(c => Mathf.Min(c.bounds.extents.x, c.bounds.extents.y)));
 			int steps = Mathf.Clamp(Mathf.CeilToInt(displacement.magnitude / (size * 0.5f)), 1, 64);
 			Vector2 part = displacement / steps;
 			var solids = new List<(Collider2D mine, Collider2D other)>();
 			foreach (Collider2D mine in own)
 				foreach (Collider2D other in colliders)
-					if (other.attachedRigidbody != body && Interacts(mine, other, out bool trigger) && !trigger && !_contacts.ContainsKey(Key(mine, other)))
+					if (bodyOf[other] != body && Interacts(mine, other, bodyOf, out bool trigger) && !trigger && !_contacts.ContainsKey(Key(mine, other)))
 						solids.Add((mine, other));
 			for (int i = 0; i < steps; i++)
 			{
@@ -391,17 +388,19 @@ namespace UnityEngine
 			}
 		}
 
-		private static void FindContacts(List<Collider2D> colliders)
+		private static void FindContacts(List<Collider2D> colliders, Dictionary<Collider2D, Rigidbody2D> bodyOf)
 		{
 			var now = new Dictionary<(Collider2D, Collider2D), (Vector2, Vector2)>();
-			var bodies = colliders.Where(c => c.attachedRigidbody != null).ToList();
+			var bodies = colliders.Where(c => bodyOf[c] != null).ToList();
+			var shapes = new Dictionary<Collider2D, Shape>();
+			Shape ShapeOf(Collider2D c) => shapes.TryGetValue(c, out Shape s) ? s : shapes[c] = c.WorldShape();
 			foreach (Collider2D a in bodies)
 				foreach (Collider2D b in colliders)
 				{
 					if (a == b) continue;
 					var key = Key(a, b);
-					if (now.ContainsKey(key) || !Interacts(a, b, out _)) continue;
-					if (Geometry.Overlap(key.Item1.WorldShape(), key.Item2.WorldShape(), out Vector2 point, out Vector2 normal))
+					if (now.ContainsKey(key) || !Interacts(a, b, bodyOf, out _)) continue;
+					if (Geometry.Overlap(ShapeOf(key.Item1), ShapeOf(key.Item2), out Vector2 point, out Vector2 normal))
 						now[key] = (point, normal);
 				}
 			var ended = _contacts.Keys.Where(k => !now.ContainsKey(k)).ToList();
