@@ -73,6 +73,13 @@ namespace Host
 
 		public static void Type(string text) => EngineHost.Type(text);
 
+		/// <summary>Sends the app to the background, or brings it back, as a device does.</summary>
+		public static void Background(bool away)
+		{
+			EngineHost.Pause(away);
+			EngineHost.Frame();
+		}
+
 		/// <summary>What the screen shows, as text.</summary>
 		public static string Screen() => "[" + SceneManager.GetActiveScene().name + "]\n" + EngineHost.Describe();
 	}

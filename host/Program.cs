@@ -15,6 +15,7 @@ namespace Host
 			"  drag X1 Y1 X2 Y2 [S]        drag between two screen points\n" +
 			"  type TEXT                   type into the input field last tapped\n" +
 			"  wait SECONDS                let the game run\n" +
+			"  away | back                 send the app to the background, bring it back\n" +
 			"  show                        print the screen\n" +
 			"  help | quit";
 
@@ -66,6 +67,10 @@ namespace Host
 					break;
 				case "wait":
 					GameHost.Wait(F(w[1]));
+					break;
+				case "away":
+				case "back":
+					GameHost.Background(w[0] == "away");
 					break;
 				case "show":
 					break;

@@ -12,6 +12,7 @@ using Assets.Scripts.Groups;
 using Assets.Scripts.Items;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Misc;
+using Assets.Scripts.Tests;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Widgets;
 using Assets.Scripts.Walkthrough;
@@ -46,11 +47,12 @@ namespace Host
 			EngineHost.RegisterScene("DynamicLevel", DynamicLevel);
 			for (int i = 0; i < Defaults.LevelsTotal; i++)
 			{
-				EngineHost.RegisterScene("Level_" + (i + 1).ToString("D3"), Level);
+				string level = "Level_" + (i + 1).ToString("D3");
+				EngineHost.RegisterScene(level, () => Level(level));
+				EngineHost.AddResource("Walkthroughs/" + level, Walkthrough(level));
 			}
 			EngineHost.AddResource("LevelCreator/Material_Line", Mat("Material_Line"));
 			EngineHost.AddResource("LevelCreator/MoveAnchor", Prefab("MoveAnchor", MoveAnchor));
-			EngineHost.AddResource("Walkthroughs/Level_001", Walkthrough());
 			foreach (var item in new (string name, System.Func<GameObject> make)[] { ("Rope", () => Prefab("Rope", RopePrefab)), ("Blob", BlobPrefab), ("Wall", () => Prefab("Wall", WallPrefab)), ("Goal", () => Prefab("Goal", GoalPrefab)), ("Star", () => Prefab("Star", StarPrefab)), ("Area", () => Prefab("Area", AreaPrefab)) })
 				EngineHost.AddResource(LevelSerializer.PrefabFolder + item.name, item.make());
 		}
@@ -210,6 +212,10 @@ namespace Host
 			goal.jetAnimator = goal.jetSprite.gameObject.AddComponent<Animator>();
 			goal.jetAnimator.runtimeAnimatorController = new RuntimeAnimatorController { name = "Jet" };
 			goal.jetAnimator.runtimeAnimatorController.AddState("GoalAnimation", 1f);
+			GameObject slow = New("SlowDownArea", can.transform);
+			OnLayer(slow.AddComponent<CircleCollider2D>(), "Ignore Raycast").isTrigger = true;
+			slow.GetComponent<CircleCollider2D>().radius = 0.75f;
+			goal.slowDownArea = slow.AddComponent<SlowDownArea>();
 		}
 
 		private static void StarPrefab(GameObject star)
@@ -229,12 +235,12 @@ namespace Host
 			handle.AddComponent<AnchorHandle>();
 		}
 
-		/// <summary>The first level's walkthrough: the recorded shot that puts a blob in the can.</summary>
-		private static TextAsset Walkthrough()
+		/// <summary>A level's walkthrough: the recorded shot that puts a blob in the stand-in level's can.</summary>
+		private static TextAsset Walkthrough(string level)
 		{
 			var walkthrough = new Walkthrough
 			{
-				levelName = "Level_001",
+				levelName = level,
 				levelTime = 30f,
 				stepsInWalkthrough = new List<WalkthroughStep>
 				{
@@ -248,8 +254,11 @@ namespace Host
 				}
 			};
 			Assets.Scripts.Utilities.FileSerializer.Serialize(walkthrough, out byte[] data);
-			return new TextAsset(data) { name = "Level_001" };
+			return new TextAsset(data) { name = level };
 		}
+
+		/// <summary>The developer tools (TestImage, TestSplat), put in only when GAME_TEST_TOOLS is 1.</summary>
+		private static bool TestTools => System.Environment.GetEnvironmentVariable("GAME_TEST_TOOLS") == "1";
 
 		// ---- the stand-in level ----
 
@@ -270,9 +279,18 @@ namespace Host
 			public static readonly Vector2 WallPull = new Vector2(-2f, -0.6f);
 		}
 
-		private static void Level()
+		private static void Level(string name)
 		{
-			PlayParts();
+			InputManager input = PlayParts();
+			if (name == "Level_001") New("Tutorial").AddComponent<LevelOneTutorial>();
+			if (name == "Level_002") New("Tutorial").AddComponent<SplatTutorial>();
+			if (TestTools)
+			{
+				GameObject tool = New("TestSplat");
+				tool.transform.position = input.transform.position + Vector3.back;
+				tool.AddComponent<BoxCollider2D>().size = new Vector2(19.2f, 10.8f);
+				tool.AddComponent<TestSplat>().blobPrefab = BlobPrefab();
+			}
 			GameObject rope = Object.Instantiate(Prefab("Rope", RopePrefab), Level1.RopeCentre, Quaternion.identity);
 			rope.name = "Rope";
 			BaseGroup group = rope.GetComponent<BaseGroup>();
@@ -550,6 +568,8 @@ namespace Host
 			menuTitle.btnSoundOff = UiButton("SoundOff", menuTitle.optionsPanel.transform, new Vector2(0, 100), "Sound off", menuTitle.OnSoundClicked).gameObject;
 			UiButton("Shop", menuTitle.optionsPanel.transform, new Vector2(0, 0), "Shop", menuTitle.OnShopClicked);
 			UiButton("Facebook", menuTitle.optionsPanel.transform, new Vector2(0, -100), "Share", menuTitle.OnFacebookClicked);
+			UiButton("ShowOptions", menuTitle.optionsPanel.transform, new Vector2(0, -200), "Options", menu.ShowOptions);
+			UiButton("ShowLeaderboard", title.transform, new Vector2(0, -300), "Leaderboard", menu.ShowLeaderboard);
 			menuTitle.btnStartLive = Ui("StartLive", title.transform, new Vector2(700, -400), new Vector2(100, 100), false).gameObject;
 			menuTitle.btnStopLive = Ui("StopLive", title.transform, new Vector2(700, -400), new Vector2(100, 100), false).gameObject;
 			var comics = new List<ComicAnimation>();
@@ -559,6 +579,12 @@ namespace Host
 			CanvasSwitcher selector = Panel("LevelSelector", root, panels);
 			MenuLevel menuLevel = selector.gameObject.AddComponent<MenuLevel>();
 			BackButton("LevelSelectBack", menuLevel, menuLevel.OnClick);
+			string[] areaComics = { "GardenAnimation", "HouseAnimation", "StreetAnimation", "FactoryAnimation" };
+			for (int i = 0; i < areaComics.Length; i++)
+			{
+				string comic = areaComics[i];
+				UiButton("Play" + comic, selector.transform, new Vector2(700, 300 - 150 * i), comic.Replace("Animation", ""), () => menu.OnPlayComicClick(comic));
+			}
 			RectTransform view = Ui("LevelScroll", selector.transform, new Vector2(0, -50), new Vector2(800, 900));
 			ScrollRect scroll = view.gameObject.AddComponent<ScrollRect>();
 			scroll.horizontal = false;
@@ -586,6 +612,31 @@ namespace Host
 			Set(menuOptions, "_parent", menu);
 			BackButton("OptionsBack", menuOptions, menuOptions.OnClick);
 
+			// The level's HUD
+			CanvasSwitcher levelPanel = Panel("LevelUI", root, panels);
+			LevelUI levelUI = levelPanel.gameObject.AddComponent<LevelUI>();
+			levelUI.stars = Enumerable.Range(1, 3).Select(i => Star("HudStar" + i, levelPanel.transform, new Vector2(-900 + 100 * i, 480))).ToArray();
+			levelUI.timerFillBackground = Ui("TimerBackground", levelPanel.transform, new Vector2(0, 480), new Vector2(600, 40));
+			levelUI.timerFill = Ui("TimerFill", levelUI.timerFillBackground, Vector2.zero, new Vector2(600, 40));
+			levelUI.powerups = Ui("Powerups", levelPanel.transform, new Vector2(700, -450), new Vector2(600, 120)).gameObject;
+			levelUI.btnProduct = Defaults.iapConsumablesNames.Select((name, i) =>
+			{
+				GraphicButton product = GButton("Use_" + name, levelUI.powerups.transform, new Vector2(-200 + 200 * i, 0), (i + 1).ToString(), "");
+				product.animationObject = Ui(name + "Highlight", product.transform, Vector2.zero, new Vector2(100, 100), false).gameObject;
+				return product;
+			}).ToArray();
+			levelUI.levelMessage = Label("LevelMessage", levelPanel.transform, "", new Vector2(0, 300), new Vector2(900, 80));
+			levelUI.imgTap = Ui("ImageTap", levelPanel.transform, new Vector2(0, 200), new Vector2(100, 100), false).gameObject;
+			levelUI.imgDrag = Ui("ImageDrag", levelPanel.transform, new Vector2(0, 200), new Vector2(100, 100), false).gameObject;
+			UiButton("PauseButton", levelPanel.transform, new Vector2(850, 480), "Pause", () => Manager.LevelManager.OnPauseClick());
+			UiButton("RetryButton", levelPanel.transform, new Vector2(580, 480), "Retry", () => Manager.LevelManager.OnRetryClick());
+
+			// Leaderboard
+			CanvasSwitcher leaderboard = Panel("Leaderboard", root, panels);
+			MenuLeaderboard menuLeaderboard = leaderboard.gameObject.AddComponent<MenuLeaderboard>();
+			Set(menuLeaderboard, "_parent", menu);
+			BackButton("LeaderboardBack", menuLeaderboard, menuLeaderboard.OnClick);
+
 			// Store
 			CanvasSwitcher store = Panel("Store", root, panels);
 			StoreUI storeUI = store.gameObject.AddComponent<StoreUI>();
@@ -605,31 +656,6 @@ namespace Host
 			storeUI.specialCover = Ui("Cover_Special", store.transform, new Vector2(300, 400), new Vector2(250, 100), false).gameObject;
 			storeUI.restoreButton = UiButton("Restore", store.transform, new Vector2(600, -400), "Restore", storeUI.OnRestoreClicked).gameObject;
 			storeUI.btnExit = GButton("StoreExit", store.transform, new Vector2(-800, 450), "", "Exit");
-
-			// Leaderboard
-			CanvasSwitcher leaderboard = Panel("Leaderboard", root, panels);
-			MenuLeaderboard menuLeaderboard = leaderboard.gameObject.AddComponent<MenuLeaderboard>();
-			Set(menuLeaderboard, "_parent", menu);
-			BackButton("LeaderboardBack", menuLeaderboard, menuLeaderboard.OnClick);
-
-			// The level's HUD
-			CanvasSwitcher levelPanel = Panel("LevelUI", root, panels);
-			LevelUI levelUI = levelPanel.gameObject.AddComponent<LevelUI>();
-			levelUI.stars = Enumerable.Range(1, 3).Select(i => Star("HudStar" + i, levelPanel.transform, new Vector2(-900 + 100 * i, 480))).ToArray();
-			levelUI.timerFillBackground = Ui("TimerBackground", levelPanel.transform, new Vector2(0, 480), new Vector2(600, 40));
-			levelUI.timerFill = Ui("TimerFill", levelUI.timerFillBackground, Vector2.zero, new Vector2(600, 40));
-			levelUI.powerups = Ui("Powerups", levelPanel.transform, new Vector2(700, -450), new Vector2(600, 120)).gameObject;
-			levelUI.btnProduct = Defaults.iapConsumablesNames.Select((name, i) =>
-			{
-				GraphicButton product = GButton("Use_" + name, levelUI.powerups.transform, new Vector2(-200 + 200 * i, 0), (i + 1).ToString(), "");
-				product.animationObject = Ui(name + "Highlight", product.transform, Vector2.zero, new Vector2(100, 100), false).gameObject;
-				return product;
-			}).ToArray();
-			levelUI.levelMessage = Label("LevelMessage", levelPanel.transform, "", new Vector2(0, 300), new Vector2(900, 80));
-			levelUI.imgTap = Ui("ImageTap", levelPanel.transform, new Vector2(0, 200), new Vector2(100, 100), false).gameObject;
-			levelUI.imgDrag = Ui("ImageDrag", levelPanel.transform, new Vector2(0, 200), new Vector2(100, 100), false).gameObject;
-			UiButton("PauseButton", levelPanel.transform, new Vector2(850, 480), "Pause", () => Manager.LevelManager.OnPauseClick());
-			UiButton("RetryButton", levelPanel.transform, new Vector2(580, 480), "Retry", () => Manager.LevelManager.OnRetryClick());
 
 			menu.panels = panels.ToArray();
 
@@ -682,6 +708,12 @@ namespace Host
 			menu.inputDelegatePanel = New("InputDelegate", root).AddComponent<InputDelegate>();
 			menu.fadeImage = Img("Fade", root, null, null, new Color(0f, 0f, 0f, 0f));
 			menu.fadeImage.raycastTarget = false;
+			if (TestTools)
+			{
+				Image image = Img("TestImage", root, new Vector2(750, 200), new Vector2(170, 300));
+				image.raycastTarget = false;
+				image.gameObject.AddComponent<TestImage>().testImage = image;
+			}
 			return menu;
 		}
 
@@ -710,10 +742,11 @@ namespace Host
 		{
 			CanvasSwitcher poster = Panel(name, parent);
 			Img(name + "Paper", poster.transform, null, null, Color.white).raycastTarget = false;
-			CurlEffect curl = poster.gameObject.AddComponent<CurlEffect>();
-			curl.Back = Ui(name + "Back", poster.transform, Vector2.zero, new Vector2(1536, 2048));
-			curl.Mask = Ui(name + "Mask", poster.transform, Vector2.zero, new Vector2(10, 10));
-			curl.GradOutter = Ui(name + "Gradient", poster.transform, Vector2.zero, new Vector2(10, 10));
+			RectTransform page = Ui(name + "Curl", poster.transform, Vector2.zero, new Vector2(10, 10));
+			CurlEffect curl = page.gameObject.AddComponent<CurlEffect>();
+			curl.Back = Ui(name + "Back", page, Vector2.zero, new Vector2(1536, 2048));
+			curl.Mask = Ui(name + "Mask", page, Vector2.zero, new Vector2(10, 10));
+			curl.GradOutter = Ui(name + "Gradient", page, Vector2.zero, new Vector2(10, 10));
 			curl.relativeTo = (RectTransform)poster.transform;
 			poster.animator = curl;
 			return poster;

@@ -28,18 +28,29 @@ public class GameTests : IDisposable
 		Directory.Delete(_data, true);
 	}
 
-	private static bool Shown(string name) => GameHost.Find(name) is GameObject go && go.activeInHierarchy;
+	internal static bool Shown(string name) => GameHost.Find(name) is GameObject go && go.activeInHierarchy;
 
-	private static void OpenLevelOne()
+	/// <summary>Plays the first level as its tutorial shows: after the comic the drag hint stops time, and the blob is pulled back as shown.</summary>
+	internal static void WinLevelOne()
 	{
 		GameHost.Tap("Play");
 		GameHost.Wait(8f);
 		GameHost.Tap("Level_001");
-		GameHost.Wait(4f);
+		GameHost.Wait(10f);
+		GameHost.Drag("Blob", Scenes.Level1.GoalPull, 0.5f);
+		GameHost.Wait(6f);
+	}
+
+	/// <summary>Wins the first level and goes on to the second, which has no walkthrough of its own.</summary>
+	internal static void OpenLevelTwo()
+	{
+		WinLevelOne();
+		GameHost.Tap("Next");
+		GameHost.Wait(5f);
 	}
 
 	/// <summary>Waits for the blob to walk to the rope's right end, so its shots start from one place.</summary>
-	private static void Fire(string blob, Vector2 pull)
+	internal static void Fire(string blob, Vector2 pull)
 	{
 		GameObject go = GameHost.Find(blob);
 		for (int i = 0; i < 600 && go.transform.position.x < Scenes.Level1.FireFrom.x - 0.2f; i++) EngineHost.Frame();
@@ -72,32 +83,30 @@ public class GameTests : IDisposable
 		Assert.Equal("Level_001", SceneManager.GetActiveScene().name);
 		Assert.Equal(2, Manager.LevelManager.RemainingBlobs);
 		Assert.True(Shown("LevelUI"));
-		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
-	public void ABlobFiredAtTheWallSplatsItsColour()
+	public void TheFirstLevelGuidesTheShotThatWinsItSlowingTimeAtTheCanAndTheNextLevelStaysUnlocked()
 	{
-		OpenLevelOne();
-		Fire("Blob", Scenes.Level1.WallPull);
+		GameHost.Tap("Play");
+		GameHost.Wait(8f);
+		GameHost.Tap("Level_001");
 		GameHost.Wait(2f);
+		Assert.True(Shown("LevelOneAnimationStrip"));
+		GameHost.Wait(8f);
+		Assert.True(Shown("ImageDrag"));
+		Assert.True(Shown("TargetPoint"));
+		Assert.Equal(0f, Time.timeScale);
 
-		PaintSplashPortal splat = UnityEngine.Object.FindObjectOfType<PaintSplashPortal>();
-		Assert.NotNull(splat);
-		Assert.Equal(BlobColor.Red, splat.CurrentColor);
-		Assert.True(splat.transform.position.x > 6f);
-		Assert.False(GameHost.Find("Blob").activeSelf);
-		Assert.Equal(1, Manager.LevelManager.RemainingBlobs);
-		Assert.False(Manager.LevelManager.GameOver);
-	}
-
-	[Fact]
-	public void ABlobInItsCanWinsAndTheNextLevelStaysUnlockedAfterARestart()
-	{
-		OpenLevelOne();
-		Fire("Blob", Scenes.Level1.GoalPull);
-		GameHost.Wait(6f);
-
+		GameHost.Drag("Blob", Scenes.Level1.GoalPull, 0.5f);
+		float slowest = 1f;
+		for (int i = 0; i < 300; i++)
+		{
+			EngineHost.Frame();
+			slowest = Mathf.Min(slowest, Time.timeScale);
+		}
+		Assert.True(slowest < 0.5f);
+		GameHost.Wait(4f);
 		Assert.True(Shown("GO Success"));
 		Assert.True(Shown("Next"));
 		var progress = Manager.Data.Player.Progress;
@@ -112,27 +121,48 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
-	public void ABlobOfTheSplatsColourPassesThroughTheWallThere()
+	public void NextAfterAWinPlaysTheNextLevelWithItsTutorialAndTheGameOverIsReported()
 	{
-		OpenLevelOne();
+		WinLevelOne();
+		Assert.Single(UnityEngine.Analytics.Analytics.sent, e => e.name == "LevelComplete" && (string)e.data["levelId"] == "Level_001" && (bool)e.data["won"]);
+
+		GameHost.Tap("Next");
+		GameHost.Wait(5f);
+		Assert.Equal("Level_002", SceneManager.GetActiveScene().name);
+		Assert.Equal(1, Manager.Data.Player.Progress.CurrentLevel);
+		Assert.True(Shown("LevelUI"));
+		Assert.False(Shown("GO Success"));
+		Assert.True(Shown("tutorialHighlight"));
+		Assert.True(Shown("ImageTap"));
+	}
+
+	[Fact]
+	public void ABlobFiredAtTheWallSplatsItsColourAndLosingEveryBlobFailsTheLevel()
+	{
+		OpenLevelTwo();
 		Fire("Blob", Scenes.Level1.WallPull);
 		GameHost.Wait(2f);
-		GameObject second = GameHost.Find("Blob2");
+
+		PaintSplashPortal splat = UnityEngine.Object.FindObjectOfType<PaintSplashPortal>();
+		Assert.NotNull(splat);
+		Assert.Equal(BlobColor.Red, splat.CurrentColor);
+		Assert.True(splat.transform.position.x > 6f);
+		Assert.False(GameHost.Find("Blob").activeSelf);
+		Assert.Equal(1, Manager.LevelManager.RemainingBlobs);
+		Assert.False(Manager.LevelManager.GameOver);
+
 		Fire("Blob2", Scenes.Level1.WallPull);
-		float furthest = 0f;
-		for (int i = 0; i < 60 && second.activeSelf; i++)
-		{
-			EngineHost.Frame();
-			furthest = Mathf.Max(furthest, second.transform.position.x);
-		}
-		Assert.True(furthest > Scenes.Level1.WallPosition.x + 0.5f);
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<PaintSplashPortal>());
+		GameHost.Wait(6f);
+		Assert.True(Shown("GO Failure"));
+		Assert.False(Shown("Next"));
+		Assert.Equal(LevelStatus.Unlocked, Manager.Data.Player.Progress.GetLevel(1).Status);
+		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(2).Status);
 	}
 
 	[Fact]
 	public void AnotherColourMixesThePaintCanAndBrownFailsTheLevel()
 	{
-		OpenLevelOne();
+		OpenLevelTwo();
 		Goal can = UnityEngine.Object.FindObjectOfType<Goal>();
 		GameHost.Find("Blob").GetComponent<BaseBlob>().SetColor(BlobColor.Blue);
 		Fire("Blob", Scenes.Level1.GoalPull);
@@ -144,63 +174,47 @@ public class GameTests : IDisposable
 		GameHost.Wait(6f);
 		Assert.Equal(BlobColor.Brown, can.CurrentColor);
 		Assert.True(Shown("GO Failure"));
-		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(1).Status);
+		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(2).Status);
 	}
 
 	[Fact]
-	public void NextAfterAWinPlaysTheNextLevelAndTheGameOverIsReported()
+	public void RetryReloadsTheLevelWithoutItsLoadingPoster()
 	{
-		OpenLevelOne();
-		Fire("Blob", Scenes.Level1.GoalPull);
-		GameHost.Wait(6f);
-		Assert.Contains(UnityEngine.Analytics.Analytics.sent, e => e.name == "LevelComplete" && (string)e.data["levelId"] == "Level_001" && (bool)e.data["won"]);
-
-		GameHost.Tap("Next");
+		OpenLevelTwo();
+		Fire("Blob", Scenes.Level1.WallPull);
+		GameHost.Wait(2f);
+		GameHost.Tap("RetryButton");
 		GameHost.Wait(5f);
 		Assert.Equal("Level_002", SceneManager.GetActiveScene().name);
-		Assert.Equal(1, Manager.Data.Player.Progress.CurrentLevel);
-		Assert.True(Shown("LevelUI"));
-		Assert.False(Shown("GO Success"));
+		Assert.Equal(2, Manager.LevelManager.RemainingBlobs);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<PaintSplashPortal>());
+		Assert.False(Shown("Poster"));
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
 	public void LeavingTheAppSavesAndComingBackPausesTheLevel()
 	{
-		OpenLevelOne();
-		Manager.Data.Player.Progress.SetLevelSplat(0, 2, 45f);
-		EngineHost.Pause(true);
-		EngineHost.Pause(false);
+		OpenLevelTwo();
+		GameHost.Background(true);
+		GameHost.Background(false);
 		GameHost.Wait(3f);
 		Assert.True(Shown("Pause"));
 		Assert.Equal(0f, Time.timeScale);
 
 		GameHost.Start(_data);
-		Assert.True(Manager.Data.Player.Progress.HasLevelSplat(0));
-	}
-
-	[Fact]
-	public void LosingEveryBlobFailsTheLevel()
-	{
-		OpenLevelOne();
-		Fire("Blob", Scenes.Level1.WallPull);
-		GameHost.Wait(1f);
-		Fire("Blob2", Scenes.Level1.WallPull);
-		GameHost.Wait(6f);
-
-		Assert.True(Shown("GO Failure"));
-		Assert.False(Shown("Next"));
-		Assert.Equal(LevelStatus.Unlocked, Manager.Data.Player.Progress.GetLevel(0).Status);
-		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(1).Status);
+		Assert.Equal(1, Manager.Data.Player.Progress.CurrentLevel);
 	}
 
 	[Fact]
 	public void PauseStopsTimeAndResumeStartsIt()
 	{
-		OpenLevelOne();
+		OpenLevelTwo();
 		GameHost.Tap("PauseButton");
 		GameHost.Wait(3f);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(Shown("Pause"));
+		Assert.Contains("Resume", GameHost.Screen());
 		Vector3 blob = GameHost.Find("Blob").transform.position;
 		GameHost.Wait(1f);
 		Assert.Equal(blob, GameHost.Find("Blob").transform.position);

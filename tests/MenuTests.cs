@@ -42,14 +42,77 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void SharingTheGamePostsToFacebook()
+	public void SharingTheGamePostsToFacebookOnlyOnceSignedIn()
 	{
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ID", "player-1");
 		GameHost.Start(_data);
 		int shares = FB.shares.Count;
 		GameHost.Tap("Options");
 		GameHost.Wait(1f);
 		GameHost.Tap("Facebook");
+		Assert.Equal(shares, FB.shares.Count);
+
+		GameHost.Tap("Create");
+		GameHost.Wait(2f);
+		GameHost.Tap("CreatorBack");
+		GameHost.Wait(2f);
+		GameHost.Tap("Facebook");
 		Assert.Equal(shares + 1, FB.shares.Count);
+	}
+
+	[Fact]
+	public void TheLeaderboardAndOptionsScreensOpenAndGoBackAndAnAreaComicWaitsForItsLevel()
+	{
+		GameHost.Start(_data);
+		GameHost.Tap("ShowLeaderboard");
+		Assert.True(GameHost.Find("Leaderboard").activeInHierarchy);
+		Assert.False(GameHost.Find("Title").activeInHierarchy);
+		GameHost.Tap("LeaderboardBack");
+		Assert.True(GameHost.Find("Title").activeInHierarchy);
+		Assert.False(GameHost.Find("Leaderboard").activeInHierarchy);
+
+		GameHost.Tap("Options");
+		GameHost.Wait(1f);
+		GameHost.Tap("ShowOptions");
+		Assert.True(GameHost.Find("OptionsBack").activeInHierarchy);
+		GameHost.Tap("OptionsBack");
+		Assert.False(GameHost.Find("OptionsBack").activeInHierarchy);
+		Assert.True(GameHost.Find("Title").activeInHierarchy);
+
+		GameHost.Tap("Play");
+		GameHost.Wait(8f);
+		GameHost.Tap("PlayGardenAnimation");
+		GameHost.Wait(1f);
+		Assert.False(GameHost.Find("GardenAnimationStrip").activeInHierarchy);
+	}
+
+	[Fact]
+	public void TheDeveloperToolsRunOnlyWhenAskedFor()
+	{
+		GameHost.Start(_data);
+		Assert.Null(GameHost.Find("TestImage"));
+
+		Environment.SetEnvironmentVariable("GAME_TEST_TOOLS", "1");
+		try
+		{
+			GameHost.Start(_data);
+			GameHost.Wait(6f);
+			Sprite shot = GameHost.Find("TestImage").GetComponent<UnityEngine.UI.Image>().sprite;
+			Assert.Equal(170, shot.texture.width);
+			Assert.Equal(300, shot.texture.height);
+
+			GameHost.Tap("Play");
+			GameHost.Wait(8f);
+			GameHost.Tap("Level_001");
+			GameHost.Wait(4f);
+			int blobs = UnityEngine.Object.FindObjectsOfType<Assets.Scripts.Blobs.BaseBlob>().Length;
+			GameHost.Tap(new Vector2(1500, 900));
+			Assert.Equal(blobs + 1, UnityEngine.Object.FindObjectsOfType<Assets.Scripts.Blobs.BaseBlob>().Length);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_TEST_TOOLS", null);
+		}
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity), a sign-in service that is not
 // rebuilt: logging in signs in the local player whose id the setting GAME_FACEBOOK_ID gives
-// (and first name GAME_FACEBOOK_NAME); without it, the login is cancelled. Shares are recorded.
+// (and first name GAME_FACEBOOK_NAME); without it, the login is cancelled. Shares by the signed-in
+// player are recorded and printed.
 using System;
 using System.Collections.Generic;
 
@@ -87,9 +88,16 @@ namespace Facebook.Unity
 			callback?.Invoke(result);
 		}
 
+		/// <summary>Posts for the signed-in player (printed with the Debug.Log lines); with nobody signed in, the share is cancelled.</summary>
 		public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback)
 		{
+			if (!IsLoggedIn)
+			{
+				callback?.Invoke(new Result { Cancelled = true });
+				return;
+			}
 			shares.Add((linkName, linkCaption, linkDescription));
+			UnityEngine.Debug.Log($"Facebook post by {AccessToken.CurrentAccessToken.UserId}: {linkName} - {linkCaption} - {linkDescription} ({link})");
 			callback?.Invoke(new Result { PostId = "local-post-" + shares.Count });
 		}
 	}

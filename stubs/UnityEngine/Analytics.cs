@@ -1,4 +1,5 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics): no analytics service; events are recorded.
+// Stand-in for Unity Analytics (UnityEngine.Analytics): no analytics service; events are recorded and
+// printed with the Debug.Log lines.
 using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
@@ -15,6 +16,7 @@ namespace UnityEngine.Analytics
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			sent.Add((customEventName, eventData));
+			Debug.Log("Analytics: " + customEventName + (eventData == null ? "" : " " + string.Join(", ", eventData)));
 			return AnalyticsResult.Ok;
 		}
 	}

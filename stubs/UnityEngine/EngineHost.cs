@@ -111,11 +111,12 @@ namespace UnityEngine
 		/// <summary>The objects of the loaded scenes, for a host that lists or finds them.</summary>
 		public static IEnumerable<GameObject> Objects() => Engine.SceneObjects();
 
-		/// <summary>Destroys every object and clears the scenes, resources and clock, as a new start does.</summary>
+		/// <summary>Destroys every object and clears the scenes, resources, clock and recorded events, as a new start does.</summary>
 		public static void Reset()
 		{
 			Engine.Reset();
 			Debug.exceptions.Clear();
+			Analytics.Analytics.sent.Clear();
 			Application.quitRequested = false;
 			Application.targetFrameRate = -1;
 			PlayerPrefs.Reload();

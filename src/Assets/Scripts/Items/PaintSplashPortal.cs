@@ -62,6 +62,15 @@ namespace Assets.Scripts.Items
         }
 
         /// <summary>
+        /// An undone splat leaves the splat manager's list, so blobs no longer pass there.
+        /// </summary>
+        public override void DestroyObject()
+        {
+            SplatManager.RemovePortalSplat(this);
+            base.DestroyObject();
+        }
+
+        /// <summary>
         /// A blob of another colour hit the wall inside this splat: its paint mixes in, and a
         /// brown mix is marked.
         /// </summary>
