@@ -83,10 +83,11 @@ namespace Host
 		/// <summary>The level's play: input, areas, splats and aiming.</summary>
 		private static InputManager PlayParts()
 		{
-			SceneCamera();
+			Camera camera = SceneCamera();
 			EventSystem();
-			GameObject background = New("Background");
-			background.transform.position = new Vector3(0f, 0f, -5f);
+			// The background moves with the camera, so a swipe reaches it in every area.
+			GameObject background = New("Background", camera.transform);
+			background.transform.localPosition = new Vector3(0f, 0f, 5f);
 			OnLayer(background.AddComponent<BoxCollider2D>(), "Ignore Raycast").size = new Vector2(19.2f, 10.8f);
 			background.GetComponent<BoxCollider2D>().isTrigger = true;
 			InputManager input = background.AddComponent<InputManager>();
@@ -94,8 +95,8 @@ namespace Host
 			GameObject areas = New("Areas");
 			AreaController controller = areas.AddComponent<AreaController>();
 			controller.specialObjects = new GameObject[0];
-			GameObject area = New("Area1", areas.transform);
-			Area first = area.AddComponent<Area>();
+			Area first = Object.Instantiate(Prefab("Area", AreaPrefab), areas.transform).GetComponent<Area>();
+			first.name = "Area";
 			first.id = 1;
 			controller.areas.Add(first);
 
@@ -195,6 +196,7 @@ namespace Host
 		{
 			OnLayer(wall.AddComponent<BoxCollider2D>(), "Obstacle", "Wall");
 			wall.AddComponent<SpriteRenderer>().sprite = BlankSprite;
+			wall.AddComponent<BaseObject>();
 			wall.transform.localScale = new Vector3(1f, 10f, 1f);
 		}
 
@@ -226,12 +228,28 @@ namespace Host
 			star.AddComponent<LevelStar>();
 		}
 
-		private static void AreaPrefab(GameObject area) => area.AddComponent<Area>();
+		/// <summary>An area with its four arrows to the neighbouring areas, clear of the HUD and the editor's panels.</summary>
+		private static void AreaPrefab(GameObject area)
+		{
+			area.AddComponent<Area>();
+			var arrows = new (Direction direction, Vector2 at)[] { (Direction.Left, new Vector2(-6.5f, 3f)), (Direction.Right, new Vector2(5.5f, 3f)), (Direction.Up, new Vector2(-4.5f, 4.5f)), (Direction.Down, new Vector2(-4f, -4.6f)) };
+			foreach (var (direction, at) in arrows)
+			{
+				SpriteRenderer look = WorldSprite(direction + "Arrow", area.transform, at, Vector2.one * 0.8f, Color.white);
+				look.sortingOrder = 15;
+				OnLayer(look.gameObject.AddComponent<CircleCollider2D>(), "UI").isTrigger = true;
+				NavArrow arrow = look.gameObject.AddComponent<NavArrow>();
+				arrow.direction = direction;
+				arrow.spriteRenderer = look;
+			}
+		}
 
 		private static void MoveAnchor(GameObject handle)
 		{
 			handle.AddComponent<CircleCollider2D>().isTrigger = true;
-			handle.AddComponent<SpriteRenderer>().sprite = BlankSprite;
+			SpriteRenderer look = handle.AddComponent<SpriteRenderer>();
+			look.sprite = BlankSprite;
+			look.sortingOrder = 20;
 			handle.AddComponent<AnchorHandle>();
 		}
 
@@ -344,9 +362,10 @@ namespace Host
 
 		private static void Editor()
 		{
+			// The manager wakes first, so the areas' arrows know they are in the editor.
+			LevelCreatorManager manager = New("LevelCreatorManager").AddComponent<LevelCreatorManager>();
 			InputManager input = PlayParts();
 			New("CreatorUndoManager").AddComponent<CreatorUndoManager>();
-			LevelCreatorManager manager = New("LevelCreatorManager").AddComponent<LevelCreatorManager>();
 			input.gameObject.AddComponent<EventPassthrough>().passTo = manager;
 			Transform canvas = SceneCanvas("EditorCanvas").transform;
 			manager.infoLabel = Img("InfoLabel", canvas, new Vector2(0, 400), new Vector2(900, 80), Color.white, false).gameObject.AddComponent<InfoLabel>();
@@ -549,7 +568,8 @@ namespace Host
 		private static MenuParent MenuCanvas()
 		{
 			RectTransform root = Ui("MenuCanvas", null);
-			root.gameObject.AddComponent<Canvas>();
+			// Drawn over each scene's own canvas, as its pop-ups and posters cover the scene.
+			root.gameObject.AddComponent<Canvas>().sortingOrder = 2;
 			MenuParent menu = root.gameObject.AddComponent<MenuParent>();
 			var panels = new List<CanvasSwitcher>();
 
@@ -687,11 +707,11 @@ namespace Host
 			gameOverPanel.btnReplay = GButton("Replay", gameOver, new Vector2(0, -320), "", "Replay");
 
 			// Pop-ups and overlays
-			menu.ratingPanel = Img("Rating", root, Vector2.zero, new Vector2(800, 400), Color.white, false).gameObject.AddComponent<RatingWindow>();
+			menu.ratingPanel = Img("Rating", root, Vector2.zero, new Vector2(1400, 400), Color.white, false).gameObject.AddComponent<RatingWindow>();
 			menu.ratingPanel.ratingButtonImages = Enumerable.Range(1, 5).Select(i =>
 			{
 				int rating = i;
-				return UiButton("Rate" + i, menu.ratingPanel.transform, new Vector2(-360 + 120 * i, 50), i.ToString(), () => menu.ratingPanel.OnRatingClick(rating)).GetComponent<Image>();
+				return UiButton("Rate" + i, menu.ratingPanel.transform, new Vector2(-750 + 250 * i, 50), i.ToString(), () => menu.ratingPanel.OnRatingClick(rating)).GetComponent<Image>();
 			}).ToArray();
 			menu.ratingPanel.selectedColor = Color.yellow;
 			menu.ratingPanel.fadedColor = Color.gray;

@@ -41,28 +41,51 @@ public class CreatorTests : IDisposable
 	private static void DragInto(string palette, Vector2 world) =>
 		GameHost.Drag(GameHost.ScreenPointOf(palette), GameHost.ScreenPointOf(world), 0.5f);
 
-	/// <summary>Builds a level of a rope and a paint can in the editor, tests it and publishes it; returns its id.</summary>
-	private static string PublishLevel(string name)
+	private static void TapAt(Vector2 world) => GameHost.Tap(GameHost.ScreenPointOf(world));
+
+	private static string Scene => SceneManager.GetActiveScene().name;
+
+	/// <summary>
+	/// Opens a new level in the editor and builds the stand-in level's shot: a blob on a rope, a
+	/// paint can, and three stars along the pull that drops the blob in the can. A wall, if asked
+	/// for, comes first, since dragging it in sweeps it over the level.
+	/// </summary>
+	private static void BuildLevel(bool withWall = false)
 	{
 		GameHost.Tap("NewLevel");
 		GameHost.Wait(3f);
-		Assert.Equal("LevelCreator", SceneManager.GetActiveScene().name);
-		DragInto("DragRope", new Vector2(-4f, -1f));
-		DragInto("DragGoal", new Vector2(2f, -3f));
+		Assert.Equal("LevelCreator", Scene);
+		if (withWall) DragInto("DragWall", new Vector2(5f, 0f));
+		DragInto("DragRope", Scenes.Level1.RopeCentre);
+		DragInto("DragBlob", Scenes.Level1.BlobStart);
+		DragInto("DragGoal", Scenes.Level1.GoalPosition);
+		foreach (Vector2 star in new[] { new Vector2(-2.5f, -1.25f), new Vector2(-1.75f, -2f), new Vector2(-1f, -2.75f) })
+			DragInto("DragStar", star);
 		GameHost.Wait(1f);
-		Assert.Equal(2, LevelCreatorManager.Instance.Objects.Count());
+		Assert.Equal(withWall ? 7 : 6, LevelCreatorManager.Instance.Objects.Count());
+	}
 
+	/// <summary>Tests the level being edited and wins it with all three stars, which offers saving and publishing.</summary>
+	private static void TestAndWin()
+	{
 		GameHost.Tap("Test");
 		GameHost.Wait(3f);
-		Assert.Equal("DynamicLevel", SceneManager.GetActiveScene().name);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Goal>());
-		// What a three-star test pass shows: saving and publishing.
-		LevelCreatorUI.Instance.ShowSuccess();
+		Assert.Equal("DynamicLevel", Scene);
+		GameTests.Fire("Blob", Scenes.Level1.GoalPull);
+		GameHost.Wait(8f);
+		Assert.True(GameHost.Find("SuccessPanel").activeInHierarchy);
+	}
+
+	/// <summary>Builds a level, wins its test and publishes it; returns its id.</summary>
+	private static string PublishLevel(string name)
+	{
+		BuildLevel();
+		TestAndWin();
 		GameHost.Tap("LevelName");
 		GameHost.Type(name);
 		GameHost.Tap("Publish");
 		GameHost.Wait(3f);
-		Assert.Equal("LevelCreatorMenu", SceneManager.GetActiveScene().name);
+		Assert.Equal("LevelCreatorMenu", Scene);
 		return Manager.AWSManager.CurrentLevelObject_Private.levelId;
 	}
 
@@ -86,32 +109,35 @@ public class CreatorTests : IDisposable
 
 		GameHost.Tap("PlayLevel");
 		GameHost.Wait(4f);
-		Assert.Equal("DynamicLevel", SceneManager.GetActiveScene().name);
+		Assert.Equal("DynamicLevel", Scene);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Goal>());
 		Assert.False(LevelCreatorUI.Instance.TestUIActive);
 
-		// Back in the creator menu, a second rating by the same player replaces the first.
-		GameHost.Tap("PauseButton");
-		GameHost.Wait(3f);
-		GameHost.Tap("PauseMenu");
+		// A win asks for a rating; back in the creator menu, the level's card rates it again,
+		// and the second rating by the same player replaces the first.
+		GameTests.Fire("Blob", Scenes.Level1.GoalPull);
+		GameHost.Wait(8f);
+		GameHost.Tap("Next");
+		GameHost.Wait(1f);
+		GameHost.Tap("Rate4");
+		GameHost.Tap("SubmitRating");
 		GameHost.Wait(4f);
-		Assert.Equal("LevelCreatorMenu", SceneManager.GetActiveScene().name);
-		foreach (string stars in new[] { "Rate4", "Rate5" })
-		{
-			Manager.MainMenu.ShowRatingPanel(Manager.AWSManager.CurrentLevelObject_Public, true);
-			GameHost.Tap(stars);
-			GameHost.Tap("SubmitRating");
-			GameHost.Wait(1f);
-		}
+		Assert.Equal("LevelCreatorMenu", Scene);
+		GameHost.Tap("Newest");
+		GameHost.Wait(1f);
+		GameHost.Tap("Rate");
+		GameHost.Tap("Rate3");
+		GameHost.Tap("SubmitRating");
+		GameHost.Wait(1f);
 		GameHost.Tap("Newest");
 		GameHost.Wait(1f);
 		LevelCreationData rated = LevelCreatorMenu.Instance.DiscoverLevels.Single(l => l.levelId == levelId);
 		Assert.Equal(0, rated.countR4);
-		Assert.Equal(1, rated.countR5);
+		Assert.Equal(1, rated.countR3);
 	}
 
 	[Fact]
-	public void AnAuthorDeletesTheirLevel()
+	public void AnAuthorDeletesTheirLevelAndASearchForItFindsNothing()
 	{
 		SignIn("player-1", "alice");
 		string levelId = PublishLevel("short lived");
@@ -126,22 +152,101 @@ public class CreatorTests : IDisposable
 		GameHost.Tap("Newest");
 		GameHost.Wait(1f);
 		Assert.Empty(LevelCreatorMenu.Instance.DiscoverLevels);
+		GameHost.Tap("Search");
+		GameHost.Type("short lived");
+		GameHost.Tap("SearchGo");
+		GameHost.Wait(1f);
+		Assert.Empty(LevelCreatorMenu.Instance.SearchResults);
+		Assert.False(GameHost.Find("Loading").activeInHierarchy);
 	}
 
 	[Fact]
-	public void UndoInTheEditorTakesBackTheLastEdit()
+	public void LeavingTheCreatorMenuAndComingBackListsTheLevelsAgain()
 	{
 		SignIn("player-1", "alice");
-		GameHost.Tap("NewLevel");
-		GameHost.Wait(3f);
-		DragInto("DragGoal", new Vector2(2f, -3f));
-		GameHost.Wait(1f);
-		Transform goal = UnityEngine.Object.FindObjectOfType<Goal>().transform;
-		Assert.Equal(goal.gameObject, LevelCreatorManager.Instance.SelectedObject);
+		GameHost.Tap("CreatorBack");
+		GameHost.Wait(2f);
+		GameHost.Tap("Create");
+		GameHost.Wait(2f);
+		Assert.Equal("LevelCreatorMenu", Scene);
+		Assert.False(GameHost.Find("Loading").activeInHierarchy);
+	}
 
+	[Fact]
+	public void ATapSelectsAPlacedObjectAndAnAnchorHandleDragsItsAnchor()
+	{
+		SignIn("player-1", "alice");
+		BuildLevel();
+		Goal goal = UnityEngine.Object.FindObjectOfType<Goal>();
+		TapAt(Scenes.Level1.GoalPosition);
+		GameHost.Wait(1f);
+		Assert.Equal(goal.gameObject, LevelCreatorManager.Instance.SelectedObject);
+		TapAt(new Vector2(-1f, -2.75f));
+		GameHost.Wait(1f);
+		Assert.NotNull(LevelCreatorManager.Instance.SelectedObject.GetComponent<Assets.Scripts.Components.LevelStar>());
+		Assert.True(GameHost.Find("Properties").activeInHierarchy);
+
+		TapAt(new Vector2(-6f, -1f));
+		Assets.Scripts.Groups.BaseGroup rope = LevelCreatorManager.Instance.SelectedObject.GetComponent<Assets.Scripts.Groups.BaseGroup>();
+		Assert.NotNull(rope);
+		GameHost.Drag(GameHost.ScreenPointOf(new Vector2(-7f, -1f)), GameHost.ScreenPointOf(new Vector2(-7.1f, 1.1f)), 0.5f);
+		Assert.Equal(0f, Vector2.Distance(new Vector2(-7f, 1f), rope.anchors[0].transform.position), 3);
+		EdgeCollider2D line = rope.GetComponentInChildren<EdgeCollider2D>();
+		Assert.Contains(line.points, p => Vector2.Distance(line.transform.TransformPoint(p), new Vector2(-7f, 1f)) < 0.01f);
+
+		TapAt(new Vector2(3f, 2f));
+		GameHost.Wait(1f);
+		Assert.Null(LevelCreatorManager.Instance.SelectedObject);
+		Assert.False(GameHost.Find("Properties").activeInHierarchy);
+	}
+
+	[Fact]
+	public void AnAreaArrowAddsANeighbourThatTheLevelKeepsAndPlayMovesToAndBack()
+	{
+		SignIn("player-1", "alice");
+		BuildLevel();
+		GameHost.Tap("RightArrow");
+		GameHost.Wait(2f);
+		Assert.Equal(19.2f, Camera.main.transform.position.x, 2);
+		DragInto("DragGoal", new Vector2(20f, -3f));
+		GameHost.Wait(1f);
+		Assert.Equal(7, LevelCreatorManager.Instance.Objects.Count());
+
+		GameHost.Tap("Test");
+		GameHost.Wait(3f);
+		Assert.Equal(2, UnityEngine.Object.FindObjectOfType<Assets.Scripts.UI.AreaController>().areas.Count);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Goal>().Length);
+		GameHost.Drag(new Vector2(1200, 300), new Vector2(700, 300), 0.3f);
+		GameHost.Wait(2f);
+		Assert.Equal(19.2f, Camera.main.transform.position.x, 2);
+		GameHost.Tap("LeftArrow");
+		GameHost.Wait(2f);
+		Assert.Equal(0f, Camera.main.transform.position.x, 2);
+	}
+
+	[Fact]
+	public void EditsAfterARefusedBlobAreUndoneAndADeleteIsUndoneAndKept()
+	{
+		SignIn("player-1", "alice");
+		BuildLevel(true);
+		DragInto("DragBlob", new Vector2(3f, 2f));
+		GameHost.Wait(1f);
+		Transform wall = LevelCreatorManager.Instance.Objects.First(o => o.name == "Wall").transform;
+		TapAt(new Vector2(5f, 2f));
+		GameHost.Wait(1f);
 		GameHost.Tap("Invert");
-		Assert.Equal(180f, goal.localEulerAngles.y, 3);
+		Assert.Equal(180f, wall.localEulerAngles.y, 3);
 		GameHost.Tap("Undo");
-		Assert.Equal(0f, goal.localEulerAngles.y, 3);
+		Assert.Equal(0f, wall.localEulerAngles.y, 3);
+		GameHost.Wait(1f);
+
+		Goal goal = UnityEngine.Object.FindObjectOfType<Goal>();
+		TapAt(Scenes.Level1.GoalPosition);
+		GameHost.Wait(1f);
+		GameHost.Tap("Delete");
+		Assert.False(goal.gameObject.activeSelf);
+		GameHost.Tap("Undo");
+		Assert.True(goal.gameObject.activeSelf);
+		TestAndWin();
 	}
 }

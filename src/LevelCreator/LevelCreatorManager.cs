@@ -74,6 +74,10 @@ namespace LevelCreator
 		private void Awake()
 		{
 			Instance = this;
+		}
+
+		private void Start()
+		{
 			inputManager = FindObjectOfType<InputManager>();
 		}
 
@@ -100,7 +104,7 @@ namespace LevelCreator
 		/// </summary>
 		public void SetSelectedObject(GameObject go)
 		{
-			ClearSelection();
+			ClearSelection(false);
 			SelectedObject = go;
 			if (propertiesPanel)
 			{
@@ -127,7 +131,11 @@ namespace LevelCreator
 			}
 		}
 
-		public void ClearSelection()
+		/// <summary>
+		/// Deselects; the Properties panel stays up when another object is selected at once, since
+		/// its hide would otherwise end after that Show and close it.
+		/// </summary>
+		public void ClearSelection(bool hideProperties = true)
 		{
 			if (SelectedGroup)
 			{
@@ -135,7 +143,7 @@ namespace LevelCreator
 			}
 			SelectedObject = null;
 			HideSecondary();
-			if (propertiesPanel)
+			if (propertiesPanel && hideProperties)
 			{
 				propertiesPanel.Hide();
 			}
@@ -162,11 +170,16 @@ namespace LevelCreator
 			return go;
 		}
 
+		/// <summary>
+		/// Adds a placed object to the level; a tap on any of its colliders is passed on here to
+		/// select it.
+		/// </summary>
 		public void AddGameObject(GameObject go)
 		{
 			if (!_objects.Contains(go))
 			{
 				_objects.Add(go);
+				(go.GetComponent<EventPassthrough>() ?? go.AddComponent<EventPassthrough>()).passTo = this;
 			}
 		}
 
@@ -187,7 +200,8 @@ namespace LevelCreator
 		}
 
 		/// <summary>
-		/// Removes and destroys an object; a track takes its attached objects with it.
+		/// Deletes an object: one that the undo tracks is only deactivated, so an undo brings it
+		/// back; others are destroyed. A track takes its attached objects with it.
 		/// </summary>
 		public void RemoveGameObject(GameObject go)
 		{
@@ -197,7 +211,12 @@ namespace LevelCreator
 				group.HideHandles();
 				group.Destroy();
 			}
-			RemoveObject(go.GetComponent<CreatorUndoObject>());
+			CreatorUndoObject tracked = go.GetComponent<CreatorUndoObject>();
+			if (tracked)
+			{
+				tracked.Disable();
+				return;
+			}
 			_objects.Remove(go);
 			Destroy(go);
 		}

@@ -8,7 +8,6 @@ using Assets.Scripts.Enums;
 using Assets.Scripts.Groups;
 using Assets.Scripts.Managers;
 using Assets.Scripts.UI;
-using Assets.Scripts.Utilities;
 using UnityEngine;
 
 namespace LevelCreator
@@ -16,8 +15,7 @@ namespace LevelCreator
 	/// <summary>
 	/// Turns a creator level into scene objects and back: each item is its prefab (found by name
 	/// under Resources/LevelCreator/Prefabs), its transform, colour and [SaveLC] values; a track
-	/// keeps its anchors as sub-items; areas keep their ids and neighbours. A level being edited
-	/// is saved in the data folder on every Serialize.
+	/// keeps its anchors as sub-items; areas keep their ids and neighbours.
 	/// </summary>
 	public class LevelSerializer : MonoBehaviour
 	{
@@ -75,15 +73,10 @@ namespace LevelCreator
 			_level.week = now.Day / 7;
 			_level.creatorVersion = CreatorVersion;
 			_level.areaType = (int)areas.areaType;
-			_level.items = LevelCreatorManager.Instance.Objects.Where(o => o).Select(ItemOf).ToList();
+			_level.items = LevelCreatorManager.Instance.Objects.Where(o => o && o.activeSelf).Select(ItemOf).ToList();
 			_level.areas = areas.areas.Select(AreaItemOf).ToList();
 			_level.connectors = new List<LevelCreationItemData>();
 			Manager.AWSManager.CurrentLevelObject_Private = _level;
-			byte[] data;
-			if (FileSerializer.Serialize(_level, out data))
-			{
-				File.WriteAllBytes(Path.Combine(LevelFolder, _level.levelId + ".dat"), data);
-			}
 		}
 
 		private static LevelCreationItemData TransformItem(GameObject go)

@@ -34,6 +34,10 @@ namespace Assets.Scripts.Components
             {
                 Manager.UndoManager.Remove(this);
             }
+            if (CreatorUndoManager.Instance)
+            {
+                CreatorUndoManager.Instance.Remove(this);
+            }
         }
 
         /// <summary>

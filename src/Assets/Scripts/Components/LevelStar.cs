@@ -6,7 +6,7 @@ namespace Assets.Scripts.Components
 {
     /// <summary>
     /// A star in the level, on the "Stars" layer: a blob flying through it, or a walkthrough's
-    /// aim across it, collects it once. Undo puts it back.
+    /// aim across it, collects it once; in the level editor it stays. Undo puts it back.
     /// </summary>
     public class LevelStar : BaseObject
     {
@@ -14,7 +14,7 @@ namespace Assets.Scripts.Components
 
         private void OnTriggerEnter2D(Collider2D other)
         {
-            if (other.GetComponentInParent<BaseBlob>())
+            if (other.GetComponentInParent<BaseBlob>() && !LevelCreator.LevelCreatorManager.Instance)
             {
                 Collect();
             }

@@ -941,7 +941,7 @@ namespace Assets.Scripts.Managers
 						return;
 					}
 
-					if (!result2.Result.IsPublished)
+					if (result2.Result == null || !result2.Result.IsPublished)
 					{
 						Complete(false);
 						return;
