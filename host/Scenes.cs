@@ -25,7 +25,7 @@ using static Host.Build;
 
 namespace Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		/// <summary>The colour of the stand-in level's blobs and of its paint can.</summary>
 		public const BlobColor LevelColor = BlobColor.Red;
@@ -53,7 +53,7 @@ namespace Host
 			}
 			EngineHost.AddResource("LevelCreator/Material_Line", Mat("Material_Line"));
 			EngineHost.AddResource("LevelCreator/MoveAnchor", Prefab("MoveAnchor", MoveAnchor));
-			foreach (var item in new (string name, System.Func<GameObject> make)[] { ("Rope", () => Prefab("Rope", RopePrefab)), ("Blob", BlobPrefab), ("Wall", () => Prefab("Wall", WallPrefab)), ("Goal", () => Prefab("Goal", GoalPrefab)), ("Star", () => Prefab("Star", StarPrefab)), ("Area", () => Prefab("Area", AreaPrefab)) })
+			foreach (var item in CreatorPrefabs())
 				EngineHost.AddResource(LevelSerializer.PrefabFolder + item.name, item.make());
 		}
 
@@ -196,7 +196,6 @@ namespace Host
 		{
 			OnLayer(wall.AddComponent<BoxCollider2D>(), "Obstacle", "Wall");
 			wall.AddComponent<SpriteRenderer>().sprite = BlankSprite;
-			wall.AddComponent<BaseObject>();
 			wall.transform.localScale = new Vector3(1f, 10f, 1f);
 		}
 
@@ -228,10 +227,13 @@ namespace Host
 			star.AddComponent<LevelStar>();
 		}
 
-		/// <summary>An area with its four arrows to the neighbouring areas, clear of the HUD and the editor's panels.</summary>
+		/// <summary>An area: the play area a blob dies leaving, and its four arrows to the neighbouring areas, clear of the HUD and the editor's panels.</summary>
 		private static void AreaPrefab(GameObject area)
 		{
 			area.AddComponent<Area>();
+			GameObject playArea = New("PlayArea", area.transform);
+			OnLayer(playArea.AddComponent<BoxCollider2D>(), "Default", "PlayArea").isTrigger = true;
+			playArea.GetComponent<BoxCollider2D>().size = new Vector2(19.2f, 12f);
 			var arrows = new (Direction direction, Vector2 at)[] { (Direction.Left, new Vector2(-6.5f, 3f)), (Direction.Right, new Vector2(5.5f, 3f)), (Direction.Up, new Vector2(-4.5f, 4.5f)), (Direction.Down, new Vector2(-4f, -4.6f)) };
 			foreach (var (direction, at) in arrows)
 			{
@@ -323,12 +325,9 @@ namespace Host
 				b.Id = id++;
 				b.startingRope = ropeCollider;
 			}
-			Object.Instantiate(Prefab("Wall", WallPrefab), Level1.WallPosition, Quaternion.identity).name = "Wall";
+			Object.Instantiate(Prefab("LevelWall", WallPrefab), Level1.WallPosition, Quaternion.identity).name = "Wall";
 			Object.Instantiate(Prefab("Goal", GoalPrefab), Level1.GoalPosition, Quaternion.identity).name = "Goal";
 			Object.Instantiate(Prefab("Star", StarPrefab), Level1.StarPosition, Quaternion.identity).name = "Star";
-			GameObject playArea = New("PlayArea");
-			OnLayer(playArea.AddComponent<BoxCollider2D>(), "Default", "PlayArea").isTrigger = true;
-			playArea.GetComponent<BoxCollider2D>().size = new Vector2(19.2f, 12f);
 			WorldSprite("Poster", null, new Vector3(0f, 0f, -1f), new Vector2(19.2f, 10.8f), Color.gray).gameObject.AddComponent<BackgroundPoster>();
 		}
 
@@ -374,52 +373,29 @@ namespace Host
 			manager.lockItemImage = Img("LockItem", manager.lockedPanel.transform, Vector2.zero, new Vector2(100, 100));
 			UiButton("LockedClose", manager.lockedPanel.transform, new Vector2(0, -120), "OK", () => manager.lockedPanel.SetActive(false));
 			manager.deleteBackgroundBackground = Img("DeleteBackground", canvas, new Vector2(800, -450), new Vector2(100, 100));
-			manager.groupUI = New("GroupUI", canvas).AddComponent<GroupEditorUI>();
-			foreach (string b in new[] { "btnAddAnchor", "btnRemoveAnchor", "btnOpenGroup", "btnCloseGroup", "btnCloseAll", "btnOpenAll", "btnCloseLeft", "btnCloseRight" })
-				Set(manager.groupUI, b, Ui(b, manager.groupUI.transform, Vector2.zero, new Vector2(10, 10), false).gameObject);
-			manager.bladeUI = New("BladeUI", canvas).AddComponent<BladeEditorUI>();
-			manager.sawUI = New("SawUI", canvas).AddComponent<SawEditorUI>();
-			manager.paintGunUI = New("PaintGunUI", canvas).AddComponent<PaintGunEditorUI>();
-
-			RectTransform properties = Img("Properties", canvas, new Vector2(800, 0), new Vector2(300, 900), Color.white, false).rectTransform;
-			manager.propertiesPanel = properties.gameObject.AddComponent<SubPanel>();
-			manager.propertiesPanel.panelName = "subPanelProperties";
-			manager.propertiesPanel.lerpTransform = properties;
-			manager.propertiesPanel.subPanelShown = properties.anchoredPosition;
-			manager.propertiesPanel.subPanelHidden = properties.anchoredPosition + new Vector2(400, 0);
-			PropertyButton("Delete", properties, new Vector2(0, 300), p => p.DeleteObject());
-			PropertyButton("Invert", properties, new Vector2(0, 180), p => p.InvertObject());
-			PropertyButton("AddAnchor", properties, new Vector2(0, 60), p => p.AddAnchor());
-			PropertyButton("RemoveAnchor", properties, new Vector2(0, -60), p => p.RemoveAnchor());
+			EditorPanels(manager, canvas);
 
 			RectTransform palette = Img("Palette", canvas, new Vector2(-840, 0), new Vector2(240, 1080)).rectTransform;
 			ScrollRect scroll = palette.gameObject.AddComponent<ScrollRect>();
-			scroll.content = Ui("PaletteContent", palette, Vector2.zero, new Vector2(240, 1080));
-			int row = 0;
-			foreach (string item in new[] { "Rope", "Blob", "Goal", "Wall", "Star" })
+			scroll.horizontal = false;
+			scroll.content = Ui("PaletteContent", palette, Vector2.zero, new Vector2(240, 200 * Palette.Length));
+			scroll.content.anchorMin = scroll.content.anchorMax = scroll.content.pivot = new Vector2(0.5f, 1f);
+			scroll.content.anchoredPosition = Vector2.zero;
+			for (int row = 0; row < Palette.Length; row++)
 			{
-				Image icon = Img("Drag" + item, scroll.content, new Vector2(0, 400 - 200 * row++), new Vector2(200, 160));
+				string item = Palette[row];
+				Image icon = Img("Drag" + item, scroll.content, new Vector2(0, -100 - 200 * row), new Vector2(200, 160));
+				icon.rectTransform.anchorMin = icon.rectTransform.anchorMax = new Vector2(0.5f, 1f);
 				DragPanel drag = icon.gameObject.AddComponent<DragPanel>();
 				drag.dragPrefab = Resources.Load<GameObject>(LevelSerializer.PrefabFolder + item);
 				drag.icon = icon;
-				drag.unlocksAtLevel = -1;
+				drag.unlocksAtLevel = row < 5 ? -1 : 0;
 				drag.lockImage = Ui(item + "Lock", icon.transform, Vector2.zero, new Vector2(50, 50), false).gameObject;
 			}
 			UiButton("Test", canvas, new Vector2(800, 480), "Test", manager.OnTestClick);
 			UiButton("Undo", canvas, new Vector2(500, 480), "Undo", manager.OnUndoClick);
 			UiButton("Exit", canvas, new Vector2(200, 480), "Exit", manager.OnExitClick);
 			New("LevelSerializer").AddComponent<LevelSerializer>();
-		}
-
-		private static void PropertyButton(string name, Transform parent, Vector2 position, System.Action<PropertyPanel> action)
-		{
-			Image image = Img(name, parent, position, new Vector2(240, 90));
-			PropertyPanel panel = image.gameObject.AddComponent<PropertyPanel>();
-			panel.icon = image;
-			panel.lockImage = Ui(name + "Lock", image.transform, Vector2.zero, new Vector2(40, 40), false).gameObject;
-			panel.selectedImage = Ui(name + "Selected", image.transform, Vector2.zero, new Vector2(40, 40), false).gameObject;
-			panel.onClick.AddListener(() => action(panel));
-			Label(name + "Label", image.transform, name);
 		}
 
 		private static void CreatorMenu()

@@ -47,22 +47,20 @@ public class CreatorTests : IDisposable
 
 	/// <summary>
 	/// Opens a new level in the editor and builds the stand-in level's shot: a blob on a rope, a
-	/// paint can, and three stars along the pull that drops the blob in the can. A wall, if asked
-	/// for, comes first, since dragging it in sweeps it over the level.
+	/// paint can, and three stars along the pull that drops the blob in the can.
 	/// </summary>
-	private static void BuildLevel(bool withWall = false)
+	private static void BuildLevel()
 	{
 		GameHost.Tap("NewLevel");
 		GameHost.Wait(3f);
 		Assert.Equal("LevelCreator", Scene);
-		if (withWall) DragInto("DragWall", new Vector2(5f, 0f));
 		DragInto("DragRope", Scenes.Level1.RopeCentre);
 		DragInto("DragBlob", Scenes.Level1.BlobStart);
 		DragInto("DragGoal", Scenes.Level1.GoalPosition);
 		foreach (Vector2 star in new[] { new Vector2(-2.5f, -1.25f), new Vector2(-1.75f, -2f), new Vector2(-1f, -2.75f) })
 			DragInto("DragStar", star);
 		GameHost.Wait(1f);
-		Assert.Equal(withWall ? 7 : 6, LevelCreatorManager.Instance.Objects.Count());
+		Assert.Equal(6, LevelCreatorManager.Instance.Objects.Count());
 	}
 
 	/// <summary>Tests the level being edited and wins it with all three stars, which offers saving and publishing.</summary>
@@ -228,19 +226,18 @@ public class CreatorTests : IDisposable
 	public void EditsAfterARefusedBlobAreUndoneAndADeleteIsUndoneAndKept()
 	{
 		SignIn("player-1", "alice");
-		BuildLevel(true);
+		BuildLevel();
 		DragInto("DragBlob", new Vector2(3f, 2f));
 		GameHost.Wait(1f);
-		Transform wall = LevelCreatorManager.Instance.Objects.First(o => o.name == "Wall").transform;
-		TapAt(new Vector2(5f, 2f));
+		Goal goal = UnityEngine.Object.FindObjectOfType<Goal>();
+		TapAt(Scenes.Level1.GoalPosition);
 		GameHost.Wait(1f);
 		GameHost.Tap("Invert");
-		Assert.Equal(180f, wall.localEulerAngles.y, 3);
+		Assert.Equal(180f, goal.transform.localEulerAngles.y, 3);
 		GameHost.Tap("Undo");
-		Assert.Equal(0f, wall.localEulerAngles.y, 3);
+		Assert.Equal(0f, goal.transform.localEulerAngles.y, 3);
 		GameHost.Wait(1f);
 
-		Goal goal = UnityEngine.Object.FindObjectOfType<Goal>();
 		TapAt(Scenes.Level1.GoalPosition);
 		GameHost.Wait(1f);
 		GameHost.Tap("Delete");

@@ -109,6 +109,13 @@ namespace LevelCreator
 			if (propertiesPanel)
 			{
 				propertiesPanel.Show(true);
+				// A property button shows for the kinds it lists: a component's type or the
+				// object's own name; one that lists none shows for all.
+				string[] kinds = go.GetComponents<Component>().Select(c => c.GetType().Name).Concat(new[] { go.name }).ToArray();
+				foreach (PropertyPanel button in propertiesPanel.GetComponentsInChildren<PropertyPanel>(true))
+				{
+					button.gameObject.SetActive(button.showFor == null || button.showFor.Length == 0 || button.showFor.Intersect(kinds).Any());
+				}
 			}
 			if (go.GetComponent<Saw>())
 			{

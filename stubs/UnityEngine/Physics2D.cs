@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): 2D physics. Bodies move under gravity and their
 // velocity, colliders find their overlaps in world space, and the game gets its trigger and
 // collision messages with contact points; queries honour layer masks. There is no collision
-// response: a moving body stops where it first touches a solid collider, and the game's own code
-// decides what happens next.
+// response: a moving body stops where it first touches a solid collider and doesn't pass into a
+// solid it touches, and the game's own code decides what happens next.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -368,10 +368,23 @@ namespace UnityEngine
 			ParticleSystem.Collide();
 		}
 
-		/// <summary>Moves a body in small steps and stops it where it first touches a solid collider it wasn't touching.</summary>
+		/// <summary>
+		/// Moves a body in small steps and stops it where it first touches a solid collider it wasn't
+		/// touching; the part of its move into a solid it touches is dropped, so it rests on it.
+		/// </summary>
 		private static void Move(Rigidbody2D body, Vector2 displacement, List<Collider2D> colliders, Dictionary<Collider2D, Rigidbody2D> bodyOf)
 		{
 			List<Collider2D> own = colliders.Where(c => bodyOf[c] == body).ToList();
+			foreach (var contact in _contacts.Where(c => own.Contains(c.Key.Item1) != own.Contains(c.Key.Item2) && bodyOf.ContainsKey(c.Key.Item1) && bodyOf.ContainsKey(c.Key.Item2)
+				&& Interacts(c.Key.Item1, c.Key.Item2, bodyOf, out bool trigger) && !trigger))
+			{
+				// The stored normal points from the second collider to the first: turned towards this body.
+				Vector2 normal = own.Contains(contact.Key.Item1) ? contact.Value.Item2 : -contact.Value.Item2;
+				float into = Vector2.Dot(displacement, normal);
+				if (into >= 0f) continue;
+				displacement -= normal * into;
+				body.velocity -= normal * Vector2.Dot(body.velocity, normal);
+			}
 			float size = own.Count == 0 ? 0.25f : Mathf.Max(0.05f, own.Min(c => Mathf.Min(c.bounds.extents.x, c.bounds.extents.y)));
 			int steps = Mathf.Clamp(Mathf.CeilToInt(displacement.magnitude / (size * 0.5f)), 1, 64);
 			Vector2 part = displacement / steps;

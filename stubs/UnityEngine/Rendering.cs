@@ -502,7 +502,7 @@ namespace UnityEngine
 			string playing = _state;
 			foreach (AnimationEvent e in state.Events.OrderBy(e => e.time))
 			{
-				if (!(e.time >= from && e.time < to) && !(from == 0f && e.time == 0f && to > 0f)) continue;
+				if (!(e.time >= from && e.time <= to) && !(from == 0f && e.time == 0f && to > 0f)) continue;
 				if (e.time == from && from > 0f) continue;
 				object arg = e.objectReferenceParameter ?? (object)e.stringParameter ?? (e.floatParameter != 0f ? e.floatParameter : (object)e.intParameter);
 				foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())

@@ -1,5 +1,7 @@
+using Assets.Scripts.Components;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Extensions;
+using LevelCreator;
 using UnityEngine;
 
 namespace Assets.Scripts.Items
@@ -7,11 +9,14 @@ namespace Assets.Scripts.Items
     /// <summary>
     /// Up to three spray cans whose paint (particles tagged "Acid") kills the blobs it reaches.
     /// </summary>
-    public class DeathSprayCans : MonoBehaviour
+    public class DeathSprayCans : BaseObject
     {
         public ParticleSystem[] cans;
+        [SaveLC]
         public BlobColor sprayColor1;
+        [SaveLC]
         public BlobColor sprayColor2;
+        [SaveLC]
         public BlobColor sprayColor3;
 
         public void SetColor(int canIndex, BlobColor color)

@@ -25,6 +25,7 @@ namespace Assets.Scripts.Items
                 return false;
             }
             _loaded.Add(blob);
+            blob.Body.velocity = Vector2.zero;
             blob.SetDormant(true, false);
             blob.transform.position = new Vector3(muzzle.position.x, muzzle.position.y, blob.transform.position.z);
             StartCoroutine(Shoot(blob));

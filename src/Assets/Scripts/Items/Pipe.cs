@@ -1,3 +1,4 @@
+using Assets.Scripts.Components;
 using UnityEngine;
 
 namespace Assets.Scripts.Items
@@ -6,7 +7,7 @@ namespace Assets.Scripts.Items
     /// A water pipe: once the level plays, its stream (a child particle system tagged "Water")
     /// pushes free blobs along the pipe with this force each time a drop hits them.
     /// </summary>
-    public class Pipe : MonoBehaviour
+    public class Pipe : BaseObject
     {
         public static float force = 15f;
 

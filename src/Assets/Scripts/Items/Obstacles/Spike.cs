@@ -1,4 +1,5 @@
 using Assets.Scripts.Managers;
+using LevelCreator;
 using UnityEngine;
 
 namespace Assets.Scripts.Items.Obstacles
@@ -9,24 +10,25 @@ namespace Assets.Scripts.Items.Obstacles
     /// </summary>
     public class Spike : BaseItem
     {
+        [SaveLC]
         public float rotationPerFire;
         public Transform rotationParent;
 
-        [SerializeField]
-        private float _rotationsPerSecond = 0.5f;
-        [SerializeField]
-        private bool _rotateClockwise = true;
+        [SaveLC]
+        public float rotationsPerSecond = 0.5f;
+        [SaveLC]
+        public bool rotateClockwise = true;
 
         public float RotationsPerSecond
         {
-            get { return _rotationsPerSecond; }
-            set { _rotationsPerSecond = value; }
+            get { return rotationsPerSecond; }
+            set { rotationsPerSecond = value; }
         }
 
         public bool RotateClockwise
         {
-            get { return _rotateClockwise; }
-            set { _rotateClockwise = value; }
+            get { return rotateClockwise; }
+            set { rotateClockwise = value; }
         }
 
         /// <summary>

@@ -1,0 +1,262 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Blobs;
+using Assets.Scripts.Enums;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.Groups;
+using Assets.Scripts.Items;
+using Assets.Scripts.Items.Obstacles;
+using Host;
+using LevelCreator;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The items of the creator's palette, each placed by a player who has won the first level (which
+/// opens them), then test-played: a blob on a rope is fired at the item, and the item does its part.
+/// </summary>
+public class ItemTests : IDisposable
+{
+	private readonly string _data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
+
+	public ItemTests()
+	{
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ID", "player-1");
+		GameHost.Start(_data);
+		GameTests.WinLevelOne();
+		GameHost.Tap("GameOverMenu");
+		GameHost.Wait(4f);
+		GameHost.Tap("LevelSelectBack");
+		GameHost.Wait(1f);
+		GameHost.Tap("Create");
+		GameHost.Wait(2f);
+		GameHost.Tap("Username");
+		GameHost.Type("alice");
+		GameHost.Tap("UsernameOk");
+		GameHost.Wait(1f);
+		GameHost.Tap("NewLevel");
+		GameHost.Wait(3f);
+	}
+
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ID", null);
+		Facebook.Unity.FB.LogOut();
+		Assert.Empty(Debug.exceptions);
+		Directory.Delete(_data, true);
+	}
+
+	/// <summary>Scrolls the palette to the item's entry and drags it into the level.</summary>
+	internal static void Place(string item, Vector2 at)
+	{
+		string entry = "Drag" + item;
+		for (int i = 0; i < 20 && GameHost.ScreenPointOf(entry).y < 100; i++)
+			GameHost.Drag(new Vector2(120, 200), new Vector2(120, 600), 0.3f);
+		for (int i = 0; i < 20 && GameHost.ScreenPointOf(entry).y > 1000; i++)
+			GameHost.Drag(new Vector2(120, 600), new Vector2(120, 200), 0.3f);
+		GameHost.Drag(GameHost.ScreenPointOf(entry), GameHost.ScreenPointOf(at), 0.5f);
+		GameHost.Wait(1f);
+	}
+
+	/// <summary>
+	/// Puts a blob on a rope (after the items, as dragging an item in sweeps it over the level),
+	/// test-plays the level and fires the blob with the pull given, from the rope's right end.
+	/// </summary>
+	private static BaseBlob TestAndFire(Vector2 pull, bool secondBlob = false)
+	{
+		Place("Rope", Scenes.Level1.RopeCentre);
+		Place("Blob", Scenes.Level1.BlobStart);
+		if (secondBlob) Place("Blob", Scenes.Level1.SecondBlobStart);
+		GameHost.Tap("Test");
+		GameHost.Wait(3f);
+		BaseBlob blob = GameHost.Find("Blob").GetComponent<BaseBlob>();
+		GameTests.Fire("Blob", pull);
+		return blob;
+	}
+
+	/// <summary>Runs frames until the condition holds, at most three seconds of them.</summary>
+	private static bool Within(Func<bool> condition)
+	{
+		for (int i = 0; i < 180; i++)
+		{
+			if (condition()) return true;
+			EngineHost.Frame();
+		}
+		return condition();
+	}
+
+	private static Vector2 WallPull => Scenes.Level1.WallPull;
+	private static Vector2 GoalPull => Scenes.Level1.GoalPull;
+
+	[Fact]
+	public void ATrampolineBouncesABlobBackUp()
+	{
+		Place("Trampoline", new Vector2(-0.5f, -3.25f));
+		BaseBlob blob = TestAndFire(GoalPull);
+		Assert.True(Within(() => blob.transform.position.y < -2f));
+		Assert.True(Within(() => blob.Body.velocity.y > 2f));
+	}
+
+	[Fact]
+	public void AFanPushesABlobAlong()
+	{
+		Place("Fan", new Vector2(-2f, -2f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => blob.transform.position.x > 1f));
+		Assert.True(blob.Body.velocity.x > 12f);
+	}
+
+	[Fact]
+	public void ABlenderSwallowsABlobAndDrainsOneOfItsColour()
+	{
+		Place("Blender", new Vector2(1f, -1f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => !blob.gameObject.activeSelf));
+		Assert.True(Within(() => blob.gameObject.activeSelf && !blob.IsDormant));
+		Assert.Equal(1f, blob.transform.position.x, 1);
+		Assert.True(blob.transform.position.y < -2.5f);
+		Assert.Equal(BlobColor.Red, blob.CurrentColor);
+	}
+
+	[Fact]
+	public void APortalSendsABlobOutOfItsPartner()
+	{
+		Place("Portal", new Vector2(0f, -0.75f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => blob.transform.position.y > 1.5f));
+		Assert.True(blob.Body.velocity.x > 8f);
+	}
+
+	[Fact]
+	public void APipePortalSendsABlobOutAlongItsExit()
+	{
+		Place("PipePortal", new Vector2(0f, -0.75f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => blob.transform.position.y > 1.5f));
+		Assert.Equal(6f, blob.Body.velocity.x, 1);
+	}
+
+	[Fact]
+	public void ASpinningBladeKillsABlob()
+	{
+		Place("Spike", new Vector2(1f, -1f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => !blob.gameObject.activeSelf));
+		Assert.True(blob.transform.position.x < 1f);
+	}
+
+	[Fact]
+	public void ASawNeedsAPathAndKillsABlobWhileItRunsAlongIt()
+	{
+		Place("Saw", new Vector2(3f, 1f));
+		Assert.Equal("Saw must be set on a path", GameHost.Find("InfoText").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<Saw>());
+
+		Place("Path", new Vector2(1f, -1f));
+		Place("Saw", new Vector2(3f, -1f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Saw saw = UnityEngine.Object.FindObjectOfType<Saw>();
+		float start = saw.transform.position.x;
+		Assert.True(Within(() => !blob.gameObject.activeSelf));
+		Assert.NotEqual(start, saw.transform.position.x);
+	}
+
+	[Fact]
+	public void APaintGunLoadsABlobAndFiresItFromItsMuzzle()
+	{
+		Place("PaintGun", new Vector2(1.5f, -0.8f));
+		BaseBlob blob = TestAndFire(WallPull);
+		PaintGun gun = UnityEngine.Object.FindObjectOfType<PaintGun>();
+		Assert.True(Within(() => blob.IsDormant));
+		Assert.Equal((Vector2)gun.muzzle.position, (Vector2)blob.transform.position);
+		Assert.True(Within(() => !blob.IsDormant));
+		Assert.Equal(8f, blob.Body.velocity.x, 1);
+	}
+
+	[Fact]
+	public void APipesStreamPushesABlobAlongIt()
+	{
+		Place("Pipe", new Vector2(-2.5f, -2f));
+		BaseBlob blob = TestAndFire(GoalPull);
+		Assert.True(Within(() => blob.Body.velocity.x > 6f));
+	}
+
+	[Fact]
+	public void SprayPaintKillsABlob()
+	{
+		Place("SprayPaint", new Vector2(-1.2f, -4.5f));
+		BaseBlob blob = TestAndFire(GoalPull);
+		Assert.True(Within(() => !blob.gameObject.activeSelf));
+		Assert.True(blob.transform.position.y > -3f);
+	}
+
+	[Fact]
+	public void ARazorSplitsABlobIntoTwoSmallOnes()
+	{
+		Place("Razor", new Vector2(0f, -0.75f));
+		TestAndFire(WallPull);
+		Assert.True(Within(() => UnityEngine.Object.FindObjectsOfType<BaseBlob>().Length == 2));
+		Assert.All(UnityEngine.Object.FindObjectsOfType<BaseBlob>(), b => Assert.Equal(BlobSize.Small, b.Size));
+	}
+
+	[Fact]
+	public void ABalloonHitKillsTheBlobAndTakesItsColour()
+	{
+		Place("Balloons", new Vector2(0.5f, -1.5f));
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => !blob.gameObject.activeSelf));
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Balloon>(), b => b.CurrentColor == BlobColor.Red);
+	}
+
+	[Fact]
+	public void ASpongeHitLowersTheBalloons()
+	{
+		Place("Balloons", new Vector2(0f, -2f));
+		TestAndFire(GoalPull);
+		BalloonGroup balloons = UnityEngine.Object.FindObjectOfType<BalloonGroup>();
+		float height = balloons.transform.position.y;
+		Assert.True(Within(() => balloons.transform.position.y < height - 1.5f));
+	}
+
+	[Fact]
+	public void ASpongeHitWorksItsLever()
+	{
+		Place("Lever", new Vector2(-1f, -3.5f));
+		TestAndFire(GoalPull);
+		Lever lever = UnityEngine.Object.FindObjectOfType<Lever>();
+		Assert.True(Within(() => lever.GetComponent<Animator>().currentState == "Lever_Activate_Left"));
+		Assert.Equal(BlobColor.Red.GetColor(), (Color32)lever.GetComponentInChildren<Sponge>().transform.Find("Fill").GetComponent<SpriteRenderer>().color);
+		GameHost.Wait(3.5f);
+		Assert.Equal("Lever_Reset_Left", lever.GetComponent<Animator>().currentState);
+	}
+
+	[Fact]
+	public void ASpongeHitLaunchesTheSeesawsBlob()
+	{
+		Place("Seesaw", new Vector2(0.2f, -3.2f));
+		TestAndFire(GoalPull);
+		BaseBlob launched = UnityEngine.Object.FindObjectOfType<Seesaw>().blob;
+		Assert.True(launched.IsDormant);
+		Assert.True(Within(() => !launched.IsDormant && launched.Body.velocity.y > 1f));
+	}
+
+	[Fact]
+	public void AConveyorCarriesABlobAndFlingsItOffItsEnd()
+	{
+		Place("Conveyor", new Vector2(-1f, -3f));
+		BaseBlob blob = TestAndFire(GoalPull);
+		Assert.True(Within(() => blob.Body.isKinematic));
+		Assert.True(Within(() => !blob.Body.isKinematic));
+		Assert.True(blob.transform.position.x < -3f || blob.transform.position.x > 1f);
+	}
+
+	[Fact]
+	public void AWallTrackTakesASplat()
+	{
+		Place("Wall", new Vector2(4f, -2f));
+		TestAndFire(WallPull);
+		Assert.True(Within(() => UnityEngine.Object.FindObjectOfType<PaintSplashPortal>() != null));
+		Assert.InRange(UnityEngine.Object.FindObjectOfType<PaintSplashPortal>().transform.position.y, -2.3f, -1.7f);
+	}
+}
