@@ -227,10 +227,14 @@ namespace Host
 			star.AddComponent<LevelStar>();
 		}
 
-		/// <summary>An area: the play area a blob dies leaving, and its four arrows to the neighbouring areas, clear of the HUD and the editor's panels.</summary>
+		/// <summary>An area: its background for each area type, the play area a blob dies leaving, and its four arrows to the neighbouring areas, clear of the HUD and the editor's panels.</summary>
 		private static void AreaPrefab(GameObject area)
 		{
-			area.AddComponent<Area>();
+			Area a = area.AddComponent<Area>();
+			a.backgrounds = System.Enum.GetNames(typeof(AreaTypes)).Select(name => Sprite.Create(BlankTexture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 64f)).ToArray();
+			for (int i = 0; i < a.backgrounds.Length; i++) a.backgrounds[i].name = ((AreaTypes)i).ToString();
+			a.background = WorldSprite("AreaBackground", area.transform, new Vector3(0f, 0f, 30f), new Vector2(19.2f, 10.8f), Color.gray);
+			a.background.sprite = a.backgrounds[0];
 			GameObject playArea = New("PlayArea", area.transform);
 			OnLayer(playArea.AddComponent<BoxCollider2D>(), "Default", "PlayArea").isTrigger = true;
 			playArea.GetComponent<BoxCollider2D>().size = new Vector2(19.2f, 12f);

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.Blobs;
+using Assets.Scripts.Enums;
 using Assets.Scripts.Items;
 using Assets.Scripts.Managers;
+using Assets.Scripts.UI;
 using Host;
 using LevelCreator;
 using UnityEngine;
@@ -246,4 +249,103 @@ public class CreatorTests : IDisposable
 		Assert.True(goal.gameObject.activeSelf);
 		TestAndWin();
 	}
+
+	[Fact]
+	public void TheItemsOpenWithTheSecondLevelOrTheUnlockAllPurchase()
+	{
+		SignIn("player-1", "alice");
+		GameHost.Tap("NewLevel");
+		GameHost.Wait(3f);
+		Assert.False(GameHost.Find("RopeLock").activeInHierarchy);
+		ItemTests.Place("Trampoline", new Vector2(0f, -3f));
+		Assert.True(GameHost.Find("TrampolineLock").activeInHierarchy);
+		Assert.True(GameHost.Find("LockedPanel").activeInHierarchy);
+		Assert.Empty(LevelCreatorManager.Instance.Objects);
+
+		GameHost.Tap("LockedClose");
+		GameHost.Tap("Backgrounds");
+		GameHost.Wait(1f);
+		GameHost.Tap("BackgroundGarden");
+		Assert.True(GameHost.Find("LockedPanel").activeInHierarchy);
+		Assert.Equal(AreaTypes.Shed, UnityEngine.Object.FindObjectOfType<AreaController>().areaType);
+		GameHost.Tap("LockedClose");
+		GameHost.Tap("Exit");
+		GameHost.Wait(3f);
+		GameHost.Tap("CreatorBack");
+		GameHost.Wait(2f);
+		GameHost.Tap("Options");
+		GameHost.Wait(1f);
+		GameHost.Tap("Shop");
+		GameHost.Wait(1f);
+		GameHost.Tap("Tab_Special");
+		UnityEngine.Purchasing.StoreStandIn.Approve("unlockall");
+		GameHost.Tap("Store_SpecialBuy");
+		GameHost.Tap("StoreExit");
+		GameHost.Wait(1f);
+		GameHost.Tap("Create");
+		GameHost.Wait(2f);
+		GameHost.Tap("NewLevel");
+		GameHost.Wait(3f);
+		ItemTests.Place("Trampoline", new Vector2(0f, -3f));
+		Assert.False(GameHost.Find("TrampolineLock").activeInHierarchy);
+		Assert.Single(LevelCreatorManager.Instance.Objects);
+		GameHost.Tap("Backgrounds");
+		GameHost.Wait(1f);
+		GameHost.Tap("BackgroundGarden");
+		Assert.False(GameHost.Find("LockedPanel").activeInHierarchy);
+		TestAndEdit();
+		Assert.Equal(AreaTypes.Garden, UnityEngine.Object.FindObjectOfType<AreaController>().areaType);
+		Assert.Equal("Garden", UnityEngine.Object.FindObjectOfType<Area>().background.sprite.name);
+	}
+
+	/// <summary>Test-plays the level being edited and goes back to editing it.</summary>
+	internal static void TestAndEdit()
+	{
+		GameHost.Tap("Test");
+		GameHost.Wait(3f);
+		Assert.Equal("DynamicLevel", Scene);
+		GameHost.Tap("TestPanelEdit");
+		GameHost.Wait(3f);
+		Assert.Equal("LevelCreator", Scene);
+	}
+
+	[Fact]
+	public void ColouredBlobsMixThePaintCanAndBrownFailsTheLevel()
+	{
+		SignIn("player-1", "alice");
+		GameHost.Tap("NewLevel");
+		GameHost.Wait(3f);
+		DragInto("DragRope", Scenes.Level1.RopeCentre);
+		DragInto("DragBlob", Scenes.Level1.BlobStart);
+		DragInto("DragBlob", Scenes.Level1.SecondBlobStart);
+		GameHost.Tap("Color");
+		GameHost.Wait(1f);
+		GameHost.Tap("ColorBlue");
+		DragInto("DragGoal", Scenes.Level1.GoalPosition);
+
+		GameHost.Tap("Test");
+		GameHost.Wait(3f);
+		Goal can = UnityEngine.Object.FindObjectOfType<Goal>();
+		Assert.Equal(BlobColor.Red, can.CurrentColor);
+		BaseBlob[] blobs = UnityEngine.Object.FindObjectsOfType<BaseBlob>();
+		GameTests.Fire(blobs.Single(b => b.CurrentColor == BlobColor.Blue).gameObject, Scenes.Level1.GoalPull);
+		GameHost.Wait(2f);
+		Assert.Equal(BlobColor.Purple, can.CurrentColor);
+		GameTests.Fire(blobs.Single(b => b.CurrentColor == BlobColor.Red).gameObject, Scenes.Level1.GoalPull);
+		GameHost.Wait(6f);
+		Assert.Equal(BlobColor.Brown, can.CurrentColor);
+		Assert.True(GameHost.Find("FailurePanel").activeInHierarchy);
+
+		GameHost.Tap("TestEdit");
+		GameHost.Wait(3f);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<BaseBlob>(), b => b.CurrentColor == BlobColor.Blue);
+		// A can given its own colour again is cleared.
+		TapAt(Scenes.Level1.GoalPosition);
+		GameHost.Wait(1f);
+		GameHost.Tap("Color");
+		GameHost.Wait(1f);
+		GameHost.Tap("ColorRed");
+		Assert.Equal(BlobColor.White, UnityEngine.Object.FindObjectOfType<Goal>().CurrentColor);
+	}
 }
+

@@ -50,11 +50,13 @@ public class GameTests : IDisposable
 	}
 
 	/// <summary>Waits for the blob to walk to the rope's right end, so its shots start from one place.</summary>
-	internal static void Fire(string blob, Vector2 pull)
+	internal static void Fire(string blob, Vector2 pull) => Fire(GameHost.Find(blob), pull);
+
+	internal static void Fire(GameObject blob, Vector2 pull)
 	{
-		GameObject go = GameHost.Find(blob);
-		for (int i = 0; i < 600 && go.transform.position.x < Scenes.Level1.FireFrom.x - 0.2f; i++) EngineHost.Frame();
-		GameHost.Drag(blob, pull, 0.5f);
+		for (int i = 0; i < 600 && blob.transform.position.x < Scenes.Level1.FireFrom.x - 0.2f; i++) EngineHost.Frame();
+		Vector2 from = EngineHost.ScreenPointOf(blob);
+		GameHost.Drag(from, GameHost.ScreenPointOf((Vector2)blob.transform.position + pull), 0.5f);
 	}
 
 	[Fact]
@@ -156,24 +158,6 @@ public class GameTests : IDisposable
 		Assert.True(Shown("GO Failure"));
 		Assert.False(Shown("Next"));
 		Assert.Equal(LevelStatus.Unlocked, Manager.Data.Player.Progress.GetLevel(1).Status);
-		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(2).Status);
-	}
-
-	[Fact]
-	public void AnotherColourMixesThePaintCanAndBrownFailsTheLevel()
-	{
-		OpenLevelTwo();
-		Goal can = UnityEngine.Object.FindObjectOfType<Goal>();
-		GameHost.Find("Blob").GetComponent<BaseBlob>().SetColor(BlobColor.Blue);
-		Fire("Blob", Scenes.Level1.GoalPull);
-		GameHost.Wait(2f);
-		Assert.Equal(BlobColor.Purple, can.CurrentColor);
-		Assert.False(Manager.LevelManager.GameOver);
-
-		Fire("Blob2", Scenes.Level1.GoalPull);
-		GameHost.Wait(6f);
-		Assert.Equal(BlobColor.Brown, can.CurrentColor);
-		Assert.True(Shown("GO Failure"));
 		Assert.Equal(LevelStatus.Locked, Manager.Data.Player.Progress.GetLevel(2).Status);
 	}
 

@@ -108,15 +108,27 @@ public class ItemTests : IDisposable
 	}
 
 	[Fact]
-	public void ABlenderSwallowsABlobAndDrainsOneOfItsColour()
+	public void ABlenderSwallowsTwoColoursAndDrainsTheirMix()
 	{
 		Place("Blender", new Vector2(1f, -1f));
-		BaseBlob blob = TestAndFire(WallPull);
-		Assert.True(Within(() => !blob.gameObject.activeSelf));
-		Assert.True(Within(() => blob.gameObject.activeSelf && !blob.IsDormant));
-		Assert.Equal(1f, blob.transform.position.x, 1);
-		Assert.True(blob.transform.position.y < -2.5f);
-		Assert.Equal(BlobColor.Red, blob.CurrentColor);
+		Place("Goal", new Vector2(6f, -4f));
+		Place("Rope", Scenes.Level1.RopeCentre);
+		Place("Blob", Scenes.Level1.BlobStart);
+		Place("Blob", Scenes.Level1.SecondBlobStart);
+		GameHost.Tap("Color");
+		GameHost.Wait(1f);
+		GameHost.Tap("ColorBlue");
+		GameHost.Tap("Test");
+		GameHost.Wait(3f);
+		BaseBlob[] blobs = UnityEngine.Object.FindObjectsOfType<BaseBlob>();
+		// The two walk together: the second is fired as soon as the first has gone.
+		GameObject first = GameHost.Find("Blob"), second = blobs.Single(b => b.gameObject != first).gameObject;
+		GameTests.Fire(first, WallPull);
+		GameHost.Drag(EngineHost.ScreenPointOf(second), GameHost.ScreenPointOf((Vector2)second.transform.position + WallPull), 0.5f);
+		Assert.True(Within(() => blobs.All(b => !b.gameObject.activeSelf)));
+		Assert.True(Within(() => blobs.Count(b => b.gameObject.activeSelf && !b.IsDormant) == 2));
+		Assert.All(blobs, b => Assert.Equal(BlobColor.Purple, b.CurrentColor));
+		Assert.All(blobs, b => Assert.True(b.transform.position.y < -2.5f));
 	}
 
 	[Fact]
@@ -258,5 +270,89 @@ public class ItemTests : IDisposable
 		TestAndFire(WallPull);
 		Assert.True(Within(() => UnityEngine.Object.FindObjectOfType<PaintSplashPortal>() != null));
 		Assert.InRange(UnityEngine.Object.FindObjectOfType<PaintSplashPortal>().transform.position.y, -2.3f, -1.7f);
+	}
+
+	/// <summary>Taps a slider of the editor's sub-panels at a fraction of its length.</summary>
+	private static void SetSlider(string slider, float fraction) =>
+		GameHost.Tap(GameHost.ScreenPointOf(slider) + new Vector2((fraction - 0.5f) * 260f, 0f));
+
+	private static T Only<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Single(c => c.GetType() == typeof(T));
+
+	[Fact]
+	public void TheBladeAndSawEditorsSwitchTypesAndSpeedAndTheLevelKeepsThem()
+	{
+		Place("Spike", new Vector2(2f, 2f));
+		GameHost.Tap("SwitchTo2BladeTriggered");
+		GameHost.Tap("ChangeSpinSpeed");
+		GameHost.Wait(1f);
+		SetSlider("SpeedSlider", 0.9f);
+		Place("Path", new Vector2(0f, -2f));
+		Place("Saw", new Vector2(2f, -2f));
+		GameHost.Tap("SwitchToTriggeredSaw");
+		Assert.Equal("SawTriggered", LevelCreatorManager.Instance.SelectedObject.name);
+
+		for (int pass = 0; pass < 2; pass++)
+		{
+			Assert.Equal("Spike2Triggered", Only<Spike>().name);
+			Assert.Equal(2, Only<Spike>().rotationParent.childCount);
+			Assert.Equal(1.81f, Only<Spike>().RotationsPerSecond, 2);
+			Assert.Equal(0.25f, Only<Spike>().rotationPerFire, 2);
+			Assert.Equal("SawTriggered", Only<Saw>().name);
+			if (pass == 0) CreatorTests.TestAndEdit();
+		}
+	}
+
+	[Fact]
+	public void TheHoppersSprayColoursPipePressureSeesawBlobAndRotationAreSetAndKept()
+	{
+		Place("PaintGun", new Vector2(2f, 2f));
+		GameHost.Tap("ChangeHopperSize3");
+		GameHost.Tap("Rotate");
+		GameHost.Wait(1f);
+		SetSlider("RotationSlider", 0.25f);
+		Place("SprayPaint", new Vector2(2f, -3f));
+		GameHost.Tap("ChangeSprayColor2");
+		GameHost.Wait(1f);
+		GameHost.Tap("ColorGreen");
+		Place("Pipe", new Vector2(-2f, 2f));
+		GameHost.Tap("ChangePressure");
+		GameHost.Wait(1f);
+		SetSlider("PressureSlider", 0.9f);
+		Place("Seesaw", new Vector2(-2f, -3f));
+		GameHost.Tap("Color");
+		GameHost.Wait(1f);
+		GameHost.Tap("ColorYellow");
+
+		for (int pass = 0; pass < 2; pass++)
+		{
+			Assert.Equal(3, Only<PaintGun>().hopperCount);
+			Assert.Equal(270f, Only<PaintGun>().transform.localEulerAngles.z, 0);
+			Assert.Equal(BlobColor.Green, Only<DeathSprayCans>().sprayColor2);
+			Assert.Equal(BlobColor.Red, Only<DeathSprayCans>().sprayColor1);
+			Assert.Equal(12.05f, Only<Pipe>().emission.startSpeed, 2);
+			Assert.Equal(BlobColor.Yellow, Only<Seesaw>().blob.CurrentColor);
+			if (pass == 0) CreatorTests.TestAndEdit();
+		}
+	}
+
+	[Fact]
+	public void ATracksLoopClosesAndAPathsEndsOpenAndTheLevelKeepsThem()
+	{
+		Place("Rope", new Vector2(0f, 2f));
+		GameHost.Tap("AddAnchor");
+		GameHost.Tap("CloseLoop");
+		Place("Path", new Vector2(0f, -3f));
+		GameHost.Tap("SetAllOpen");
+
+		for (int pass = 0; pass < 2; pass++)
+		{
+			BaseGroup[] groups = UnityEngine.Object.FindObjectsOfType<BaseGroup>();
+			BaseGroup rope = groups.Single(g => g.groupType == GroupType.Rope), path = groups.Single(g => g.groupType == GroupType.Path);
+			Assert.Equal(3, rope.anchors.Count);
+			Assert.True(rope.closed);
+			Assert.True(path.anchors.First().canFallOff);
+			Assert.True(path.anchors.Last().canFallOff);
+			if (pass == 0) CreatorTests.TestAndEdit();
+		}
 	}
 }

@@ -6,6 +6,7 @@ using System.Reflection;
 using Assets.Scripts.Components;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Groups;
+using Assets.Scripts.Items;
 using Assets.Scripts.Managers;
 using Assets.Scripts.UI;
 using UnityEngine;
@@ -22,6 +23,7 @@ namespace LevelCreator
 		public const string PrefabFolder = "LevelCreator/Prefabs/";
 		private const int CreatorVersion = 1;
 		private static readonly string[] AreaFields = { "id", "leftId", "rightId", "upId", "downId" };
+		private const string PipePressure = "pressure";
 
 		public static LevelSerializer Instance;
 
@@ -118,6 +120,12 @@ namespace LevelCreator
 				{
 					item.extraValues.Add(new SavedValue(f.Name, f.GetValue(tracked)));
 				}
+			}
+			// A pipe's pressure is its stream's start speed, which PipeEditorUI sets.
+			Pipe pipe = go.GetComponent<Pipe>();
+			if (pipe)
+			{
+				item.extraValues.Add(new SavedValue(PipePressure, pipe.emission.startSpeed));
 			}
 			return item;
 		}
@@ -260,6 +268,10 @@ namespace LevelCreator
 			if (colorable)
 			{
 				colorable.SetColor(item.color);
+			}
+			if (go.GetComponent<Pipe>() is Pipe pipe && Saved(item, PipePressure) is float pressure)
+			{
+				pipe.emission.startSpeed = pressure;
 			}
 			return go;
 		}
