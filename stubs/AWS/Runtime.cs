@@ -37,8 +37,6 @@ namespace Amazon.Runtime
 
 	public class AsyncOptions
 	{
-		public bool ExecuteCallbackOnMainThread { get; set; } = true;
-		public object State { get; set; }
 	}
 
 	public abstract class ClientConfig
@@ -65,7 +63,6 @@ namespace Amazon.Runtime
 		public TRequest Request { get; internal set; }
 		public TResponse Response { get; internal set; }
 		public Exception Exception { get; internal set; }
-		public object state { get; internal set; }
 	}
 
 	public delegate void AmazonServiceCallback<TRequest, TResponse>(AmazonServiceResult<TRequest, TResponse> responseObject);

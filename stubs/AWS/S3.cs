@@ -14,7 +14,6 @@ namespace Amazon.S3
 	public class S3CannedACL
 	{
 		public static readonly S3CannedACL Private = new S3CannedACL();
-		public static readonly S3CannedACL PublicRead = new S3CannedACL();
 	}
 
 	public class AmazonS3Exception : AmazonServiceException
@@ -95,7 +94,6 @@ namespace Amazon.S3.Model
 	public class KeyVersion
 	{
 		public string Key { get; set; }
-		public string VersionId { get; set; }
 	}
 
 	public class DeleteObjectsRequest

@@ -11,26 +11,23 @@ namespace Facebook.Unity
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
 		string Error { get; }
-		bool Cancelled { get; }
 		IDictionary<string, object> ResultDictionary { get; }
-		string RawResult { get; }
 	}
 
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { }
-	public interface IShareResult : IResult { string PostId { get; } }
+	public interface IShareResult : IResult { }
 
 	internal class Result : ILoginResult, IGraphResult, IShareResult
 	{
 		public string Error { get; set; }
 		public bool Cancelled { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-		public string RawResult => string.Join(",", ResultDictionary);
 		public AccessToken AccessToken { get; set; }
 		public string PostId { get; set; }
 	}

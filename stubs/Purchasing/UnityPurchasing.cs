@@ -7,10 +7,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, PaymentDeclined, UserCancelled, Unknown }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum PurchaseProcessingResult { Complete }
+	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
+	public enum InitializationFailureReason { AppNotKnown }
 
 	public class ProductDefinition
 	{
@@ -23,14 +23,12 @@ namespace UnityEngine.Purchasing
 	{
 		internal Product(ProductDefinition definition) { this.definition = definition; }
 		public ProductDefinition definition { get; }
-		public bool availableToPurchase => true;
 	}
 
 	public class ProductCollection
 	{
 		internal readonly List<Product> _products = new List<Product>();
 		public Product WithID(string id) => _products.FirstOrDefault(p => p.definition.id == id);
-		public Product[] all => _products.ToArray();
 	}
 
 	public class PurchaseEventArgs
@@ -41,9 +39,7 @@ namespace UnityEngine.Purchasing
 
 	public interface IStoreController
 	{
-		ProductCollection products { get; }
 		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreExtension { }
@@ -116,8 +112,6 @@ namespace UnityEngine.Purchasing
 			if (product.definition.type == ProductType.NonConsumable) _owned.Add(productId);
 			_listener.ProcessPurchase(new PurchaseEventArgs(product));
 		}
-
-		public void ConfirmPendingPurchase(Product product) { }
 
 		public T GetExtension<T>() where T : IStoreExtension => (T)(object)this;
 

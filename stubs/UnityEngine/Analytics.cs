@@ -4,14 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled }
+	public enum AnalyticsResult { Ok }
 
 	public static class Analytics
 	{
 		/// <summary>The events sent, oldest first.</summary>
 		public static readonly List<(string name, IDictionary<string, object> data)> sent = new List<(string, IDictionary<string, object>)>();
-
-		public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, null);
 
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{

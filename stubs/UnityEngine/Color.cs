@@ -12,7 +12,6 @@ namespace UnityEngine
 		public float a;
 
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
 		public static Color red => new Color(1f, 0f, 0f, 1f);
 		public static Color green => new Color(0f, 1f, 0f, 1f);
@@ -20,10 +19,7 @@ namespace UnityEngine
 		public static Color white => new Color(1f, 1f, 1f, 1f);
 		public static Color black => new Color(0f, 0f, 0f, 1f);
 		public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-		public static Color cyan => new Color(0f, 1f, 1f, 1f);
-		public static Color magenta => new Color(1f, 0f, 1f, 1f);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color grey => gray;
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public static Color Lerp(Color a, Color b, float t)
@@ -32,15 +28,8 @@ namespace UnityEngine
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
-		public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-		public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-		public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-		public static Color operator *(Color a, float f) => new Color(a.r * f, a.g * f, a.b * f, a.a * f);
-		public static Color operator /(Color a, float f) => new Color(a.r / f, a.g / f, a.b / f, a.a / f);
 		public static bool operator ==(Color a, Color b) => a.Equals(b);
 		public static bool operator !=(Color a, Color b) => !a.Equals(b);
-		public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-		public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
 		public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
 		public override bool Equals(object other) => other is Color c && Equals(c);
@@ -92,11 +81,8 @@ namespace UnityEngine
 		public Vector2 size => new Vector2(width, height);
 		public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
 		public Vector2 min => new Vector2(xMin, yMin);
-		public Vector2 max => new Vector2(xMax, yMax);
 
 		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		public bool Contains(Vector3 point) => Contains((Vector2)point);
-		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
 		public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
 	}
@@ -122,13 +108,6 @@ namespace UnityEngine
 		}
 
 		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-
-		public bool Contains(Vector3 point) =>
-			point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
-
-		public bool Intersects(Bounds other) =>
-			min.x <= other.max.x && max.x >= other.min.x && min.y <= other.max.y && max.y >= other.min.y && min.z <= other.max.z && max.z >= other.min.z;
 
 		public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);

@@ -73,8 +73,6 @@ namespace UnityEngine
 			return _methods[(type, name)] = found;
 		}
 
-		internal static MethodInfo FindMethod(Type type, string name) => Methods(type, name).FirstOrDefault();
-
 		/// <summary>Calls a message by name as Unity does, private ones too; a coroutine message is started.</summary>
 		internal static bool SendMessage(MonoBehaviour target, string name, object arg = null, bool passArg = false)
 		{
@@ -167,14 +165,6 @@ namespace UnityEngine
 				foreach (Component c in pending)
 					if (!c._destroyed && !IsAsset(c._gameObject) && c._gameObject.activeInHierarchy) Awaken(c);
 			}
-		}
-
-		internal static void BeginLoading() => _loading++;
-
-		internal static void EndLoading()
-		{
-			_loading--;
-			FlushAwake();
 		}
 
 		// ---- destruction ----
@@ -468,12 +458,6 @@ namespace UnityEngine
 
 		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) =>
 			_invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + delay, Repeat = repeat });
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-			_invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-			_invokes.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
 
 		private static void RunInvokes()
 		{

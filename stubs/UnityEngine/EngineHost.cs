@@ -20,14 +20,6 @@ namespace UnityEngine
 		/// <summary>A new prefab: an asset that is in no scene, never awakened, and that Instantiate copies.</summary>
 		public static GameObject Prefab(string name) => new GameObject(name) { _isAsset = true };
 
-		/// <summary>Creates objects as a scene load does: Awake and OnEnable run once the action returns.</summary>
-		public static void Build(Action build)
-		{
-			Engine.BeginLoading();
-			try { build(); }
-			finally { Engine.EndLoading(); }
-		}
-
 		/// <summary>Runs one frame.</summary>
 		public static void Frame() => Engine.Frame();
 

@@ -11,9 +11,8 @@ namespace UnityEngine.EventSystems
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
 	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
@@ -33,13 +32,11 @@ namespace UnityEngine.EventSystems
 	public class BaseEventData
 	{
 		public BaseEventData(EventSystem eventSystem) { }
-		public bool used { get; private set; }
-		public void Use() => used = true;
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
+		public enum InputButton { Left }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -50,17 +47,14 @@ namespace UnityEngine.EventSystems
 		public GameObject rawPointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
 		public GameObject pointerEnter { get; set; }
-		public GameObject lastPress { get; set; }
 		public bool dragging { get; set; }
 		public bool eligibleForClick { get; set; }
 		public bool useDragThreshold { get; set; } = true;
-		public int pointerId { get; set; }
 		public int clickCount { get; set; }
 		public float clickTime { get; set; }
 		public InputButton button { get; set; }
 		public Camera pressEventCamera { get; set; }
 		public Camera enterEventCamera { get; set; }
-		public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
 	}
 
 	/// <summary>Lets the event system find 2D colliders under a screen point through the camera it sits on.</summary>
@@ -82,7 +76,6 @@ namespace UnityEngine.EventSystems
 
 		public int pixelDragThreshold { get; set; } = 10;
 		public GameObject currentSelectedGameObject { get; private set; }
-		public bool alreadySelecting => false;
 
 		protected override void OnEnable()
 		{
@@ -90,10 +83,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-
-		public bool IsPointerOverGameObject() => _pointer != null && _pointer.pointerEnter != null;
-
-		public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
 
 		/// <summary>The objects under a screen point, topmost first: UI graphics, then 2D colliders through the main camera.</summary>
 		public static List<GameObject> RaycastAll(Vector2 screenPoint)

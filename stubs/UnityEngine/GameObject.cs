@@ -36,7 +36,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public Transform transform => _transform;
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public string tag
 		{
@@ -97,17 +96,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type) => _components.FirstOrDefault(c => c.GetType().Name == type && !c._destroyed);
-
 		public T[] GetComponents<T>() => _components.Where(c => c is T && !c._destroyed).Cast<T>().ToArray();
-
-		public Component[] GetComponents(Type type) => _components.Where(c => type.IsInstanceOfType(c) && !c._destroyed).ToArray();
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
 		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-		public Component GetComponentInChildren(Type type) => (Component)GetComponentsInChildren(type, false).FirstOrDefault();
 
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
@@ -143,16 +136,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var found = new List<T>();
-			for (Transform t = _transform; t != null; t = t._parent)
-				if (includeInactive || t._gameObject.activeInHierarchy) found.AddRange(t._gameObject.GetComponents<T>());
-			return found.ToArray();
-		}
-
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -167,33 +150,5 @@ namespace UnityEngine
 				Debug.LogError($"SendMessage {methodName} has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>())
-				Engine.SendMessage(mb, methodName, value, true);
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-			{
-				if (!go.activeInHierarchy) continue;
-				if (name.Contains('/'))
-				{
-					if (go.transform.parent == null && go.transform.Find(name.Substring(name.IndexOf('/') + 1)) is Transform found &&
-						go.name == name.Substring(0, name.IndexOf('/')) && found.gameObject.activeInHierarchy)
-						return found.gameObject;
-				}
-				else if (go.name == name) return go;
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			Engine.SceneObjects().Where(go => go.activeInHierarchy && go.CompareTag(tag)).ToArray();
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public const float Epsilon = float.Epsilon;
@@ -16,22 +15,16 @@ namespace UnityEngine
 		public static int Abs(int i) => Math.Abs(i);
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
-		public static float Tan(float f) => (float)Math.Tan(f);
-		public static float Atan(float f) => (float)Math.Atan(f);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 		public static float Acos(float f) => (float)Math.Acos(f);
 		public static float Asin(float f) => (float)Math.Asin(f);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
-		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
-		public static float Floor(float f) => (float)Math.Floor(f);
-		public static float Ceil(float f) => (float)Math.Ceiling(f);
 		public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
@@ -44,42 +37,13 @@ namespace UnityEngine
 			Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 		public static bool Approximately(float a, float b) =>
 			Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Abs(t - length);
-		}
-		public static float DeltaAngle(float current, float target)
-		{
-			float num = Repeat(target - current, 360f);
-			return num > 180f ? num - 360f : num;
-		}
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
 	}
 
 	public static class Random
 	{
 		private static System.Random _random = new System.Random(0);
 
-		/// <summary>Seeds the generator, so that a run repeats.</summary>
-		public static void InitState(int seed) => _random = new System.Random(seed);
-
-		public static float value => (float)_random.NextDouble();
 		public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
 		public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, Mathf.PI * 2f), radius = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-			}
-		}
 	}
 }

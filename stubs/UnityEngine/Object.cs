@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
 	public class Object
 	{
@@ -15,8 +14,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool _destroyed;
 		[NonSerialized] private readonly int _id = ++_nextId;
 		[NonSerialized] private string _name = "";
-
-		public HideFlags hideFlags { get; set; }
 
 		public string name
 		{

@@ -16,11 +16,9 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public float startSpeed { get; set; } = 5f;
 		public float startLifetime { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
-		public float emissionRate { get => emission.rateOverTime; set => emission = new EmissionModule { enabled = emission.enabled, rateOverTime = value }; }
 		public EmissionModule emission { get; set; } = new EmissionModule { enabled = true, rateOverTime = 10f };
 
 		/// <summary>Whether the particles collide with the world and send OnParticleCollision.</summary>
@@ -33,7 +31,6 @@ namespace UnityEngine
 		}
 
 		public bool isPlaying => !_stopped && (playOnAwake || _startedAt >= 0f && _played) && (loop || Time.time - _startedAt < duration + startLifetime);
-		public bool isStopped => !isPlaying;
 
 		private bool _played;
 
@@ -46,20 +43,6 @@ namespace UnityEngine
 			_startedAt = Time.time;
 			if (withChildren) foreach (ParticleSystem child in gameObject.GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Play(false);
 		}
-
-		public void Stop() => Stop(true);
-
-		public void Stop(bool withChildren)
-		{
-			_stopped = true;
-			if (withChildren) foreach (ParticleSystem child in gameObject.GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false);
-		}
-
-		public void Pause() => _stopped = true;
-
-		public void Clear() { }
-
-		public void Emit(int count) { }
 
 		internal static void Collide()
 		{

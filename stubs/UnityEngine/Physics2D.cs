@@ -10,11 +10,9 @@ using System.Linq;
 namespace UnityEngine
 {
 	[Flags]
-	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4 }
 
 	public enum ForceMode2D { Force, Impulse }
-
-	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
 	public class Rigidbody2D : Component
 	{
@@ -27,16 +25,9 @@ namespace UnityEngine
 		public float gravityScale { get; set; } = 1f;
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
 		public bool simulated { get; set; } = true;
 		public RigidbodyConstraints2D constraints { get; set; }
-
-		public RigidbodyType2D bodyType
-		{
-			get => isKinematic ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-			set => isKinematic = value != RigidbodyType2D.Dynamic;
-		}
 
 		public Vector2 position
 		{
@@ -65,8 +56,6 @@ namespace UnityEngine
 		public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) =>
 			AddForce(transform.TransformDirection(relativeForce), mode);
 
-		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) =>
-			angularVelocity += mode == ForceMode2D.Impulse ? torque / mass : torque / mass * Time.fixedDeltaTime;
 	}
 
 	/// <summary>A collider's outline in world space: a point, a polyline or a closed polygon, thickened by a radius.</summary>
@@ -81,7 +70,6 @@ namespace UnityEngine
 	{
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
-		public bool usedByEffector { get; set; }
 
 		public Rigidbody2D attachedRigidbody
 		{
@@ -116,9 +104,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool OverlapPoint(Vector2 point) => Geometry.Overlap(WorldShape(), new Shape { Points = new[] { point } }, out _, out _);
-
-		public bool IsTouching(Collider2D collider) => Physics2D.Touching(this, collider);
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -167,30 +152,10 @@ namespace UnityEngine
 			set => _points = value == null || value.Length < 2 ? _points : (Vector2[])value.Clone();
 		}
 
-		public int pointCount => _points.Length;
-		public int edgeCount => _points.Length - 1;
-
 		internal override Shape WorldShape() => new Shape
 		{
 			Points = _points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray(),
 			Radius = edgeRadius * ScaleFactor
-		};
-	}
-
-	public class PolygonCollider2D : Collider2D
-	{
-		private Vector2[] _points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-
-		public Vector2[] points
-		{
-			get => (Vector2[])_points.Clone();
-			set => _points = value == null || value.Length < 3 ? _points : (Vector2[])value.Clone();
-		}
-
-		internal override Shape WorldShape() => new Shape
-		{
-			Points = _points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray(),
-			Closed = true
 		};
 	}
 
@@ -200,7 +165,6 @@ namespace UnityEngine
 		public Vector2 normal { get; internal set; }
 		public Collider2D collider { get; internal set; }
 		public Collider2D otherCollider { get; internal set; }
-		public float separation { get; internal set; }
 	}
 
 	public class Collision2D
@@ -212,10 +176,7 @@ namespace UnityEngine
 		public GameObject gameObject => collider != null ? collider.gameObject : null;
 		public Transform transform => collider != null ? collider.transform : null;
 		public ContactPoint2D[] contacts { get; internal set; }
-		public int contactCount => contacts.Length;
 		public Vector2 relativeVelocity { get; internal set; }
-		public bool enabled => true;
-		public ContactPoint2D GetContact(int index) => contacts[index];
 	}
 
 	public struct RaycastHit2D
@@ -227,7 +188,6 @@ namespace UnityEngine
 		public float fraction { get; internal set; }
 		public Vector2 centroid { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
@@ -235,7 +195,6 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = ~0;
 
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 		public static bool queriesHitTriggers { get; set; } = true;
@@ -264,17 +223,11 @@ namespace UnityEngine
 			else _ignored.Remove(Key(collider1, collider2));
 		}
 
-		public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => _ignored.Contains(Key(collider1, collider2));
-
-		internal static bool Touching(Collider2D a, Collider2D b) => _contacts.ContainsKey(Key(a, b));
-
 		private static IEnumerable<Collider2D> Colliders(int layerMask) =>
 			Engine.SceneComponents<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 &&
 			                                                (queriesHitTriggers || !c.isTrigger));
 
 		// ---- queries ----
-
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapCircle(point, 0f, layerMask);
 
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => OverlapCircleAll(point, 0f, layerMask);
 

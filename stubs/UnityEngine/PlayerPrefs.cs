@@ -49,21 +49,9 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) => Get(key, 'i') is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
 		public static float GetFloat(string key) => GetFloat(key, 0f);
 		public static float GetFloat(string key, float defaultValue) => Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
-		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Get(key, 's') ?? defaultValue;
 
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-
-		public static void DeleteKey(string key)
-		{
-			if (Values.Remove(key)) Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
 
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
 	}

@@ -32,9 +32,6 @@ namespace UnityEngine
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
 		}
 
-		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -101,23 +98,6 @@ namespace UnityEngine
 			t = Mathf.Clamp01(t);
 			if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
 			return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float dot = Dot(a, b);
-			if (dot < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); dot = -dot; }
-			if (dot > 0.9995f) return Lerp(a, b, t);
-			float theta = Mathf.Acos(dot), s = Mathf.Sin(theta);
-			float wa = Mathf.Sin((1f - t) * theta) / s, wb = Mathf.Sin(t * theta) / s;
-			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : Slerp(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
 		}
 
 		public static Quaternion FromToRotation(Vector3 from, Vector3 to)

@@ -9,16 +9,10 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
-
-	public enum TextureWrapMode { Repeat, Clamp }
-
 	public class Texture : Object
 	{
 		public virtual int width { get; protected set; }
 		public virtual int height { get; protected set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -39,8 +33,6 @@ namespace UnityEngine
 
 		private int BytesPerPixel => format == TextureFormat.Alpha8 ? 1 : format == TextureFormat.RGB24 ? 3 : 4;
 
-		public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
@@ -48,33 +40,9 @@ namespace UnityEngine
 
 		public Color[] GetPixels() => _pixels.Select(p => (Color)p).ToArray();
 
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			var block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					block[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return block;
-		}
-
 		public void SetPixels(Color[] colors) => _pixels = colors.Select(c => (Color32)c).ToArray();
 
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-		}
-
-		public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
-
-		public void SetPixels32(Color32[] colors) => _pixels = (Color32[])colors.Clone();
-
 		public void Apply() { }
-
-		public void Apply(bool updateMipmaps) { }
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		public bool Resize(int width, int height)
 		{
@@ -84,12 +52,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
-		}
-
 		/// <summary>Reads from the screen, which has no renderer behind it: the pixels read are blank.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
@@ -97,8 +59,6 @@ namespace UnityEngine
 				for (int i = 0; i < (int)source.width; i++)
 					SetPixel(destX + i, destY + j, Color.clear);
 		}
-
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
 
 		public byte[] GetRawTextureData()
 		{
@@ -161,7 +121,6 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect => rect;
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
 
@@ -199,22 +158,13 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = 3000;
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		public Vector2 mainTextureOffset { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
-		public void SetColor(string name, Color value) => _properties[name] = value;
-		public Color GetColor(string name) => _properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
 		public void SetFloat(string name, float value) => _properties[name] = value;
-		public float GetFloat(string name) => _properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
-		public void SetInt(string name, int value) => SetFloat(name, value);
-		public int GetInt(string name) => (int)GetFloat(name);
 		public void SetTexture(string name, Texture value) => _properties[name] = value;
 		public Texture GetTexture(string name) => _properties.TryGetValue(name, out object v) ? v as Texture : null;
-		public void SetVector(string name, Vector4 value) => _properties[name] = value;
-		public bool HasProperty(string name) => _properties.ContainsKey(name);
 	}
 
 	public class Mesh : Object
@@ -224,28 +174,7 @@ namespace UnityEngine
 		public Vector2[] uv { get; set; } = Array.Empty<Vector2>();
 		public Color[] colors { get; set; } = Array.Empty<Color>();
 		public Color32[] colors32 { get => colors.Select(c => (Color32)c).ToArray(); set => colors = value.Select(c => (Color)c).ToArray(); }
-		public Vector3[] normals { get; set; } = Array.Empty<Vector3>();
-		public int vertexCount => vertices.Length;
 
-		public Bounds bounds { get; set; }
-
-		public void Clear()
-		{
-			vertices = Array.Empty<Vector3>();
-			triangles = Array.Empty<int>();
-			uv = Array.Empty<Vector2>();
-			colors = Array.Empty<Color>();
-		}
-
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = default; return; }
-			var b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
-
-		public void RecalculateNormals() => normals = vertices.Select(_ => Vector3.back).ToArray();
 	}
 
 	public class MeshFilter : Component
@@ -276,10 +205,8 @@ namespace UnityEngine
 		private Material _material;
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 
 		public Material sharedMaterial { get => _material; set => _material = value; }
 
@@ -296,10 +223,6 @@ namespace UnityEngine
 
 		private bool _ownMaterial;
 
-		public Material[] materials { get => _material != null ? new[] { material } : Array.Empty<Material>(); set => material = value?.FirstOrDefault(); }
-		public Material[] sharedMaterials { get => _material != null ? new[] { _material } : Array.Empty<Material>(); set => sharedMaterial = value?.FirstOrDefault(); }
-
-		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -309,9 +232,8 @@ namespace UnityEngine
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
-		public override Bounds bounds
+		public Bounds bounds
 		{
 			get
 			{
@@ -333,10 +255,8 @@ namespace UnityEngine
 		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
-		public float widthMultiplier { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
 		public Color endColor { get; set; } = Color.white;
-		public bool loop { get; set; }
 
 		public int positionCount
 		{
@@ -348,26 +268,10 @@ namespace UnityEngine
 			}
 		}
 
-		public int numPositions { get => positionCount; set => positionCount = value; }
-
 		public void SetVertexCount(int count) => positionCount = count;
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-		public Vector3 GetPosition(int index) => _positions[index];
 		public void SetPositions(Vector3[] positions) { _positions = positions.ToList(); }
-		public int GetPositions(Vector3[] positions)
-		{
-			int n = Mathf.Min(positions.Length, _positions.Count);
-			_positions.CopyTo(0, positions, 0, n);
-			return n;
-		}
-	}
-
-	public class TrailRenderer : Renderer
-	{
-		public float time { get; set; } = 5f;
-		public void Clear() { }
 	}
 
 	public class AudioClip : Object
@@ -389,10 +293,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
-		public bool playOnAwake { get; set; } = true;
-		public bool ignoreListenerPause { get; set; }
 
 		public bool isPlaying =>
 			clip != null && _playing && (loop || Time.unscaledTime - _startedAt < clip.length);
@@ -415,8 +315,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() => _playing = false;
-		public void Pause() => _playing = false;
-		public void UnPause() => _playing = clip != null;
 	}
 
 	public class AnimationEvent
@@ -447,7 +345,7 @@ namespace UnityEngine
 			_states[name] = new State { Length = Mathf.Max(length, 1E-4f), Loop = loop, Next = next, Events = events };
 	}
 
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	public class Animator : Behaviour
 	{
@@ -465,8 +363,6 @@ namespace UnityEngine
 
 		public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 
-		public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
-
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			if (!float.IsNegativeInfinity(normalizedTime) || _state != stateName)
@@ -480,11 +376,6 @@ namespace UnityEngine
 		public void Stop() => _stopped = true;
 
 		public void SetFloat(string name, float value) => _floats[name] = value;
-		public float GetFloat(string name) => _floats.TryGetValue(name, out float v) ? v : 0f;
-		public void SetBool(string name, bool value) => _floats[name] = value ? 1f : 0f;
-		public bool GetBool(string name) => GetFloat(name) != 0f;
-		public void SetInteger(string name, int value) => _floats[name] = value;
-		public void SetTrigger(string name) => _floats[name] = 1f;
 
 		private RuntimeAnimatorController.State Find(string state) =>
 			runtimeAnimatorController != null && state != null && runtimeAnimatorController._states.TryGetValue(state, out var s) ? s : null;
@@ -521,13 +412,8 @@ namespace UnityEngine
 	{
 		public static Camera main => Engine.SceneComponents<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public Color backgroundColor { get; set; } = Color.black;
 		public int cullingMask { get; set; } = -1;
-		public float depth { get; set; }
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 		public float aspect => (float)Screen.width / Screen.height;
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
@@ -546,22 +432,12 @@ namespace UnityEngine
 				(local.y / (2f * orthographicSize) + 0.5f) * Screen.height, position.z - transform.position.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position) =>
-			ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
-
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 s = WorldToScreenPoint(position);
-			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-		}
 	}
 
 	public static class Input
 	{
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount => 0;
 		internal static bool _mouseHeld;
-		public static bool GetMouseButton(int button) => button == 0 && _mouseHeld;
 	}
 }

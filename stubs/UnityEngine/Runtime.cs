@@ -30,8 +30,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { LinuxPlayer = 13, IPhonePlayer = 8, Android = 11 }
-
 	public static class Application
 	{
 		/// <summary>The environment variable that chooses the data folder.</summary>
@@ -40,9 +38,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => false;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static string version => "1.0";
 
 		public static string persistentDataPath
 		{
@@ -58,9 +53,6 @@ namespace UnityEngine
 		/// <summary>Set when the game asks to quit; the host ends its loop.</summary>
 		public static bool quitRequested { get; internal set; }
 
-		public static void Quit() => quitRequested = true;
-
-		public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 	}
 
 	public static class Debug
@@ -73,12 +65,9 @@ namespace UnityEngine
 
 		public static void Log(object message) { if (verbose) Console.Error.WriteLine(message); }
 		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) { if (verbose) Console.Error.WriteLine("Warning: " + message); }
 		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
 		public static void LogException(Exception exception)
 		{
@@ -86,16 +75,12 @@ namespace UnityEngine
 			Console.Error.WriteLine("Exception: " + exception);
 		}
 
-		public static void LogException(Exception exception, Object context) => LogException(exception);
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
 	}
 
 	public static class Screen
 	{
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
-		public static float dpi => 96f;
 	}
 
 	public static class QualitySettings
@@ -122,14 +107,10 @@ namespace UnityEngine
 
 		[SerializeField] private int m_Mask;
 
-		public int value { get => m_Mask; set => m_Mask = value; }
-
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
 		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
 		public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName);
-
-		public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
 
 		public static int GetMask(params string[] layerNames)
 		{
@@ -154,8 +135,7 @@ namespace UnityEngine
 	{
 		private readonly byte[] _bytes;
 
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		public TextAsset() : this(Array.Empty<byte>()) { }
 		public TextAsset(byte[] bytes) { _bytes = bytes ?? Array.Empty<byte>(); }
 
 		public string text => Encoding.UTF8.GetString(_bytes);
@@ -163,10 +143,6 @@ namespace UnityEngine
 		public override string ToString() => text;
 	}
 
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-	}
 }
 
 namespace UnityEngine
@@ -191,8 +167,6 @@ namespace UnityEngine
 		public string url { get; }
 		public string error { get; }
 		public byte[] bytes { get; } = System.Array.Empty<byte>();
-		public string text => System.Text.Encoding.UTF8.GetString(bytes);
-		public bool isDone => true;
 		public override bool keepWaiting => false;
 	}
 }

@@ -5,19 +5,16 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public struct Scene
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded => IsValid();
-		public bool IsValid() => !string.IsNullOrEmpty(name);
 	}
 
 	public static class SceneManager
 	{
-		public static int sceneCountInBuildSettings => Engine.Scenes.Count;
 
 		public static Scene GetActiveScene() => new Scene
 		{
@@ -26,10 +23,6 @@ namespace UnityEngine.SceneManagement
 		};
 
 		public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName, null);
-
-		public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.LoadScene(sceneName, null);
-
-		public static void LoadScene(int sceneBuildIndex) => Engine.LoadScene(NameOf(sceneBuildIndex), null);
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
@@ -40,8 +33,5 @@ namespace UnityEngine.SceneManagement
 			return operation;
 		}
 
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex));
-
-		private static string NameOf(int index) => index >= 0 && index < Engine.Scenes.Count ? Engine.Scenes[index].name : "";
 	}
 }

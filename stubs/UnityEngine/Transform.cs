@@ -101,24 +101,6 @@ namespace UnityEngine
 
 		private static float Divide(float a, float b) => b == 0f ? a : a / b;
 
-		public int GetSiblingIndex() => _parent != null ? _parent._children.IndexOf(this) : 0;
-
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent == null) return;
-			_parent._children.Remove(this);
-			_parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
-		}
-
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in _children.ToArray()) child.SetParent(null, true);
-		}
-
 		public bool IsChildOf(Transform parent)
 		{
 			for (Transform t = this; t != null; t = t._parent)
@@ -140,15 +122,11 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string name) => Find(name);
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, point);
 			return _parent != null ? _parent.TransformPoint(p) : p;
 		}
-
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
@@ -157,26 +135,12 @@ namespace UnityEngine
 			return new Vector3(Divide(p.x, _localScale.x), Divide(p.y, _localScale.y), Divide(p.z, _localScale.z));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-		public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-
-		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-		public Vector3 TransformVector(Vector3 vector) => TransformPoint(vector) - TransformPoint(Vector3.zero);
-
-		public Vector3 InverseTransformVector(Vector3 vector) => InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
 
 		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
 
 		public void Translate(Vector3 translation, Space relativeTo) =>
 			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-
-		public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
 
 		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
@@ -189,25 +153,5 @@ namespace UnityEngine
 
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
 
-		public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
-
-		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-
-		public void LookAt(Transform target) => LookAt(target.position);
 	}
 }

@@ -18,9 +18,6 @@ namespace UnityEngine.Events
 		private List<UnityAction> _listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) => _listeners.Add(call);
-		public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-		public void RemoveAllListeners() => _listeners.Clear();
-		public int GetPersistentEventCount() => _listeners.Count;
 
 		public void Invoke()
 		{
@@ -34,8 +31,6 @@ namespace UnityEngine.Events
 		private List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
-		public void RemoveAllListeners() => _listeners.Clear();
 
 		public void Invoke(T0 arg0)
 		{
@@ -46,7 +41,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
@@ -56,8 +51,6 @@ namespace UnityEngine
 		private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
 		private Vector2 _sizeDelta = new Vector2(100f, 100f);
 		private Vector2 _pivot = new Vector2(0.5f, 0.5f);
-
-		public enum Axis { Horizontal, Vertical }
 
 		private Canvas RootCanvas => GetComponent<Canvas>() is Canvas c && c.isRootCanvas ? c : null;
 
@@ -95,12 +88,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 anchoredPosition3D
-		{
-			get => new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z);
-			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-		}
-
 		public Rect rect
 		{
 			get
@@ -108,35 +95,6 @@ namespace UnityEngine
 				Vector2 size = RootCanvas != null ? new Vector2(Screen.width, Screen.height) : _sizeDelta + Vector2.Scale(_anchorMax - _anchorMin, ParentRect.size);
 				return new Rect(-Vector2.Scale(_pivot, size), size);
 			}
-		}
-
-		public Vector2 offsetMin
-		{
-			get => anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
-			set
-			{
-				Vector2 offset = value - offsetMin;
-				_sizeDelta -= offset;
-				anchoredPosition += Vector2.Scale(offset, Vector2.one - _pivot);
-			}
-		}
-
-		public Vector2 offsetMax
-		{
-			get => anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot);
-			set
-			{
-				Vector2 offset = value - offsetMax;
-				_sizeDelta += offset;
-				anchoredPosition += Vector2.Scale(offset, _pivot);
-			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 s = _sizeDelta;
-			s[(int)axis] = size - ParentRect.size[(int)axis] * (_anchorMax[(int)axis] - _anchorMin[(int)axis]);
-			_sizeDelta = s;
 		}
 
 		public void GetWorldCorners(Vector3[] fourCornersArray)
@@ -157,24 +115,9 @@ namespace UnityEngine
 		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
 		public float scaleFactor { get; set; } = 1f;
-		public float planeDistance { get; set; } = 100f;
-		public bool pixelPerfect { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (Transform t = transform.parent; t != null; t = t.parent)
-					if (t.GetComponent<Canvas>() is Canvas c) root = c;
-				return root;
-			}
-		}
 
 		/// <summary>Places each root canvas over the screen, as Unity drives a screen-space canvas.</summary>
 		internal static void Layout()
@@ -188,7 +131,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void ForceUpdateCanvases() => Layout();
 	}
 
 	public class CanvasGroup : Behaviour
@@ -199,11 +141,6 @@ namespace UnityEngine
 		public bool ignoreParentGroups { get; set; }
 	}
 
-	public class CanvasRenderer : Component
-	{
-		public float GetAlpha() => 1f;
-		public void SetAlpha(float alpha) { }
-	}
 }
 
 namespace UnityEngine.UI
@@ -214,67 +151,32 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get => m_Color; set => m_Color = value; }
 		public bool raycastTarget { get; set; } = true;
-		public virtual Material material { get; set; }
 		public RectTransform rectTransform => transform as RectTransform;
-		public Canvas canvas => GetComponentInParent<Canvas>();
-		public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
 
-		public virtual void SetAllDirty() { }
 		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
-		public virtual void SetNativeSize() { }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
-		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = targetColor;
 	}
 
 	public class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 		public Sprite sprite { get; set; }
-		public Sprite overrideSprite { get => _overrideSprite ?? sprite; set => _overrideSprite = value; }
-		private Sprite _overrideSprite;
-		public Type type { get; set; }
-		public FillMethod fillMethod { get; set; }
-		public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
-		private float _fillAmount = 1f;
-		public bool preserveAspect { get; set; }
-		public bool fillClockwise { get; set; } = true;
-		public int fillOrigin { get; set; }
 	}
-
-	public class RawImage : MaskableGraphic
-	{
-		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-	}
-
-	public class Font : Object { }
 
 	public class Text : MaskableGraphic
 	{
 		public virtual string text { get; set; } = "";
-		public Font font { get; set; }
 		public int fontSize { get; set; } = 14;
 		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
-		public bool resizeTextForBestFit { get; set; }
-		public float lineSpacing { get; set; } = 1f;
-		public float preferredWidth => text.Length * fontSize * 0.5f;
-		public float preferredHeight => fontSize * 1.2f * (text.Count(c => c == '\n') + 1);
 	}
 
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
 		public bool interactable { get; set; } = true;
 		public Graphic targetGraphic { get; set; }
-		public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
 
 		public virtual bool IsInteractable()
 		{
@@ -289,8 +191,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
-		public virtual void OnPointerEnter(PointerEventData eventData) { }
-		public virtual void OnPointerExit(PointerEventData eventData) { }
 		public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
 	}
 
@@ -365,31 +265,6 @@ namespace UnityEngine.UI
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => eventData.useDragThreshold = false;
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
-	{
-		[Serializable]
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		private bool _isOn;
-		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-
-		public bool isOn
-		{
-			get => _isOn;
-			set
-			{
-				if (_isOn == value) return;
-				_isOn = value;
-				onValueChanged.Invoke(value);
-			}
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (IsActive() && IsInteractable()) isOn = !isOn;
-		}
-	}
-
 	public class InputField : Selectable, IPointerClickHandler
 	{
 		[Serializable]
@@ -413,8 +288,6 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(_text);
 			}
 		}
-
-		public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
@@ -442,7 +315,6 @@ namespace UnityEngine.UI
 		public RectTransform viewport { get; set; }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
-		public bool inertia { get; set; } = true;
 		public Vector2 velocity { get; set; }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
@@ -478,8 +350,6 @@ namespace UnityEngine.UI
 			onValueChanged.Invoke(normalizedPosition);
 		}
 
-		public void StopMovement() => velocity = Vector2.zero;
-
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => velocity = Vector2.zero;
 
 		public virtual void OnBeginDrag(PointerEventData eventData)
@@ -506,13 +376,7 @@ namespace UnityEngine.UI
 	public struct UIVertex
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public Vector4 tangent;
-		public Color32 color;
-		public Vector2 uv0;
-		public Vector2 uv1;
 
-		public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f) };
 	}
 
 	public class VertexHelper
@@ -520,14 +384,7 @@ namespace UnityEngine.UI
 		private readonly List<UIVertex> _vertices = new List<UIVertex>();
 		private readonly List<int> _indices = new List<int>();
 
-		public int currentVertCount => _vertices.Count;
-		public int currentIndexCount => _indices.Count;
-
 		public void Clear() { _vertices.Clear(); _indices.Clear(); }
-		public void AddVert(UIVertex v) => _vertices.Add(v);
-		public void AddTriangle(int idx0, int idx1, int idx2) { _indices.Add(idx0); _indices.Add(idx1); _indices.Add(idx2); }
-		public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = _vertices[i];
-		public void SetUIVertex(UIVertex vertex, int i) => _vertices[i] = vertex;
 
 		public void GetUIVertexStream(List<UIVertex> stream)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Vector2, Vector3 and Vector4 with Unity's semantics.
+// Stand-in for the Unity engine (UnityEngine): Vector2 and Vector3 with Unity's semantics.
 using System;
 
 namespace UnityEngine
@@ -20,9 +20,6 @@ namespace UnityEngine
 		public static Vector2 zero => new Vector2(0f, 0f);
 		public static Vector2 one => new Vector2(1f, 1f);
 		public static Vector2 up => new Vector2(0f, 1f);
-		public static Vector2 down => new Vector2(0f, -1f);
-		public static Vector2 left => new Vector2(-1f, 0f);
-		public static Vector2 right => new Vector2(1f, 0f);
 
 		public float magnitude => Mathf.Sqrt(x * x + y * y);
 		public float sqrMagnitude => x * x + y * y;
@@ -35,16 +32,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void Normalize() => this = normalized;
-		public void Set(float newX, float newY) { x = newX; y = newY; }
-
 		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-		public static float Angle(Vector2 from, Vector2 to)
-		{
-			float d = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-			return d < 1E-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
-		}
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
 		{
@@ -55,15 +44,12 @@ namespace UnityEngine
 		public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal) => -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 		public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 		public static Vector2 ClampMagnitude(Vector2 v, float maxLength) => v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
-		public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y));
-		public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y));
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
@@ -95,8 +81,6 @@ namespace UnityEngine
 		public static Vector3 zero => new Vector3(0f, 0f, 0f);
 		public static Vector3 one => new Vector3(1f, 1f, 1f);
 		public static Vector3 up => new Vector3(0f, 1f, 0f);
-		public static Vector3 down => new Vector3(0f, -1f, 0f);
-		public static Vector3 left => new Vector3(-1f, 0f, 0f);
 		public static Vector3 right => new Vector3(1f, 0f, 0f);
 		public static Vector3 forward => new Vector3(0f, 0f, 1f);
 		public static Vector3 back => new Vector3(0f, 0f, -1f);
@@ -112,19 +96,10 @@ namespace UnityEngine
 			}
 		}
 
-		public void Normalize() => this = normalized;
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
-
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-		public static float Angle(Vector3 from, Vector3 to)
-		{
-			float d = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-			return d < 1E-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
-		}
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
 		{
 			t = Mathf.Clamp01(t);
@@ -145,13 +120,6 @@ namespace UnityEngine
 			return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
 		}
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public static Vector3 Project(Vector3 v, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			return sqr < Mathf.Epsilon ? zero : onNormal * Dot(v, onNormal) / sqr;
-		}
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) => -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-		public static Vector3 ClampMagnitude(Vector3 v, float maxLength) => v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
 		public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
 		public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
 
@@ -168,33 +136,5 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Vector3 v && Equals(v);
 		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
 		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
-	}
-
-	[Serializable]
-	public struct Vector4 : IEquatable<Vector4>
-	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-
-		public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-		public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-		public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-		public static bool operator ==(Vector4 a, Vector4 b) => a.Equals(b);
-		public static bool operator !=(Vector4 a, Vector4 b) => !a.Equals(b);
-		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
-		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-		public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
-		public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
-
-		public bool Equals(Vector4 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-		public override bool Equals(object other) => other is Vector4 v && Equals(v);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
 	}
 }
