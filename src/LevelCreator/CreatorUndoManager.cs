@@ -18,11 +18,6 @@ namespace LevelCreator
 		private readonly List<CreatorUndoObject> _objToAdd = new List<CreatorUndoObject>();
 		private readonly List<CreatorUndoObject> _objToRemove = new List<CreatorUndoObject>();
 
-		public bool CanUndo
-		{
-			get { return _currentStepIndex > 0; }
-		}
-
 		private void Awake()
 		{
 			Instance = this;

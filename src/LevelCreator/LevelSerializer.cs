@@ -29,11 +29,6 @@ namespace LevelCreator
 
 		private LevelCreationData _level;
 
-		public LevelCreationData Level
-		{
-			get { return _level; }
-		}
-
 		private static string LevelFolder
 		{
 			get

@@ -63,22 +63,37 @@ namespace Assets.Scripts.Utilities
         private static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
                 foreach (FieldInfo f in t.GetFields(Fields))
+                {
                     if (!f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    {
                         yield return f;
+                    }
+                }
+            }
         }
 
         private static JsonNode Write(object value, Type declared)
         {
-            if (value == null || value is UnityEngine.Object) return null;
+            if (value == null || value is UnityEngine.Object)
+            {
+                return null;
+            }
             Type type = value.GetType();
             JsonNode node;
             if (type == typeof(string) || type == typeof(bool) || type.IsPrimitive || type == typeof(decimal))
+            {
                 node = JsonValue.Create(Convert.ToString(value, CultureInfo.InvariantCulture));
+            }
             else if (type.IsEnum)
+            {
                 node = JsonValue.Create(Convert.ToInt64(value).ToString(CultureInfo.InvariantCulture));
+            }
             else if (type == typeof(DateTime))
+            {
                 node = JsonValue.Create(((DateTime)value).ToString("o", CultureInfo.InvariantCulture));
+            }
             else if (value is IList list)
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments().FirstOrDefault() ?? typeof(object);
@@ -88,25 +103,44 @@ namespace Assets.Scripts.Utilities
             {
                 var fields = new JsonObject();
                 foreach (FieldInfo f in SerializedFields(type))
+                {
                     fields[f.Name] = Write(f.GetValue(value), f.FieldType);
+                }
                 node = fields;
             }
-            if (type == declared || (Nullable.GetUnderlyingType(declared) == type)) return node;
+            if (type == declared || (Nullable.GetUnderlyingType(declared) == type))
+            {
+                return node;
+            }
             return new JsonObject { ["$type"] = type.AssemblyQualifiedName, ["$value"] = node };
         }
 
         private static object Read(JsonNode node, Type type)
         {
-            if (node == null) return null;
+            if (node == null)
+            {
+                return null;
+            }
             if (node is JsonObject typed && typed.ContainsKey("$type"))
+            {
                 return Read(typed["$value"], Type.GetType((string)typed["$type"], true));
+            }
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (node is JsonValue)
             {
                 string text = (string)node;
-                if (type == typeof(string)) return text;
-                if (type.IsEnum) return Enum.ToObject(type, long.Parse(text, CultureInfo.InvariantCulture));
-                if (type == typeof(DateTime)) return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                if (type == typeof(string))
+                {
+                    return text;
+                }
+                if (type.IsEnum)
+                {
+                    return Enum.ToObject(type, long.Parse(text, CultureInfo.InvariantCulture));
+                }
+                if (type == typeof(DateTime))
+                {
+                    return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+                }
                 return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             }
             if (node is JsonArray array)
@@ -114,19 +148,29 @@ namespace Assets.Scripts.Utilities
                 if (type.IsArray)
                 {
                     Array result = Array.CreateInstance(type.GetElementType(), array.Count);
-                    for (int i = 0; i < array.Count; i++) result.SetValue(Read(array[i], type.GetElementType()), i);
+                    for (int i = 0; i < array.Count; i++)
+                    {
+                        result.SetValue(Read(array[i], type.GetElementType()), i);
+                    }
                     return result;
                 }
                 var list = (IList)Activator.CreateInstance(type);
                 Type element = type.GetGenericArguments().FirstOrDefault() ?? typeof(object);
-                foreach (JsonNode item in array) list.Add(Read(item, element));
+                foreach (JsonNode item in array)
+                {
+                    list.Add(Read(item, element));
+                }
                 return list;
             }
             object obj = RuntimeHelpers.GetUninitializedObject(type);
             var members = (JsonObject)node;
             foreach (FieldInfo f in SerializedFields(type))
+            {
                 if (members.TryGetPropertyValue(f.Name, out JsonNode fieldNode))
+                {
                     f.SetValue(obj, Read(fieldNode, f.FieldType));
+                }
+            }
             return obj;
         }
     }
