@@ -64,12 +64,11 @@ namespace Host
 		}
 
 		/// <summary>Drags a world object by an offset in world units, as pulling back a blob.</summary>
-		public static void Drag(string name, Vector2 worldOffset, float seconds = 1f)
-		{
-			GameObject go = Find(name) ?? throw new ArgumentException("Nothing is named " + name);
-			Vector2 from = EngineHost.ScreenPointOf(go);
-			Drag(from, ScreenPointOf((Vector2)go.transform.position + worldOffset), seconds);
-		}
+		public static void Drag(string name, Vector2 worldOffset, float seconds = 1f) =>
+			Drag(Find(name) ?? throw new ArgumentException("Nothing is named " + name), worldOffset, seconds);
+
+		public static void Drag(GameObject go, Vector2 worldOffset, float seconds = 1f) =>
+			Drag(EngineHost.ScreenPointOf(go), ScreenPointOf((Vector2)go.transform.position + worldOffset), seconds);
 
 		public static void Type(string text) => EngineHost.Type(text);
 

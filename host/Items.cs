@@ -91,7 +91,7 @@ namespace Host
 			return stream;
 		}
 
-		/// <summary>A track of two anchors, as the rope: its line segments on the layer and tag given.</summary>
+		/// <summary>A track of two anchors (a rope, wall, path or conveyor): its line segments on the layer and tag given.</summary>
 		private static void Track(GameObject track, GroupType type, string line, string layer, string tag)
 		{
 			BaseGroup group = track.GetComponent<BaseGroup>() ?? track.AddComponent<BaseGroup>();

@@ -170,27 +170,7 @@ namespace Host
 			});
 		});
 
-		private static void RopePrefab(GameObject rope)
-		{
-			BaseGroup group = rope.AddComponent<BaseGroup>();
-			group.groupType = GroupType.Rope;
-			group.lineType = LineTypes.Straight;
-			group.contentParent = New("Content", rope.transform).transform;
-			group.linePrefab = Prefab("RopeLine", line =>
-			{
-				LineRenderer renderer = line.AddComponent<LineRenderer>();
-				renderer.sharedMaterial = Mat("Rope");
-				OnLayer(line.AddComponent<EdgeCollider2D>(), "Ropes", "Ropes");
-			});
-			foreach (float x in new[] { -2f, 2f })
-			{
-				GameObject anchor = New("Anchor", rope.transform);
-				anchor.transform.localPosition = new Vector3(x, 0f, 0f);
-				BaseAnchor a = anchor.AddComponent<BaseAnchor>();
-				anchor.AddComponent<SpriteRenderer>().sprite = BlankSprite;
-				group.anchors.Add(a);
-			}
-		}
+		private static void RopePrefab(GameObject rope) => Track(rope, GroupType.Rope, "RopeLine", "Ropes", "Ropes");
 
 		private static void WallPrefab(GameObject wall)
 		{
@@ -231,8 +211,7 @@ namespace Host
 		private static void AreaPrefab(GameObject area)
 		{
 			Area a = area.AddComponent<Area>();
-			a.backgrounds = System.Enum.GetNames(typeof(AreaTypes)).Select(name => Sprite.Create(BlankTexture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 64f)).ToArray();
-			for (int i = 0; i < a.backgrounds.Length; i++) a.backgrounds[i].name = ((AreaTypes)i).ToString();
+			a.backgrounds = System.Enum.GetNames(typeof(AreaTypes)).Select(Blank).ToArray();
 			a.background = WorldSprite("AreaBackground", area.transform, new Vector3(0f, 0f, 30f), new Vector2(19.2f, 10.8f), Color.gray);
 			a.background.sprite = a.backgrounds[0];
 			GameObject playArea = New("PlayArea", area.transform);

@@ -31,9 +31,15 @@ public class CreatorTests : IDisposable
 		Facebook.Unity.FB.LogOut();
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ID", facebookId);
 		GameHost.Start(_data);
+		OpenCreator(username);
+	}
+
+	/// <summary>Taps Create on the title screen and, in the creator menu, takes a creator name.</summary>
+	internal static void OpenCreator(string username)
+	{
 		GameHost.Tap("Create");
 		GameHost.Wait(2f);
-		Assert.Equal("LevelCreatorMenu", SceneManager.GetActiveScene().name);
+		Assert.Equal("LevelCreatorMenu", Scene);
 		GameHost.Tap("Username");
 		GameHost.Type(username);
 		GameHost.Tap("UsernameOk");
@@ -41,7 +47,7 @@ public class CreatorTests : IDisposable
 		Assert.False(GameHost.Find("UsernamePanel").activeInHierarchy);
 	}
 
-	private static void DragInto(string palette, Vector2 world) =>
+	internal static void DragInto(string palette, Vector2 world) =>
 		GameHost.Drag(GameHost.ScreenPointOf(palette), GameHost.ScreenPointOf(world), 0.5f);
 
 	private static void TapAt(Vector2 world) => GameHost.Tap(GameHost.ScreenPointOf(world));

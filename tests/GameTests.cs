@@ -55,8 +55,7 @@ public class GameTests : IDisposable
 	internal static void Fire(GameObject blob, Vector2 pull)
 	{
 		for (int i = 0; i < 600 && blob.transform.position.x < Scenes.Level1.FireFrom.x - 0.2f; i++) EngineHost.Frame();
-		Vector2 from = EngineHost.ScreenPointOf(blob);
-		GameHost.Drag(from, GameHost.ScreenPointOf((Vector2)blob.transform.position + pull), 0.5f);
+		GameHost.Drag(blob, pull, 0.5f);
 	}
 
 	[Fact]

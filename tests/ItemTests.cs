@@ -29,12 +29,7 @@ public class ItemTests : IDisposable
 		GameHost.Wait(4f);
 		GameHost.Tap("LevelSelectBack");
 		GameHost.Wait(1f);
-		GameHost.Tap("Create");
-		GameHost.Wait(2f);
-		GameHost.Tap("Username");
-		GameHost.Type("alice");
-		GameHost.Tap("UsernameOk");
-		GameHost.Wait(1f);
+		CreatorTests.OpenCreator("alice");
 		GameHost.Tap("NewLevel");
 		GameHost.Wait(3f);
 	}
@@ -55,7 +50,7 @@ public class ItemTests : IDisposable
 			GameHost.Drag(new Vector2(120, 200), new Vector2(120, 600), 0.3f);
 		for (int i = 0; i < 20 && GameHost.ScreenPointOf(entry).y > 1000; i++)
 			GameHost.Drag(new Vector2(120, 600), new Vector2(120, 200), 0.3f);
-		GameHost.Drag(GameHost.ScreenPointOf(entry), GameHost.ScreenPointOf(at), 0.5f);
+		CreatorTests.DragInto(entry, at);
 		GameHost.Wait(1f);
 	}
 
@@ -124,7 +119,7 @@ public class ItemTests : IDisposable
 		// The two walk together: the second is fired as soon as the first has gone.
 		GameObject first = GameHost.Find("Blob"), second = blobs.Single(b => b.gameObject != first).gameObject;
 		GameTests.Fire(first, WallPull);
-		GameHost.Drag(EngineHost.ScreenPointOf(second), GameHost.ScreenPointOf((Vector2)second.transform.position + WallPull), 0.5f);
+		GameHost.Drag(second, WallPull, 0.5f);
 		Assert.True(Within(() => blobs.All(b => !b.gameObject.activeSelf)));
 		Assert.True(Within(() => blobs.Count(b => b.gameObject.activeSelf && !b.IsDormant) == 2));
 		Assert.All(blobs, b => Assert.Equal(BlobColor.Purple, b.CurrentColor));
