@@ -124,7 +124,15 @@ public class GameTests : IDisposable
 	[Fact]
 	public void NextAfterAWinPlaysTheNextLevelWithItsTutorialAndTheGameOverIsReported()
 	{
-		WinLevelOne();
+		GameHost.Tap("Play");
+		GameHost.Wait(8f);
+		GameHost.Tap("Level_001");
+		GameHost.Wait(10f);
+		GameHost.Drag("Blob", Scenes.Level1.GoalPull, 0.5f);
+		for (int i = 0; i < 600 && !Shown("Next"); i++) EngineHost.Frame();
+		GameHost.Tap("Next");
+		Assert.True(Shown("Next"));
+		GameHost.Wait(2f);
 		Assert.Single(UnityEngine.Analytics.Analytics.sent, e => e.name == "LevelComplete" && (string)e.data["levelId"] == "Level_001" && (bool)e.data["won"]);
 
 		GameHost.Tap("Next");

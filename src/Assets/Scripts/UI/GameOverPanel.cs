@@ -96,20 +96,30 @@ namespace Assets.Scripts.UI
 
         private void OnNext(string arg)
         {
-            gameObject.SetActive(false);
-            Manager.LevelManager.GoNext();
+            Take(Manager.LevelManager.GoNext);
         }
 
         private void OnRetry(string arg)
         {
-            gameObject.SetActive(false);
-            Manager.LevelManager.OnRetryClick();
+            Take(Manager.LevelManager.OnRetryClick);
         }
 
         private void OnMenu(string arg)
         {
-            gameObject.SetActive(false);
-            Manager.LevelManager.GoMenu();
+            Take(Manager.LevelManager.GoMenu);
+        }
+
+        /// <summary>
+        /// Hides the card only when the level manager takes the tap: it refuses one while it
+        /// performs an action, such as the poster's curl, and the card then stays for the next.
+        /// </summary>
+        private void Take(System.Action action)
+        {
+            if (!Manager.LevelManager.IsPerformingAction)
+            {
+                action();
+                gameObject.SetActive(!Manager.LevelManager.IsPerformingAction);
+            }
         }
 
         private void OnReplay(string arg)
