@@ -34,12 +34,15 @@ public class CreatorTests : IDisposable
 		OpenCreator(username);
 	}
 
-	/// <summary>Taps Create on the title screen and, in the creator menu, takes a creator name.</summary>
+	/// <summary>Taps Create on the title screen and, in the creator menu, takes a creator name once an empty one is refused.</summary>
 	internal static void OpenCreator(string username)
 	{
 		GameHost.Tap("Create");
 		GameHost.Wait(2f);
 		Assert.Equal("LevelCreatorMenu", Scene);
+		GameHost.Tap("UsernameOk");
+		GameHost.Wait(1f);
+		Assert.True(GameHost.Find("UsernamePanel").activeInHierarchy);
 		GameHost.Tap("Username");
 		GameHost.Type(username);
 		GameHost.Tap("UsernameOk");
