@@ -10,6 +10,7 @@ using Assets.Scripts.Items;
 using Assets.Scripts.Items.Obstacles;
 using Assets.Scripts.Items.Portals;
 using Assets.Scripts.Misc;
+using Assets.Scripts.Splats;
 using UnityEngine;
 using static Host.Build;
 
@@ -207,7 +208,11 @@ namespace Host
 			if (portals[1] is PipePortal exit) exit.exitSpeed = 6f;
 		}
 
-		/// <summary>A spinning blade of two or four arms; a triggered one turns a quarter each shot.</summary>
+		/// <summary>
+		/// A spinning blade of two or four arms from the hub; a triggered one turns a quarter each
+		/// shot. Each arm is three units long at 0.4 scale, its last third the tip that a hit
+		/// stains apart from the blade.
+		/// </summary>
 		private static void SpikePrefab(GameObject item, int blades, float rotationPerFire)
 		{
 			item.AddComponent<SpriteRenderer>().sprite = BlankSprite;
@@ -216,9 +221,18 @@ namespace Host
 			spike.rotationParent = New("Blades", item.transform).transform;
 			for (int i = 0; i < blades; i++)
 			{
-				GameObject blade = Part("Blade" + (i + 1), spike.rotationParent, Vector2.zero, new Vector2(2.4f, 0.3f));
-				blade.transform.localEulerAngles = new Vector3(0f, 0f, 180f / blades * i);
-				Box<BoxCollider2D>(blade, "DeathObstacle", "DeathObstacle");
+				GameObject blade = New("Blade" + (i + 1), spike.rotationParent);
+				blade.transform.localEulerAngles = new Vector3(0f, 0f, 360f / blades * i);
+				blade.transform.localScale = new Vector3(0.4f, 0.4f, 1f);
+				Part("Arm", blade.transform, new Vector2(1.5f, 0f), new Vector2(3f, 0.75f));
+				BoxCollider2D box = Box<BoxCollider2D>(blade, "DeathObstacle", "DeathObstacle");
+				box.size = new Vector2(3f, 0.75f);
+				box.offset = new Vector2(1.5f, 0f);
+				SpikeSplats splats = blade.AddComponent<SpikeSplats>();
+				splats.bladeSplat = Part("BladeSplat", blade.transform, new Vector2(1f, 0f), new Vector2(2f, 0.75f)).GetComponent<SpriteRenderer>();
+				splats.tipSplat = Part("TipSplat", blade.transform, new Vector2(2.5f, 0f), new Vector2(1f, 0.75f)).GetComponent<SpriteRenderer>();
+				splats.bladeSplat.gameObject.SetActive(false);
+				splats.tipSplat.gameObject.SetActive(false);
 			}
 		}
 

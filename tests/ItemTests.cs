@@ -7,6 +7,7 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.Groups;
 using Assets.Scripts.Items;
 using Assets.Scripts.Items.Obstacles;
+using Assets.Scripts.Splats;
 using Host;
 using LevelCreator;
 using UnityEngine;
@@ -145,12 +146,28 @@ public class ItemTests : IDisposable
 	}
 
 	[Fact]
-	public void ASpinningBladeKillsABlob()
+	public void ASpinningBladeKillsABlobThatStainsItsArm()
 	{
 		Place("Spike", new Vector2(1f, -1f));
 		BaseBlob blob = TestAndFire(WallPull);
 		Assert.True(Within(() => !blob.gameObject.activeSelf));
 		Assert.True(blob.transform.position.x < 1f);
+		Color red = blob.CurrentColor.GetColor();
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<SpikeSplats>(), s =>
+			s.bladeSplat.gameObject.activeSelf && s.bladeSplat.color == red || s.tipSplat.gameObject.activeSelf && s.tipSplat.color == red);
+	}
+
+	[Fact]
+	public void ATriggeredTwoArmedBladeSetUprightTurnsFlatAtTheShotAndLetsTheBlobPass()
+	{
+		Place("Spike", new Vector2(1f, -2.2f));
+		GameHost.Tap("SwitchTo2BladeTriggered");
+		GameHost.Tap("Rotate");
+		GameHost.Wait(1f);
+		SetSlider("RotationSlider", 0.25f);
+		BaseBlob blob = TestAndFire(WallPull);
+		Assert.True(Within(() => blob.transform.position.x > 3f));
+		Assert.True(blob.gameObject.activeSelf);
 	}
 
 	[Fact]
