@@ -179,8 +179,11 @@ public class ItemTests : IDisposable
 
 		Place("Path", new Vector2(1f, -1f));
 		Place("Saw", new Vector2(3f, -1f));
-		BaseBlob blob = TestAndFire(WallPull);
+		GameHost.Wait(2f);
 		Saw saw = UnityEngine.Object.FindObjectOfType<Saw>();
+		Assert.Equal(3f, saw.transform.position.x, 2);
+		BaseBlob blob = TestAndFire(WallPull);
+		saw = UnityEngine.Object.FindObjectOfType<Saw>();
 		float start = saw.transform.position.x;
 		Assert.True(Within(() => !blob.gameObject.activeSelf));
 		Assert.NotEqual(start, saw.transform.position.x);

@@ -1,5 +1,6 @@
 using Assets.Scripts.Enums;
 using Assets.Scripts.Groups;
+using LevelCreator;
 using UnityEngine;
 
 namespace Assets.Scripts.Items.Obstacles
@@ -22,7 +23,8 @@ namespace Assets.Scripts.Items.Obstacles
         {
             bool spinning = activated && (!IsTriggered || TotalRotation > 0f);
             base.Update();
-            if (spinning && trackToFollow && trackToFollow.anchors.Count > 1)
+            // It travels only in play: in the level creator it stays where it is placed.
+            if (spinning && trackToFollow && trackToFollow.anchors.Count > 1 && !LevelCreatorManager.Instance)
             {
                 Move();
             }
