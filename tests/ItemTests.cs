@@ -351,13 +351,13 @@ public class ItemTests : IDisposable
 	}
 
 	[Fact]
-	public void ATracksLoopClosesAndAPathsEndsOpenAndTheLevelKeepsThem()
+	public void ATracksLoopClosesAndAPathsRightEndOpensAndTheLevelKeepsThemWhenThePathIsSelectedAgain()
 	{
 		Place("Rope", new Vector2(0f, 2f));
 		GameHost.Tap("AddAnchor");
 		GameHost.Tap("CloseLoop");
 		Place("Path", new Vector2(0f, -3f));
-		GameHost.Tap("SetAllOpen");
+		GameHost.Tap("SetRightOpen");
 
 		for (int pass = 0; pass < 2; pass++)
 		{
@@ -365,9 +365,14 @@ public class ItemTests : IDisposable
 			BaseGroup rope = groups.Single(g => g.groupType == GroupType.Rope), path = groups.Single(g => g.groupType == GroupType.Path);
 			Assert.Equal(3, rope.anchors.Count);
 			Assert.True(rope.closed);
-			Assert.True(path.anchors.First().canFallOff);
+			Assert.False(path.anchors.First().canFallOff);
 			Assert.True(path.anchors.Last().canFallOff);
-			if (pass == 0) CreatorTests.TestAndEdit();
+			if (pass == 0)
+			{
+				CreatorTests.TestAndEdit();
+				GameHost.Tap(GameHost.ScreenPointOf(new Vector2(0f, -3f)));
+				Assert.Equal(GroupType.Path, LevelCreatorManager.Instance.SelectedGroup.BaseGroup.groupType);
+			}
 		}
 	}
 }

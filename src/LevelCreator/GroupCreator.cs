@@ -109,9 +109,11 @@ namespace LevelCreator
 		/// </summary>
 		public void UpdateGroupData()
 		{
-			// Path ends are closed when their end anchors cannot be fallen off.
+			// Path ends are closed when their end anchors cannot be fallen off. The right end is
+			// read first, as the left setter rewrites both ends.
+			bool closedRight = !_baseGroup.anchors[_baseGroup.anchors.Count - 1].canFallOff;
 			PathClosedLeft = !_baseGroup.anchors[0].canFallOff;
-			PathClosedRight = !_baseGroup.anchors[_baseGroup.anchors.Count - 1].canFallOff;
+			PathClosedRight = closedRight;
 		}
 
 		/// <summary>
