@@ -298,8 +298,11 @@ public class ItemTests : IDisposable
 	{
 		Place("Spike", new Vector2(2f, 2f));
 		GameHost.Tap("SwitchTo2BladeTriggered");
+		GameHost.Tap("ChangeRotationAmount");
+		GameHost.Wait(1f);
 		GameHost.Tap("ChangeSpinSpeed");
 		GameHost.Wait(1f);
+		Assert.False(GameHost.Find("subPanelRotateAmount").activeSelf);
 		SetSlider("SpeedSlider", 0.9f);
 		Place("Path", new Vector2(0f, -2f));
 		Place("Saw", new Vector2(2f, -2f));

@@ -355,8 +355,15 @@ namespace LevelCreator
 
 		#region Panels
 
+		/// <summary>
+		/// Opens one sub-panel; the others, which open at the same place, are hidden.
+		/// </summary>
 		public void ShowSubPanel(string panelName, bool bounce)
 		{
+			foreach (SubPanel panel in subPanels.Where(p => !p.panelName.Equals(panelName)))
+			{
+				panel.Hide();
+			}
 			subPanels.First(p => p.panelName.Equals(panelName)).Show(bounce);
 		}
 
