@@ -60,7 +60,6 @@ namespace Amazon.Runtime
 
 	public class AmazonServiceResult<TRequest, TResponse>
 	{
-		public TRequest Request { get; internal set; }
 		public TResponse Response { get; internal set; }
 		public Exception Exception { get; internal set; }
 	}

@@ -27,9 +27,9 @@ namespace Amazon.S3
 
 		private static string PathOf(string bucket, string key) => Path.Combine(Storage.Folder("s3", Storage.FileName(bucket)), Storage.FileName(key));
 
-		private static void Run<TRequest, TResponse>(TRequest request, Func<TResponse> work, AmazonServiceCallback<TRequest, TResponse> callback)
+		private static void Run<TRequest, TResponse>(Func<TResponse> work, AmazonServiceCallback<TRequest, TResponse> callback)
 		{
-			var result = new AmazonServiceResult<TRequest, TResponse> { Request = request };
+			var result = new AmazonServiceResult<TRequest, TResponse>();
 			Storage.Answer(() =>
 			{
 				try { result.Response = work(); }
@@ -38,46 +38,38 @@ namespace Amazon.S3
 		}
 
 		public void GetObjectAsync(string bucketName, string key, AmazonServiceCallback<GetObjectRequest, GetObjectResponse> callback, AsyncOptions options = null) =>
-			Run(new GetObjectRequest { BucketName = bucketName, Key = key }, () =>
+			Run(() =>
 			{
 				string path = PathOf(bucketName, key);
 				if (!File.Exists(path)) throw new AmazonS3Exception("The specified key does not exist.");
-				return new GetObjectResponse { BucketName = bucketName, Key = key, ResponseStream = new MemoryStream(File.ReadAllBytes(path)) };
+				return new GetObjectResponse { ResponseStream = new MemoryStream(File.ReadAllBytes(path)) };
 			}, callback);
 
 		public void PostObjectAsync(PostObjectRequest request, AmazonServiceCallback<PostObjectRequest, PostObjectResponse> callback, AsyncOptions options = null) =>
-			Run(request, () =>
+			Run(() =>
 			{
 				using (var file = File.Create(PathOf(request.Bucket, request.Key))) request.InputStream.CopyTo(file);
 				return new PostObjectResponse { HttpStatusCode = HttpStatusCode.NoContent };
 			}, callback);
 
 		public void DeleteObjectsAsync(DeleteObjectsRequest request, AmazonServiceCallback<DeleteObjectsRequest, DeleteObjectsResponse> callback, AsyncOptions options = null) =>
-			Run(request, () =>
+			Run(() =>
 			{
-				var response = new DeleteObjectsResponse();
 				foreach (KeyVersion key in request.Objects)
 				{
 					File.Delete(PathOf(request.BucketName, key.Key));
-					response.DeletedObjects.Add(key.Key);
 				}
-				return response;
+				return new DeleteObjectsResponse();
 			}, callback);
 	}
 }
 
 namespace Amazon.S3.Model
 {
-	public class GetObjectRequest
-	{
-		public string BucketName { get; set; }
-		public string Key { get; set; }
-	}
+	public class GetObjectRequest { }
 
 	public class GetObjectResponse : AmazonWebServiceResponse
 	{
-		public string BucketName { get; internal set; }
-		public string Key { get; internal set; }
 		public Stream ResponseStream { get; internal set; }
 	}
 
@@ -102,8 +94,5 @@ namespace Amazon.S3.Model
 		public List<KeyVersion> Objects { get; set; } = new List<KeyVersion>();
 	}
 
-	public class DeleteObjectsResponse : AmazonWebServiceResponse
-	{
-		public List<string> DeletedObjects { get; } = new List<string>();
-	}
+	public class DeleteObjectsResponse : AmazonWebServiceResponse { }
 }

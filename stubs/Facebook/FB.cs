@@ -26,10 +26,7 @@ namespace Facebook.Unity
 	internal class Result : ILoginResult, IGraphResult, IShareResult
 	{
 		public string Error { get; set; }
-		public bool Cancelled { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-		public AccessToken AccessToken { get; set; }
-		public string PostId { get; set; }
 	}
 
 	public class AccessToken
@@ -37,7 +34,6 @@ namespace Facebook.Unity
 		public static AccessToken CurrentAccessToken { get; internal set; }
 		public string TokenString { get; internal set; }
 		public string UserId { get; internal set; }
-		public IEnumerable<string> Permissions { get; internal set; }
 	}
 
 	public static class FB
@@ -62,11 +58,9 @@ namespace Facebook.Unity
 		{
 			string id = Environment.GetEnvironmentVariable("GAME_FACEBOOK_ID");
 			var result = new Result();
-			if (string.IsNullOrEmpty(id)) result.Cancelled = true;
-			else
+			if (!string.IsNullOrEmpty(id))
 			{
-				AccessToken.CurrentAccessToken = new AccessToken { UserId = id, TokenString = "local-token-" + id, Permissions = permissions };
-				result.AccessToken = AccessToken.CurrentAccessToken;
+				AccessToken.CurrentAccessToken = new AccessToken { UserId = id, TokenString = "local-token-" + id };
 				result.ResultDictionary["user_id"] = id;
 			}
 			callback?.Invoke(result);
@@ -90,12 +84,12 @@ namespace Facebook.Unity
 		{
 			if (!IsLoggedIn)
 			{
-				callback?.Invoke(new Result { Cancelled = true });
+				callback?.Invoke(new Result());
 				return;
 			}
 			shares.Add((linkName, linkCaption, linkDescription));
 			UnityEngine.Debug.Log($"Facebook post by {AccessToken.CurrentAccessToken.UserId}: {linkName} - {linkCaption} - {linkDescription} ({link})");
-			callback?.Invoke(new Result { PostId = "local-post-" + shares.Count });
+			callback?.Invoke(new Result());
 		}
 	}
 }

@@ -4,18 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok }
-
 	public static class Analytics
 	{
 		/// <summary>The events sent, oldest first.</summary>
 		public static readonly List<(string name, IDictionary<string, object> data)> sent = new List<(string, IDictionary<string, object>)>();
 
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			sent.Add((customEventName, eventData));
 			Debug.Log("Analytics: " + customEventName + (eventData == null ? "" : " " + string.Join(", ", eventData)));
-			return AnalyticsResult.Ok;
 		}
 	}
 }

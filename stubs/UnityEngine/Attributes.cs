@@ -12,15 +12,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class TooltipAttribute : Attribute
 	{
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 
 	public sealed class ExecuteInEditMode : Attribute { }
@@ -31,8 +29,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

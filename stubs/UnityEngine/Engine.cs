@@ -508,12 +508,10 @@ namespace UnityEngine
 				{
 					Time.fixedTime += Time.fixedDeltaTime;
 					Time.deltaTime = Time.fixedDeltaTime;
-					Time.inFixedTimeStep = true;
 					Broadcast("FixedUpdate", true);
 					Physics2D.Step();
 					_fixedStep++;
 					ResumeCoroutines(true, false);
-					Time.inFixedTimeStep = false;
 				}
 				Time.deltaTime = scaled;
 				RunStarts();

@@ -91,7 +91,7 @@ namespace UnityEngine
 			var parts = new List<string>();
 			if (t.GetComponent<Text>() is Text label && label.enabled) parts.Add($"\"{label.text}\"");
 			if (t.GetComponent<Image>() is Image image && image.enabled && image.sprite != null) parts.Add($"image {image.sprite.name}");
-			if (t.GetComponent<Button>() is Button button && button.enabled) parts.Add(button.IsInteractable() ? "button" : "button (off)");
+			if (t.GetComponent<Button>() is Button button && button.enabled) parts.Add("button");
 			if (t.GetComponent<Slider>() is Slider slider && slider.enabled) parts.Add($"slider {slider.value:0.##}");
 			if (t.GetComponent<InputField>() is InputField input && input.enabled) parts.Add($"input \"{input.text}\"");
 			text.Append(new string(' ', depth * 2)).Append(t.name);

@@ -21,11 +21,8 @@ namespace UnityEngine.EventSystems
 
 	public class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
 		protected virtual void OnEnable() { }
 		protected virtual void Start() { }
-		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() => isActiveAndEnabled;
 	}
 
@@ -41,27 +38,17 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
 		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
 		public GameObject pointerDrag { get; set; }
-		public GameObject pointerEnter { get; set; }
 		public bool dragging { get; set; }
 		public bool eligibleForClick { get; set; }
 		public bool useDragThreshold { get; set; } = true;
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public InputButton button { get; set; }
-		public Camera pressEventCamera { get; set; }
-		public Camera enterEventCamera { get; set; }
 	}
 
 	/// <summary>Lets the event system find 2D colliders under a screen point through the camera it sits on.</summary>
-	public class Physics2DRaycaster : MonoBehaviour
-	{
-		public LayerMask eventMask { get; set; } = -1;
-	}
+	public class Physics2DRaycaster : MonoBehaviour { }
 
 	public class EventSystem : UIBehaviour
 	{
@@ -92,7 +79,7 @@ namespace UnityEngine.EventSystems
 			foreach (Canvas canvas in Engine.SceneComponents<Canvas>().Where(c => c.enabled && c.isRootCanvas).OrderByDescending(c => c.sortingOrder))
 			{
 				var graphics = new List<Graphic>();
-				CollectGraphics(canvas.transform, graphics, true);
+				CollectGraphics(canvas.transform, graphics);
 				graphics.Reverse();
 				hits.AddRange(graphics.Where(g => ((RectTransform)g.transform).Contains(screenPoint)).Select(g => g.gameObject));
 			}
@@ -101,7 +88,7 @@ namespace UnityEngine.EventSystems
 			if (raycaster != null && raycaster.enabled)
 			{
 				Vector2 world = camera.ScreenToWorldPoint(screenPoint);
-				hits.AddRange(Physics2D.OverlapPointAll(world, raycaster.eventMask & camera.cullingMask)
+				hits.AddRange(Physics2D.OverlapPointAll(world, ~0)
 					.OrderByDescending(c => c.GetComponent<Renderer>()?.sortingOrder ?? int.MinValue)
 					.ThenBy(c => c.transform.position.z)
 					.Select(c => c.gameObject));
@@ -109,13 +96,11 @@ namespace UnityEngine.EventSystems
 			return hits;
 		}
 
-		private static void CollectGraphics(Transform t, List<Graphic> found, bool blocks)
+		private static void CollectGraphics(Transform t, List<Graphic> found)
 		{
 			if (!t.gameObject.activeInHierarchy) return;
-			if (t.GetComponent<CanvasGroup>() is CanvasGroup group && group.enabled)
-				blocks = group.ignoreParentGroups ? group.blocksRaycasts : blocks && group.blocksRaycasts;
-			if (blocks && t.GetComponent<Graphic>() is Graphic g && g.enabled && g.raycastTarget && t is RectTransform) found.Add(g);
-			foreach (Transform child in t._children.ToArray()) CollectGraphics(child, found, blocks);
+			if (t.GetComponent<Graphic>() is Graphic g && g.enabled && g.raycastTarget && t is RectTransform) found.Add(g);
+			foreach (Transform child in t._children.ToArray()) CollectGraphics(child, found);
 		}
 
 		/// <summary>The first object from go up its parents that has a handler of the given kind.</summary>
@@ -147,18 +132,15 @@ namespace UnityEngine.EventSystems
 		internal void Press(Vector2 screenPoint)
 		{
 			Input.mousePosition = screenPoint;
-			Input._mouseHeld = true;
 			GameObject over = RaycastAll(screenPoint).FirstOrDefault();
 			var data = new PointerEventData(this)
 			{
-				position = screenPoint, pressPosition = screenPoint, eligibleForClick = true, pointerEnter = over,
-				pressEventCamera = Camera.main, enterEventCamera = Camera.main, clickTime = Time.unscaledTime, clickCount = 1
+				position = screenPoint, pressPosition = screenPoint, eligibleForClick = true
 			};
 			_pointer = data;
 			if (over == null) return;
 			GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(data)) ?? GetEventHandler<IPointerClickHandler>(over);
 			data.pointerPress = pressed;
-			data.rawPointerPress = over;
 			data.pointerDrag = GetEventHandler<IDragHandler>(over);
 			Execute<IInitializePotentialDragHandler>(data.pointerDrag, h => h.OnInitializePotentialDrag(data));
 		}
@@ -168,7 +150,6 @@ namespace UnityEngine.EventSystems
 			Input.mousePosition = screenPoint;
 			PointerEventData data = _pointer;
 			if (data == null) return;
-			data.delta = screenPoint - data.position;
 			data.position = screenPoint;
 			if (data.pointerDrag == null) return;
 			if (!data.dragging && (!data.useDragThreshold || (screenPoint - data.pressPosition).sqrMagnitude >= pixelDragThreshold * pixelDragThreshold))
@@ -182,7 +163,6 @@ namespace UnityEngine.EventSystems
 				Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
 				data.eligibleForClick = false;
 				data.pointerPress = null;
-				data.rawPointerPress = null;
 			}
 			Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
 		}
@@ -192,7 +172,6 @@ namespace UnityEngine.EventSystems
 			if (_pointer == null) Press(screenPoint);
 			Move(screenPoint);
 			PointerEventData data = _pointer;
-			Input._mouseHeld = false;
 			GameObject over = RaycastAll(screenPoint).FirstOrDefault();
 			Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
 			GameObject clickHandler = GetEventHandler<IPointerClickHandler>(over);

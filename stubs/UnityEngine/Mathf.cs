@@ -35,8 +35,6 @@ namespace UnityEngine
 		public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 		public static float MoveTowards(float current, float target, float maxDelta) =>
 			Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		public static bool Approximately(float a, float b) =>
-			Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 	}
 
 	public static class Random

@@ -17,20 +17,12 @@ namespace UnityEngine
 		public float startSpeed { get; set; } = 5f;
 		public float startLifetime { get; set; } = 5f;
 		public float duration { get; set; } = 5f;
-		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
-		public EmissionModule emission { get; set; } = new EmissionModule { enabled = true, rateOverTime = 10f };
 
 		/// <summary>Whether the particles collide with the world and send OnParticleCollision.</summary>
 		public bool collides { get; set; } = true;
 
-		public struct EmissionModule
-		{
-			public bool enabled { get; set; }
-			public float rateOverTime { get; set; }
-		}
-
-		public bool isPlaying => !_stopped && (playOnAwake || _startedAt >= 0f && _played) && (loop || Time.time - _startedAt < duration + startLifetime);
+		public bool isPlaying => !_stopped && (playOnAwake || _startedAt >= 0f && _played);
 
 		private bool _played;
 
@@ -48,7 +40,7 @@ namespace UnityEngine
 		{
 			foreach (ParticleSystem ps in Engine.SceneComponents<ParticleSystem>().ToArray())
 			{
-				if (!ps || !ps.isPlaying || !ps.collides || !ps.emission.enabled) continue;
+				if (!ps || !ps.isPlaying || !ps.collides) continue;
 				Vector2 dir = ps.transform.forward;
 				if (dir.magnitude < 0.1f) dir = ps.transform.right;
 				foreach (RaycastHit2D hit in Physics2D.RaycastAll(ps.transform.position, dir, ps.startSpeed * ps.startLifetime))

@@ -23,10 +23,7 @@ namespace UnityEngine
 		public Vector2 velocity { get; set; }
 		public float angularVelocity { get; set; }
 		public float gravityScale { get; set; } = 1f;
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
 		public bool isKinematic { get; set; }
-		public bool simulated { get; set; } = true;
 		public RigidbodyConstraints2D constraints { get; set; }
 
 		public Vector2 position
@@ -49,7 +46,7 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 force, ForceMode2D mode)
 		{
-			if (mode == ForceMode2D.Impulse) velocity += force / mass;
+			if (mode == ForceMode2D.Impulse) velocity += force;
 			else _force += force;
 		}
 
@@ -120,7 +117,6 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size { get; set; } = Vector2.one;
-		public float edgeRadius { get; set; }
 
 		internal override Shape WorldShape()
 		{
@@ -134,8 +130,7 @@ namespace UnityEngine
 					(Vector2)transform.TransformPoint(offset + new Vector2(h.x, h.y)),
 					(Vector2)transform.TransformPoint(offset + new Vector2(-h.x, h.y))
 				},
-				Closed = true,
-				Radius = edgeRadius * ScaleFactor
+				Closed = true
 			};
 		}
 	}
@@ -143,8 +138,6 @@ namespace UnityEngine
 	public class EdgeCollider2D : Collider2D
 	{
 		private Vector2[] _points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-		public float edgeRadius { get; set; }
 
 		public Vector2[] points
 		{
@@ -154,8 +147,7 @@ namespace UnityEngine
 
 		internal override Shape WorldShape() => new Shape
 		{
-			Points = _points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray(),
-			Radius = edgeRadius * ScaleFactor
+			Points = _points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray()
 		};
 	}
 
@@ -163,29 +155,21 @@ namespace UnityEngine
 	{
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody { get; internal set; }
-		public Rigidbody2D otherRigidbody { get; internal set; }
 		public GameObject gameObject => collider != null ? collider.gameObject : null;
 		public Transform transform => collider != null ? collider.transform : null;
 		public ContactPoint2D[] contacts { get; internal set; }
-		public Vector2 relativeVelocity { get; internal set; }
 	}
 
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
-		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public float fraction { get; internal set; }
 		public Vector2 centroid { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
 
@@ -197,8 +181,6 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~(1 << 2);
 
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-		public static bool queriesHitTriggers { get; set; } = true;
-		public static bool queriesStartInColliders { get; set; } = true;
 
 		private static readonly HashSet<(Collider2D, Collider2D)> _ignored = new HashSet<(Collider2D, Collider2D)>();
 		private static readonly Dictionary<(Collider2D, Collider2D), (Vector2 point, Vector2 normal)> _contacts =
@@ -224,8 +206,7 @@ namespace UnityEngine
 		}
 
 		private static IEnumerable<Collider2D> Colliders(int layerMask) =>
-			Engine.SceneComponents<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 &&
-			                                                (queriesHitTriggers || !c.isTrigger));
+			Engine.SceneComponents<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 
 		// ---- queries ----
 
@@ -258,8 +239,8 @@ namespace UnityEngine
 				Shape shape = c.WorldShape();
 				if (dir == Vector2.zero)
 				{
-					if (Geometry.Overlap(shape, new Shape { Points = new[] { origin }, Radius = radius }, out Vector2 p, out Vector2 n))
-						hits.Add(new RaycastHit2D { collider = c, point = origin, normal = n, centroid = origin });
+					if (Geometry.Overlap(shape, new Shape { Points = new[] { origin }, Radius = radius }, out _, out _))
+						hits.Add(new RaycastHit2D { collider = c, point = origin, centroid = origin });
 					continue;
 				}
 				if (Geometry.Cast(shape, origin, dir, radius, out float t, out Vector2 normal) && t <= distance)
@@ -267,9 +248,8 @@ namespace UnityEngine
 					Vector2 centroid = origin + dir * t;
 					hits.Add(new RaycastHit2D
 					{
-						collider = c, distance = t, centroid = centroid, normal = normal,
-						point = centroid - normal * radius,
-						fraction = float.IsInfinity(distance) ? 0f : t / Mathf.Max(distance, 1E-6f)
+						collider = c, distance = t, centroid = centroid,
+						point = centroid - normal * radius
 					});
 				}
 			}
@@ -283,7 +263,6 @@ namespace UnityEngine
 		{
 			trigger = a.isTrigger || b.isTrigger;
 			Rigidbody2D ba = bodyOf[a], bb = bodyOf[b];
-			if ((ba != null && !ba.simulated) || (bb != null && !bb.simulated)) return false;
 			if (ba == null && bb == null) return false;
 			if (ba != null && ba == bb) return false;
 			if (_ignored.Contains(Key(a, b))) return false;
@@ -299,14 +278,11 @@ namespace UnityEngine
 			Dictionary<Collider2D, Rigidbody2D> bodyOf = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
 			foreach (Rigidbody2D body in Engine.SceneComponents<Rigidbody2D>().ToList())
 			{
-				if (!body.simulated) continue;
 				if (body._moveRotation is float angle) { body.rotation = angle; body._moveRotation = null; }
 				if (body._movePosition is Vector2 target) { body.position = target; body._movePosition = null; continue; }
 				if (!body.isKinematic)
 				{
-					Vector2 v = body.velocity + (gravity * body.gravityScale + body._force / body.mass) * dt;
-					v *= 1f / (1f + dt * body.drag);
-					body.velocity = v;
+					body.velocity += (gravity * body.gravityScale + body._force) * dt;
 				}
 				body._force = Vector2.zero;
 				RigidbodyConstraints2D frozen = body.constraints;
@@ -396,12 +372,10 @@ namespace UnityEngine
 			object arg = other;
 			if (!trigger)
 			{
-				Rigidbody2D mine = self.attachedRigidbody, theirs = other.attachedRigidbody;
 				arg = new Collision2D
 				{
-					collider = other, otherCollider = self, rigidbody = theirs, otherRigidbody = mine,
-					contacts = new[] { new ContactPoint2D { point = point, normal = normal, collider = other, otherCollider = self } },
-					relativeVelocity = (theirs != null ? theirs.velocity : Vector2.zero) - (mine != null ? mine.velocity : Vector2.zero)
+					collider = other,
+					contacts = new[] { new ContactPoint2D { point = point, normal = normal } }
 				};
 			}
 			var receivers = new List<GameObject> { self.gameObject };
@@ -539,7 +513,7 @@ namespace UnityEngine
 			float r = s.Radius + radius;
 			distance = float.MaxValue;
 			normal = -dir;
-			if (Inside(s, origin) && Physics2D.queriesStartInColliders)
+			if (Inside(s, origin))
 			{
 				distance = 0f;
 				return true;
@@ -548,7 +522,7 @@ namespace UnityEngine
 			foreach ((Vector2 a, Vector2 b) in Segments(s))
 			{
 				Vector2 nearest = ClosestOnSegment(a, b, origin);
-				if ((nearest - origin).magnitude <= r && Physics2D.queriesStartInColliders)
+				if ((nearest - origin).magnitude <= r)
 				{
 					distance = 0f;
 					normal = -dir;

@@ -253,23 +253,16 @@ namespace UnityEngine
 		private List<Vector3> _positions = new List<Vector3> { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
 		public bool useWorldSpace { get; set; } = true;
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
 		public Color endColor { get; set; } = Color.white;
 
-		public int positionCount
+		public void SetVertexCount(int count)
 		{
-			get => _positions.Count;
-			set
-			{
-				while (_positions.Count < value) _positions.Add(Vector3.zero);
-				if (_positions.Count > value) _positions.RemoveRange(value, _positions.Count - value);
-			}
+			while (_positions.Count < count) _positions.Add(Vector3.zero);
+			if (_positions.Count > count) _positions.RemoveRange(count, _positions.Count - count);
 		}
 
-		public void SetVertexCount(int count) => positionCount = count;
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { }
 		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
 		public void SetPositions(Vector3[] positions) { _positions = positions.ToList(); }
 	}
@@ -322,9 +315,6 @@ namespace UnityEngine
 		public string functionName;
 		public float time;
 		public int intParameter;
-		public float floatParameter;
-		public string stringParameter;
-		public Object objectReferenceParameter;
 	}
 
 	/// <summary>An animator controller: the states the host registers, with their length and events.</summary>
@@ -345,8 +335,6 @@ namespace UnityEngine
 			_states[name] = new State { Length = Mathf.Max(length, 1E-4f), Loop = loop, Next = next, Events = events };
 	}
 
-	public enum AnimatorUpdateMode { Normal, UnscaledTime }
-
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
@@ -356,7 +344,6 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public AnimatorUpdateMode updateMode { get; set; }
 
 		/// <summary>The state playing now, or null.</summary>
 		public string currentState => _stopped ? null : _state;
@@ -388,16 +375,15 @@ namespace UnityEngine
 			if (_stopped || _state == null || !enabled) return;
 			RuntimeAnimatorController.State state = Find(_state);
 			if (state == null) return;
-			float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+			float dt = Time.deltaTime * speed;
 			float from = _time, to = _time + dt;
 			string playing = _state;
 			foreach (AnimationEvent e in state.Events.OrderBy(e => e.time))
 			{
 				if (!(e.time >= from && e.time <= to) && !(from == 0f && e.time == 0f && to > 0f)) continue;
 				if (e.time == from && from > 0f) continue;
-				object arg = e.objectReferenceParameter ?? (object)e.stringParameter ?? (e.floatParameter != 0f ? e.floatParameter : (object)e.intParameter);
 				foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
-					Engine.SendMessage(mb, e.functionName, arg, true);
+					Engine.SendMessage(mb, e.functionName, e.intParameter, true);
 				if (_state != playing || _stopped) return;
 			}
 			_time = to;
@@ -413,7 +399,6 @@ namespace UnityEngine
 		public static Camera main => Engine.SceneComponents<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
 		public float orthographicSize { get; set; } = 5f;
-		public int cullingMask { get; set; } = -1;
 		public float aspect => (float)Screen.width / Screen.height;
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
@@ -438,6 +423,5 @@ namespace UnityEngine
 	{
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
-		internal static bool _mouseHeld;
 	}
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
-		public static bool inFixedTimeStep { get; internal set; }
 
 		internal static void ResetClock()
 		{
@@ -147,26 +146,12 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-	/// <summary>A web request. There is no network here: a file:// address is read, any other answers an error.</summary>
+	/// <summary>A web request. There is no network here: every request answers an error.</summary>
 	public class WWW : CustomYieldInstruction
 	{
-		public WWW(string url)
-		{
-			this.url = url;
-			try
-			{
-				if (url.StartsWith("file://")) bytes = System.IO.File.ReadAllBytes(new System.Uri(url).LocalPath);
-				else error = "Cannot resolve destination host";
-			}
-			catch (System.Exception e)
-			{
-				error = e.Message;
-			}
-		}
+		public WWW(string url) { }
 
-		public string url { get; }
-		public string error { get; }
-		public byte[] bytes { get; } = System.Array.Empty<byte>();
+		public string error { get; } = "Cannot resolve destination host";
 		public override bool keepWaiting => false;
 	}
 }

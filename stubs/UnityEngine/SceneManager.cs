@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single }
-
 	public struct Scene
 	{
 		public string name { get; internal set; }
@@ -24,9 +22,7 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName, null);
 
-		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
 			var operation = new AsyncOperation();
 			Engine.LoadScene(sceneName, operation);

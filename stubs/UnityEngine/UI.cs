@@ -41,8 +41,6 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
-
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
 	public class RectTransform : Transform
@@ -112,7 +110,6 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
 		public float scaleFactor { get; set; } = 1f;
@@ -124,7 +121,7 @@ namespace UnityEngine
 		{
 			foreach (Canvas canvas in Engine.SceneComponents<Canvas>())
 			{
-				if (!canvas.isRootCanvas || canvas.renderMode == RenderMode.WorldSpace) continue;
+				if (!canvas.isRootCanvas) continue;
 				canvas.transform.localRotation = Quaternion.identity;
 				canvas.transform.localScale = Vector3.one * canvas.scaleFactor;
 				canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
@@ -136,9 +133,6 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 
 }
@@ -175,19 +169,7 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
-		public bool interactable { get; set; } = true;
 		public Graphic targetGraphic { get; set; }
-
-		public virtual bool IsInteractable()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-				if (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled)
-				{
-					if (!g.interactable) return false;
-					if (g.ignoreParentGroups) break;
-				}
-			return interactable;
-		}
 
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -203,7 +185,7 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (IsActive() && IsInteractable()) onClick.Invoke();
+			if (IsActive()) onClick.Invoke();
 		}
 	}
 
@@ -212,33 +194,22 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> { }
 
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
 		private float _value;
 
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 		public float minValue { get; set; }
 		public float maxValue { get; set; } = 1f;
-		public bool wholeNumbers { get; set; }
-		public Direction direction { get; set; }
 
 		public float value
 		{
-			get => wholeNumbers ? Mathf.Round(_value) : _value;
+			get => _value;
 			set
 			{
 				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (wholeNumbers) v = Mathf.Round(v);
 				if (v == _value) return;
 				_value = v;
 				onValueChanged.Invoke(v);
 			}
-		}
-
-		public float normalizedValue
-		{
-			get => Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value);
-			set => this.value = Mathf.Lerp(minValue, maxValue, value);
 		}
 
 		private void SetFromPointer(PointerEventData eventData)
@@ -246,20 +217,17 @@ namespace UnityEngine.UI
 			if (!(transform is RectTransform rt)) return;
 			Rect r = rt.rect;
 			Vector2 local = rt.InverseTransformPoint(eventData.position);
-			bool vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
-			float t = vertical ? Mathf.InverseLerp(r.yMin, r.yMax, local.y) : Mathf.InverseLerp(r.xMin, r.xMax, local.x);
-			if (direction == Direction.RightToLeft || direction == Direction.TopToBottom) t = 1f - t;
-			normalizedValue = t;
+			value = Mathf.Lerp(minValue, maxValue, Mathf.InverseLerp(r.xMin, r.xMax, local.x));
 		}
 
 		public override void OnPointerDown(PointerEventData eventData)
 		{
-			if (IsActive() && IsInteractable()) SetFromPointer(eventData);
+			if (IsActive()) SetFromPointer(eventData);
 		}
 
 		public virtual void OnDrag(PointerEventData eventData)
 		{
-			if (IsActive() && IsInteractable()) SetFromPointer(eventData);
+			if (IsActive()) SetFromPointer(eventData);
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => eventData.useDragThreshold = false;
@@ -267,13 +235,7 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable, IPointerClickHandler
 	{
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string> { }
-
 		public Text textComponent { get; set; }
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public SubmitEvent onValueChanged { get; set; } = new SubmitEvent();
-		public int characterLimit { get; set; }
 
 		private string _text = "";
 
@@ -283,50 +245,31 @@ namespace UnityEngine.UI
 			set
 			{
 				_text = value ?? "";
-				if (characterLimit > 0 && _text.Length > characterLimit) _text = _text.Substring(0, characterLimit);
 				if (textComponent != null) textComponent.text = _text;
-				onValueChanged.Invoke(_text);
 			}
 		}
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (IsActive() && IsInteractable()) Select();
+			if (IsActive()) Select();
 		}
 
-		/// <summary>What typing does: the text is replaced, then editing ends.</summary>
-		internal void Type(string value)
-		{
-			text = value;
-			onEndEdit.Invoke(_text);
-		}
+		/// <summary>What typing does: the text is replaced.</summary>
+		internal void Type(string value) => text = value;
 	}
 
-	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
-		[Serializable]
-		public class ScrollRectEvent : UnityEvent<Vector2> { }
-
 		private Vector2 _pointerStart;
 		private Vector2 _contentStart;
 		private bool _dragging;
 
 		public RectTransform content { get; set; }
-		public RectTransform viewport { get; set; }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
-		public Vector2 velocity { get; set; }
-		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
-		private RectTransform ViewRect => viewport != null ? viewport : transform as RectTransform;
+		private RectTransform ViewRect => transform as RectTransform;
 
-		public Vector2 normalizedPosition
-		{
-			get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-			set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
-		}
-
-		public float horizontalNormalizedPosition { get => Normalized(0); set => SetNormalized(value, 0); }
 		public float verticalNormalizedPosition { get => Normalized(1); set => SetNormalized(value, 1); }
 
 		private float Normalized(int axis)
@@ -347,10 +290,7 @@ namespace UnityEngine.UI
 			Vector2 position = content.anchoredPosition;
 			position[axis] += wanted - offset[axis];
 			content.anchoredPosition = position;
-			onValueChanged.Invoke(normalizedPosition);
 		}
-
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData) => velocity = Vector2.zero;
 
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
@@ -367,7 +307,6 @@ namespace UnityEngine.UI
 			if (!horizontal) delta.x = 0f;
 			if (!vertical) delta.y = 0f;
 			content.anchoredPosition = _contentStart + delta;
-			onValueChanged.Invoke(normalizedPosition);
 		}
 
 		public virtual void OnEndDrag(PointerEventData eventData) => _dragging = false;
@@ -402,12 +341,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public interface IMeshModifier
-	{
-		void ModifyMesh(VertexHelper verts);
-	}
-
-	public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
+	public abstract class BaseMeshEffect : UIBehaviour
 	{
 		protected Graphic graphic => GetComponent<Graphic>();
 		public abstract void ModifyMesh(VertexHelper vh);

@@ -621,15 +621,21 @@ namespace Assets.Scripts.Managers {
 				if (!Manager.Playback.hasTimescaleControl) {
 					Time.timeScale = _previousTime;
 				}
-				if (_slowTime != null) StopCoroutine (_slowTime);
+				if (_slowTime != null) {
+					StopCoroutine (_slowTime);
+				}
 				_slowTime = StartCoroutine (SlowTime ());
 			} else if (!lerpTime) {
-				if (_slowTime != null) StopCoroutine (_slowTime);
+				if (_slowTime != null) {
+					StopCoroutine (_slowTime);
+				}
 				if (!Manager.Playback.hasTimescaleControl) {
 					Time.timeScale = timeValue;
 				}
 			} else {
-				if (_slowTime != null) StopCoroutine (_slowTime);
+				if (_slowTime != null) {
+					StopCoroutine (_slowTime);
+				}
 				_slowTime = StartCoroutine (SlowTime ());
 			}
 		}
