@@ -31,13 +31,19 @@ public class GameTests : IDisposable
 	internal static bool Shown(string name) => GameHost.Find(name) is GameObject go && go.activeInHierarchy;
 
 	/// <summary>Plays the first level as its tutorial shows: after the comic the drag hint stops time, and the blob is pulled back as shown.</summary>
-	internal static void WinLevelOne()
+	private static void ShootLevelOne()
 	{
 		GameHost.Tap("Play");
 		GameHost.Wait(8f);
 		GameHost.Tap("Level_001");
 		GameHost.Wait(10f);
 		GameHost.Drag("Blob", Scenes.Level1.GoalPull, 0.5f);
+	}
+
+	/// <summary>Wins the first level and waits for the game-over card.</summary>
+	internal static void WinLevelOne()
+	{
+		ShootLevelOne();
 		GameHost.Wait(6f);
 	}
 
@@ -124,11 +130,7 @@ public class GameTests : IDisposable
 	[Fact]
 	public void NextAfterAWinPlaysTheNextLevelWithItsTutorialAndTheGameOverIsReported()
 	{
-		GameHost.Tap("Play");
-		GameHost.Wait(8f);
-		GameHost.Tap("Level_001");
-		GameHost.Wait(10f);
-		GameHost.Drag("Blob", Scenes.Level1.GoalPull, 0.5f);
+		ShootLevelOne();
 		for (int i = 0; i < 600 && !Shown("Next"); i++) EngineHost.Frame();
 		GameHost.Tap("Next");
 		Assert.True(Shown("Next"));
