@@ -169,8 +169,6 @@ namespace UnityEngine.UI
 
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
-		public Graphic targetGraphic { get; set; }
-
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
 		public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
