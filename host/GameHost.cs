@@ -2,7 +2,6 @@
 // and passes on a person's taps and drags.
 using System;
 using System.Linq;
-using Assets.Scripts.Managers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -18,7 +17,6 @@ namespace Host
 		{
 			if (dataPath != null) Environment.SetEnvironmentVariable(Application.DataPathVariable, dataPath);
 			EngineHost.Reset();
-			Manager.hasBeenCreated = false;
 			Scenes.Register();
 			SceneManager.LoadScene("MenuMain");
 			Wait(1f);

@@ -112,6 +112,7 @@ namespace LevelCreator
 			if (SelectedSpike)
 			{
 				StopAllCoroutines();
+				_isShowingAmount = false;
 				SelectedSpike.rotationParent.localRotation = _startRotation;
 			}
 
@@ -147,6 +148,7 @@ namespace LevelCreator
 			speedSlider.maxValue = maxSpeed;
 			speedSlider.value = SelectedSpike.RotationsPerSecond;
 			StopAllCoroutines();
+			_isShowingAmount = false;
 			StartCoroutine(ShowRotationSpeed());
 		}
 
@@ -180,6 +182,7 @@ namespace LevelCreator
 		{
 			SelectedSpike.RotateClockwise = !SelectedSpike.RotateClockwise;
 			StopAllCoroutines();
+			_isShowingAmount = false;
 			StartCoroutine(ShowRotationDirection());
 		}
 

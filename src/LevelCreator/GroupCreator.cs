@@ -151,6 +151,7 @@ namespace LevelCreator
 				if (anchor.transform.Find("MoveAnchor") == null)
 				{
 					var handle = (GameObject)Object.Instantiate(Resources.Load(moveAnchorPrefab));
+					handle.name = "MoveAnchor";
 					handle.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
 					handle.transform.SetParent(anchor.transform);
 					handle.transform.localPosition = Vector3.zero;

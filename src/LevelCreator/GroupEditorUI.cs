@@ -63,6 +63,13 @@ namespace LevelCreator
 					btnCloseRight.SetActive(false);
 				}
 			}
+			else
+			{
+				btnCloseAll.SetActive(false);
+				btnOpenAll.SetActive(false);
+				btnCloseLeft.SetActive(false);
+				btnCloseRight.SetActive(false);
+			}
 		}
 	}
 }

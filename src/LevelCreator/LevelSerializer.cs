@@ -66,8 +66,8 @@ namespace LevelCreator
 			DateTime now = DateTime.UtcNow;
 			_level.modifiedDate = now;
 			// The same buckets AWSManager's "today" and "week" queries look for.
-			_level.dayOfYear = now.Day;
-			_level.week = now.Day / 7;
+			_level.dayOfYear = now.DayOfYear;
+			_level.week = now.DayOfYear / 7;
 			_level.creatorVersion = CreatorVersion;
 			_level.areaType = (int)areas.areaType;
 			_level.items = LevelCreatorManager.Instance.Objects.Where(o => o && o.activeSelf).Select(ItemOf).ToList();

@@ -171,9 +171,9 @@ namespace LevelCreator{
 				}
 			}
 			// With rating 0 the number is hidden only when both the text and the image exist,
-			// leaving the rating0 sprite to show it.
-			if (rating == 0 && txtRating && ratingImage) { 
-				txtRating.gameObject.SetActive (false);
+			// leaving the rating0 sprite to show it; a later rating shows it again.
+			if (txtRating && ratingImage) { 
+				txtRating.gameObject.SetActive (rating != 0);
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace LevelCreator{
 		private bool _isTriggered;
 		public bool IsTriggered{
 			get{ return _isTriggered; }
-			// Only real changes trigger a rebuild, so Init on a matching saw does not swap it.
+			// Only real changes trigger a rebuild.
 			set{ if (_isTriggered != value) {
 					_isTriggered = value;
 					SwapObject ();
@@ -23,8 +23,9 @@ namespace LevelCreator{
 
 		public void Init(){
 			// The saw type is read from the object name, so prefab names must contain "Triggered"
-			// for triggered saws.
-			IsTriggered = LevelCreatorManager.Instance.SelectedObject.name.Contains ("Triggered");
+			// for triggered saws. Selecting a saw swaps nothing.
+			_isTriggered = LevelCreatorManager.Instance.SelectedObject.name.Contains ("Triggered");
+			UpdateButtons ();
 
 		}
 

@@ -101,8 +101,9 @@ namespace LevelCreator
 
             _lerping = false;
 
-            // Deactivating here also stops any coroutine running on this object.
-            if (!show)
+            // Deactivating here also stops any coroutine running on this object, so a panel shown
+            // again while it slid away stays active for that show.
+            if (!show && !_shown)
                 gameObject.SetActive(false);
             else
                 StartCoroutine(UpdateShownPanel());

@@ -56,6 +56,8 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
 
+		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
+
 	}
 
 	public class YieldInstruction { }

@@ -459,6 +459,9 @@ namespace UnityEngine
 		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) =>
 			_invokes.Add(new InvokeEntry { Owner = owner, Method = method, Time = Time.time + delay, Repeat = repeat });
 
+		internal static void CancelInvoke(MonoBehaviour owner, string method) =>
+			_invokes.RemoveAll(i => i.Owner == (object)owner && i.Method == method);
+
 		private static void RunInvokes()
 		{
 			foreach (InvokeEntry entry in _invokes.ToArray())

@@ -137,6 +137,8 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
+		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
+
 		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
 
 		public void Translate(Vector3 translation, Space relativeTo) =>

@@ -735,8 +735,8 @@ namespace Assets.Scripts.Blobs
             int layer = isInBlender ? LayerMask.NameToLayer("BlobsInBlender") : LayerMask.NameToLayer("Blobs");
             gameObject.layer = layer;
             secondaryCollider.layer = layer;
-            // Marked dormant so Update stops moving the blob while the blender holds it.
-            IsDormant = true;
+            // Dormant while the blender holds it, so Update stops moving it; awake once let out.
+            IsDormant = isInBlender;
             Physics2D.IgnoreCollision(_collider, blender, isInBlender);
         }
 
@@ -798,7 +798,7 @@ namespace Assets.Scripts.Blobs
         {            
             // The landing direction is the travel vector in rope-local space, so the blob keeps
             // walking the way it was flying.
-            SetDirection(collidedWith.transform.TransformDirection(_dirOfTravel).x, false);
+            SetDirection(collidedWith.transform.InverseTransformDirection(_dirOfTravel).x, false);
             FindStartingPositionOn(collidedWith);
             // Attempt to set on rope
             SetOnRope(collidedWith.collider);

@@ -27,6 +27,7 @@ namespace Assets.Scripts.Components
         private BlobColor _currentColor;
         private int _gate = 0;
         private bool _colorUpdated = false;
+        private Coroutine _dryOut;
 
         void Start()
         {
@@ -58,23 +59,24 @@ namespace Assets.Scripts.Components
 
         public void UpdateColor(BlobColor newColor)
         {
-            // A freshly created enumerator is passed here, so a running dry-out is not stopped by
-            // this; it stops through the _colorUpdated flag instead.
-            StopCoroutine(ChangeColorOverTime());
+            // The running dry-out is stopped, so it cannot lerp back toward the old colour.
+            if (_dryOut != null)
+                StopCoroutine(_dryOut);
             _currentColor = newColor;
             if (!_colorUpdated)
             {
                 _colorUpdated = true;
             }
             UpdateMeshColor(newColor.GetColor());
-            StartCoroutine(ChangeColorOverTime());
+            _dryOut = StartCoroutine(ChangeColorOverTime());
         }
         /// <summary>
         /// Should only be used to fade out object
         /// </summary>
         public void SetColorSpecific(Color32 newColor)
         {
-            StopCoroutine(ChangeColorOverTime());
+            if (_dryOut != null)
+                StopCoroutine(_dryOut);
             UpdateMeshColor(newColor);
         }
 
@@ -165,7 +167,7 @@ namespace Assets.Scripts.Components
             _gate--;
             if (_gate == 0)
             {
-                StartCoroutine(ChangeColorOverTime());
+                _dryOut = StartCoroutine(ChangeColorOverTime());
 
             }
         }

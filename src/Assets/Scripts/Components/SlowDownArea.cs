@@ -65,11 +65,11 @@ namespace Assets.Scripts.Components
 			else if (collidedWith.gameObject.layer == LayerMask.NameToLayer("Blobs"))
 			{
 				BaseBlob blob = collidedWith.GetComponent<BaseBlob>();
-				// With no Colorable parent, any collider on the Blobs layer triggers the slowdown.
-				// In that case blob may be null when Body is read.
+				// With no Colorable parent, any collider on the Blobs layer triggers the slowdown, so
+				// the speed is read from the collider's body rather than from a blob.
 				if (_parent == null || (blob != null && ((blob.CurrentColor == _parent.CurrentColor) || !requireColorMatch) && !blob.IsHeld)) 
 				{
-					SlowDown(collidedWith, blob.Body.velocity.magnitude);
+					SlowDown(collidedWith, collidedWith.attachedRigidbody.velocity.magnitude);
 				}
 			}
 		}
@@ -103,14 +103,14 @@ namespace Assets.Scripts.Components
 
 		/// <summary>
 		/// Faster objects get a smaller time scale so the slowdown feels about the same. Example:
-		/// timeScale 0.1, reference 8, speed 16 gives 0.05. A speed of zero divides by zero.
+		/// timeScale 0.1, reference 8, speed 16 gives 0.05. A body at rest leaves the scale at 1.
 		/// </summary>
 		float GetScaledTime(float magnitude)
 		{
 			float val = timeScale * _refMagnitude;
 			val /= magnitude;
 
-			return val;
+			return magnitude > 0f ? val : 1f;
 		}
 
 		public void ResetNow()

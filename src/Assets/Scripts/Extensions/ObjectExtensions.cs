@@ -31,23 +31,20 @@ namespace Assets.Scripts.Extensions
 			return -1;
 		}
 		
-		/// <summary>
-		/// For a general sequence, this returns the first match, not the last, the same as
-		/// FirstIndexMatch.
-		/// </summary>
 		public static int LastIndexMatch<TItem>(this IEnumerable<TItem> items, Func<TItem, bool> matchCondition)
 		{
 			int memoryIndexAddress = 0;
+			int lastIndexAddress = -1;
 			foreach (var memoryItem in items)
 			{
 				if (matchCondition(memoryItem))
 				{
-					return memoryIndexAddress;
+					lastIndexAddress = memoryIndexAddress;
 				}
 				memoryIndexAddress++;
 			}
 
-			return -1;
+			return lastIndexAddress;
 		}
 		
 		public static int FirstIndexMatch<TItem>(this TItem[] items, Func<TItem, bool> matchCondition)

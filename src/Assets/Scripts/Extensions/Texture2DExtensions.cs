@@ -15,9 +15,9 @@ namespace Assets.Scripts.Extensions
 			int width = texture.width;
 			int height = texture.height;
 
-			// Example: height 105 gives bands of 10 rows. Rows past 110 are never painted, and
-			// band edges are painted twice. Height below 10 gives bands of 0 rows, so only rows 0
-			// and 1 change.
+			// Example: height 105 gives bands of 10 rows, and band edges are painted twice. The
+			// last band runs to the top row, so a height that is no multiple of 10, or below 10,
+			// is painted whole.
 			int heightBatchSize = height/10;
 			int widthBatchSize = width/10;
 
@@ -29,7 +29,7 @@ namespace Assets.Scripts.Extensions
 				tempHeight += heightBatchSize;
 				tempWidth += widthBatchSize;
 
-				for (int h = tempHeight - heightBatchSize; h <= tempHeight && h < height; h++)
+				for (int h = tempHeight - heightBatchSize; (h <= tempHeight || batch == 10) && h < height; h++)
 				{
 					for (int w = 0; w < width; w++)
 					{
@@ -43,12 +43,13 @@ namespace Assets.Scripts.Extensions
 					}
 				}
 
-				// A new sprite is created every frame so the renderer shows the changed pixels.
+				// One sprite over the texture, made on the first frame, shows each applied change.
 				// The texture must be readable.
 				texture.SetPixels(pixels);
 				texture.Apply();
-				spriteRenderer.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
-					new Vector2(0.5f, 0.5f));
+				if (batch == 0)
+					spriteRenderer.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height),
+						new Vector2(0.5f, 0.5f));
 
 				yield return null;
 			}

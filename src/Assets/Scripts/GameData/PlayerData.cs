@@ -195,6 +195,9 @@ namespace Assets.Scripts.GameData
 
 		public bool VerifyLevelCount()
 		{
+			// Older saves may lack this list.
+			if (_levelCreatorIds == null)
+				_levelCreatorIds = new List<LevelData>();
 			//Player data is older than the total levels on a device, ensure we have the right lists of levels
 			if (_levels.Count < Defaults.LevelsTotal)
 			{
@@ -203,10 +206,6 @@ namespace Assets.Scripts.GameData
 				return false;
 			}else
 			{
-				// Older saves may lack this list; it is only restored on the branch where no
-				// padding was needed.
-				if (_levelCreatorIds == null)
-					_levelCreatorIds = new List<LevelData>();
 				return true;
 			}
 		}
@@ -292,18 +291,18 @@ namespace Assets.Scripts.GameData
 			int bestScore = 0;
 			if (index > -1)
 			{
-				// The per-star and per-second values come from the level currently loaded, not
-				// from index, so the score only matches that level while it is the current one.
-				int scoringLevel = Manager.LevelManager.CurrentLevelData.Index;
+				// The per-star and per-second values are those of the level at index.
+				int scoringLevel = _levels [index].Index;
 				bestScore += Scoring.PerStarValue (scoringLevel) * _levels [index].BestNumberOfStars;
 
 				int timeScore = Scoring.PerSecondValue (scoringLevel);
-				float secondDuration = (float)Scoring.GetTimeForLevel(Manager.LevelManager.CurrentLevelData.Name);
+				float secondDuration = (float)Scoring.GetTimeForLevel(_levels [index].Name);
 				int timeTaken = _levels[index].TimeTakenToComplete;
 				// Rounds the time bonus down to a multiple of 10. Example: per-second value 50,
-				// par 60 s, taken 40 s gives 50*1.5/10 = 7.5, truncated to 7, then 70. A stored
-				// time of 0 makes the division infinite before the int cast.
-				bestScore += (int)((timeScore*(secondDuration/timeTaken))/10f)*10;
+				// par 60 s, taken 40 s gives 50*1.5/10 = 7.5, truncated to 7, then 70. A level never
+				// completed stores a time of 0 and gets no time bonus.
+				if (timeTaken > 0)
+					bestScore += (int)((timeScore*(secondDuration/timeTaken))/10f)*10;
 
 				bestScore += Scoring.ExtraBlobValue (scoringLevel) * _levels [index].BlobsRemainingUponCompletion;
 			}else

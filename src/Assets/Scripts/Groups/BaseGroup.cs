@@ -218,8 +218,8 @@ namespace Assets.Scripts.Groups
 		/// </summary>
 		public void MakeCurve ()
 		{
-			for (int i = 0; i < anchors.Count - 1; i++) {
-				if (i % 2 != 0) {
+			for (int i = 0; i < anchors.Count; i++) {
+				if (i % 2 != 0 && i < anchors.Count - 1) {
 					anchors [i].IsHandle = true;
 					anchors [i].ShowSprite (false);
 				} else {
@@ -236,6 +236,7 @@ namespace Assets.Scripts.Groups
 				anchors [i].IsHandle = false;
 				anchors [i].ShowSprite (true);
 			}
+			UpdateListIndex ();
 		}
 
 		/// <summary>
@@ -259,7 +260,7 @@ namespace Assets.Scripts.Groups
 		/// </summary>
 		public virtual void Start(){
 			if (Application.isPlaying) {
-				if (contentParent.childCount == 0) {
+				if (contentParent == null || contentParent.childCount == 0) {
                     Connect();
 				}
 
@@ -376,7 +377,8 @@ namespace Assets.Scripts.Groups
 		{
 			for (int i = 0; i < anchors.Count; i++)
 			{
-				if (!closed && i == anchors.Count - 1)
+				// A single anchor has no segment, closed or not.
+				if ((!closed || anchors.Count == 1) && i == anchors.Count - 1)
 					break;
 
 				BaseAnchor current = anchors[i];
@@ -494,7 +496,7 @@ namespace Assets.Scripts.Groups
 		/// </summary>
 		private void CreateCurve()
 		{
-			for (int i = 0; i < anchors.Count - 1; i += 2)
+			for (int i = 0; i < anchors.Count - 2; i += 2)
 			{
 				GameObject newLine = Instantiate(linePrefab) as GameObject;
                 
@@ -503,7 +505,7 @@ namespace Assets.Scripts.Groups
 				EdgeCollider2D eCollider = newLine.GetComponent<EdgeCollider2D>();
 
 				rendExt.startPos = anchors[i].transform.position;
-				// With an even anchor count the last step reads past the end and throws.
+				// With an even anchor count the trailing anchor starts no curve.
 				rendExt.endPos = anchors[i + 2].transform.position;
 
 				Vector3 pos = anchors[i].transform.position;
@@ -560,13 +562,16 @@ namespace Assets.Scripts.Groups
 
 					tempForword = position;
 				}
-				eCollider.points = edgeColliderlistOfPoints.ToArray();
+				if (eCollider)
+					eCollider.points = edgeColliderlistOfPoints.ToArray();
 				lines.Add(rendExt);
             }
 		}
 
 		private void AddAnchorGraphic(Vector3 pos, Vector2 facingDir)
 		{
+			if (anchorPrefabs.Count == 0)
+				return;
 			pos.z = -0.1f;
 
 			GameObject newAnchor = Instantiate(anchorPrefabs[Random.Range(0, anchorPrefabs.Count)], pos, Quaternion.identity) as GameObject;

@@ -127,13 +127,13 @@ namespace Assets.Scripts.Helpers
             {
                 _isDone = true;
                 _isRunning = false;
-                PublishEvent(TimerActivity.Stopped);
                 // A paused timer keeps the moment it was paused as its stop time.
                 if (!_isPaused)
                 {
                     _stopTime = Time.time;
                 }
                 _isPaused = false;
+                PublishEvent(TimerActivity.Stopped);
             }
         }
 
@@ -244,7 +244,7 @@ namespace Assets.Scripts.Helpers
             timeSpan = TimeSpan.FromSeconds(secs);
             MS = timeSpan.Milliseconds / 100;
 
-            return (String.Format("{0:D2}:{1:D2}.{2:D2}", timeSpan.Minutes, timeSpan.Seconds, MS));
+            return (String.Format("{0:D2}:{1:D2}.{2:D1}", timeSpan.Minutes, timeSpan.Seconds, MS));
         }
 
 

@@ -50,12 +50,11 @@ namespace Assets.Scripts.Items
 
         void OnCollisionEnter2D(Collision2D other)
         {
-            // Only the first blob hit counts, because nothing in this class clears _wasHit.
-            if(_wasHit)
-                return;
-            
             if (other.gameObject.layer == LayerMask.NameToLayer("Blobs"))
             {
+                // Only the first blob hit counts, because nothing in this class clears _wasHit.
+                if(_wasHit)
+                    return;
                 _wasHit = true;
                 var blob = other.gameObject.GetComponent<BaseBlob>();
                 parentBody.AddForce(blob.PrevFrameVelocity);

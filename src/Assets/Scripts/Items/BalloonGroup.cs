@@ -76,9 +76,10 @@ namespace Assets.Scripts.Items
         public void AddForce(Vector2 newForce)
         {
             // The body is dynamic for 2 seconds so the push takes effect, then ResetBody makes it
-            // kinematic again. Each call schedules another reset.
+            // kinematic again. Each call puts off the reset from an earlier push.
             hoverBody.isKinematic = false;
             hoverBody.AddForce(newForce);
+            CancelInvoke("ResetBody");
             Invoke("ResetBody", 2f);
         }
 

@@ -225,6 +225,7 @@ namespace Assets.Scripts.Items
             }
 
             blendColorA.speed = startSpeed;
+            blendColorB.speed = startSpeed;
             yield return null;
         }
 
@@ -420,10 +421,12 @@ namespace Assets.Scripts.Items
         public override void RestoreRecordData()
         {
             base.RestoreRecordData();
-            // Any running blend is dropped. Refilling through AddBlob also restarts the wait and
-            // the button timer.
+            // Any running blend is dropped and the blender reopened. Refilling through AddBlob also
+            // restarts the wait and the button timer.
             StopAllCoroutines();
             _isBlending = false;
+            blendMixingIntroComplete = false;
+            entranceTrigger.isTrigger = true;
             _numberToSpawn = 0;
             ResetTimer();
             _containedBlobs.Clear();

@@ -31,6 +31,7 @@ namespace Assets.Scripts.Items
 
         private BlobColor _currentColor;
         private Direction _leverDirection;
+        private Coroutine _resetTimer;
         #endregion
 
         public void ManageZIndex()
@@ -60,11 +61,11 @@ namespace Assets.Scripts.Items
         {
             _currentColor = blobColor;
 
-            // A hit moving right mirrors the lever by 180 degrees about Y; otherwise it returns to
-            // the starting pose.
-            if (direction.x > 0)
+            // A hit moving right, as seen from the starting pose, turns the lever to that pose
+            // mirrored by 180 degrees about Y; otherwise it returns to the starting pose.
+            if ((Quaternion.Inverse(_startingRot) * direction).x > 0)
             {
-                transform.Rotate(new Vector3(0,180,0));
+                transform.rotation = _startingRot * Quaternion.Euler(0, 180, 0);
             }
             else
             {
@@ -80,8 +81,10 @@ namespace Assets.Scripts.Items
 
             _animator.Play("Lever_Activate_Left");
 
-            // Each hit starts its own timer, so quick repeat hits queue several resets.
-            StartCoroutine(DelayAndReset(3f));
+            // A new hit restarts the timer, so the lever resets three seconds after the last hit.
+            if (_resetTimer != null)
+                StopCoroutine(_resetTimer);
+            _resetTimer = StartCoroutine(DelayAndReset(3f));
         }
 
         #endregion

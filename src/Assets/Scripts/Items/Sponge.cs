@@ -73,8 +73,9 @@ namespace Assets.Scripts.Items
 				StartCoroutine(Fill());
 				if (OnSpongeHit != null)
 				{
-                    // Direction is converted from local to world space before subscribers get it.
-                    OnSpongeHit(blob.CurrentColor, transform.TransformDirection(blob.DirOfTravel));
+                    // The blob's travel is passed in world space, as the sponge turns with a lever
+                    // that an earlier hit mirrored.
+                    OnSpongeHit(blob.CurrentColor, blob.DirOfTravel);
 				}
 			}
 		}

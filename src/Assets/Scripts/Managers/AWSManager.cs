@@ -281,7 +281,10 @@ namespace Assets.Scripts.Managers
 			{
 				if (result.Exception != null)
 				{
+					// A failed lookup can't tell whether the name is free.
 					CustomLogger.LogError("Result " + result.Exception.Message);
+					AfterTry(false);
+					return;
 				}
 				if (result.Response == null || result.Response.Items.Count < 1)
 				{
@@ -309,7 +312,10 @@ namespace Assets.Scripts.Managers
 				if (result.Exception == null)
 					AfterTry(true);
 				else
+				{
 					CustomLogger.LogError(result.Exception.Message);
+					AfterTry(false);
+				}
 			});
 		}
 
@@ -429,7 +435,7 @@ namespace Assets.Scripts.Managers
 					return;
 				}
 
-				if (!result.Result.IsPublished)
+				if (result.Result == null || !result.Result.IsPublished)
 				{
 					report(false);
 					return;
@@ -780,7 +786,8 @@ namespace Assets.Scripts.Managers
 			byte[] byteArray_LCD;
 			Utilities.FileSerializer.Serialize(lcd, out byteArray_LCD);
 			
-			UploadObject(_dataBucket, lcd.levelId + "-public", byteArray_LCD);
+			if (lcd.isPublished)
+				UploadObject(_dataBucket, lcd.levelId + "-public", byteArray_LCD);
 			UploadObject(_dataBucket, lcd.levelId + "-private", byteArray_LCD);
 		}
 
@@ -853,6 +860,7 @@ namespace Assets.Scripts.Managers
 		private void DeleteLevelData(string levelId)
 		{
 			DeleteObject(_dataBucket, levelId + "-public");
+			DeleteObject(_dataBucket, levelId + "-private");
 		}
 
 		private void DeleteThumb(string levelId)
@@ -897,6 +905,8 @@ namespace Assets.Scripts.Managers
 				if (result.Exception != null)
 				{
 					CustomLogger.LogError("Result " + result.Exception.Message);
+					Complete(false);
+					return;
 				}
 
 				foreach (var item in result.Response.Items)
@@ -999,6 +1009,8 @@ namespace Assets.Scripts.Managers
 				if (result.Exception != null)
 				{
 					CustomLogger.LogError("Result " + result.Exception.Message);
+					Complete();
+					return;
 				}
 
 				foreach (var item in result.Response.Items)
@@ -1032,7 +1044,7 @@ namespace Assets.Scripts.Managers
 				KeyConditionExpression = "DayOfYear = :v_day and Plays > :v_plays",
 				ExpressionAttributeValues = new Dictionary<string, AttributeValue>
 				{
-					{":v_day", new AttributeValue {N = DateTime.UtcNow.Day.ToString()}},
+					{":v_day", new AttributeValue {N = DateTime.UtcNow.DayOfYear.ToString()}},
 					{":v_plays", new AttributeValue {N = "0"}}
 				}
 			}, result =>
@@ -1040,6 +1052,8 @@ namespace Assets.Scripts.Managers
 				if (result.Exception != null)
 				{
 					CustomLogger.LogError("Result " + result.Exception.Message);
+					Complete();
+					return;
 				}
 
 				foreach (var item in result.Response.Items)
@@ -1068,7 +1082,7 @@ namespace Assets.Scripts.Managers
 				KeyConditionExpression = "Week = :v_week and Plays > :v_plays",
 				ExpressionAttributeValues = new Dictionary<string, AttributeValue>
 				{
-					{":v_week", new AttributeValue {N = (DateTime.UtcNow.Day / 7).ToString()}},
+					{":v_week", new AttributeValue {N = (DateTime.UtcNow.DayOfYear / 7).ToString()}},
 					{":v_plays", new AttributeValue {N = "0"}}
 				}
 			}, result =>
@@ -1076,6 +1090,8 @@ namespace Assets.Scripts.Managers
 				if (result.Exception != null)
 				{
 					CustomLogger.LogError("Result " + result.Exception.Message);
+					Complete();
+					return;
 				}
 
 				foreach (var item in result.Response.Items)
@@ -1108,6 +1124,8 @@ namespace Assets.Scripts.Managers
 				if (result.Exception != null)
 				{
 					CustomLogger.LogError("Result " + result.Exception.Message);
+					Complete();
+					return;
 				}
 
 				foreach (var item in result.Response.Items)

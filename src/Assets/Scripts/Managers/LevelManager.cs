@@ -936,13 +936,14 @@ namespace Assets.Scripts.Managers {
 		/// </summary>
 		private void CheckForWinningBlob () {
 			foreach (Goal g in _goals) {
-				// White goals never get a spotlight. Other goals light only when some blob matches
-				// their colour. Nothing here turns a spotlight off again.
+				// White goals never get a spotlight. Other goals light only while some blob matches
+				// their colour.
 				if (g.CurrentColor == BlobColor.White) {
 					g.ShowSpotlight (false);
 					continue;
 				}
 
+				g.ShowSpotlight (false);
 				foreach (BaseBlob b in _blobsInLevel) {
 					if (b.CurrentColor == g.CurrentColor) {
 						g.ShowSpotlight (true);

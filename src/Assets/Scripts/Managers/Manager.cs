@@ -144,15 +144,14 @@ namespace Assets.Scripts.Managers
             }
         }
         /// <summary>
-        /// The scene is searched at most once: after the first lookup sets hasBeenCreated, a
-        /// missing or destroyed instance is never searched for again and every accessor then
-        /// dereferences a null Instance.
+        /// The scene is searched whenever no live instance is held, so a hub created or replaced
+        /// after an earlier lookup is still found.
         /// </summary>
         private static Manager Instance
         {
             get
             {
-                if (!_instance && !hasBeenCreated)
+                if (!_instance)
                 {
                     _instance = (Manager)FindObjectOfType(typeof(Manager));
                     hasBeenCreated = true;
@@ -162,10 +161,15 @@ namespace Assets.Scripts.Managers
         }
         /// <summary>
         /// Kept across scene loads, so the services and the IAP manager created here survive level
-        /// changes.
+        /// changes. The copy that a reload of its scene brings is dropped.
         /// </summary>
         private void Awake()
         {
+            if (Instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
             DontDestroyOnLoad(gameObject);
             _IAPManager = new IAPManager();
             // Syncing to every second vertical blank, together with the 30 fps target, caps

@@ -68,11 +68,11 @@ namespace Assets.Scripts.Managers
             while(amt < 1)
             {
                 yield return null;
-                // A changed target restarts progress at 0 but still blends from the value held
-                // when the blend began.
+                // A changed target restarts progress at 0 and blends from the value reached so far.
                 if (interuptTime != _targetObstacleTime)
                 {
                     amt = 0;
+                    startingTime = _obstacleTime;
                     interuptTime = _targetObstacleTime;
                 }
                 amt += Time.unscaledDeltaTime;

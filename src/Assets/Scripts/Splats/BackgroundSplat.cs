@@ -15,6 +15,7 @@ namespace Assets.Scripts.Splats
         internal Mesh mesh;
         internal BlobColor currentColor;
         bool _colorUpdated;
+        Coroutine _fade;
 
         void Start()
         {
@@ -29,18 +30,20 @@ namespace Assets.Scripts.Splats
         }
 
         /// <summary>
-        /// Sets the full colour at once, then after 0.1 s fades it over 3 s; a later call sets the
-        /// flag again and ends the older fade.
+        /// Sets the full colour at once, then after 0.1 s fades it over 3 s; a later call stops the
+        /// older fade.
         /// </summary>
         public void UpdateColor(BlobColor newColor)
         {
+            if (_fade != null)
+                StopCoroutine(_fade);
             currentColor = newColor;
             if (!_colorUpdated)
             {
                 _colorUpdated = true;
             }
             mesh.colors32 = ObjectExtensions.CreateAndPopulateArray(newColor.GetColor(), mesh.colors32.Length);
-            StartCoroutine(ChangeColorOverTime());
+            _fade = StartCoroutine(ChangeColorOverTime());
         }
         /// <summary>
         /// Stops running fades first so they cannot overwrite the colour set here.

@@ -124,19 +124,17 @@ namespace Assets.Scripts.UI
             if (Manager.Playback.playingWalkthrough || isLevelCreator)
                 return;
 
-            // if you're already dragging, don't restart.
-            if (!_isDragging)
-            {
-                _isDragging = true;
-                _startDragPosition = eventData.position;
-            }
+            // Each press starts a new swipe, so a press too short to swipe leaves no start point
+            // behind.
+            _isDragging = true;
+            _startDragPosition = eventData.position;
         }
 
         public void MoveToPosition(Vector3 pos, bool overridePlayer = false)
         {
             // A swipe during a move is dropped; only overridePlayer cuts in. isMoving is cleared
-            // only when MoveToTarget completes, so a coroutine stopped by SetFollowing or
-            // ResetPosition leaves it set.
+            // only when MoveToTarget completes or an instant ResetPosition stops it, so a coroutine
+            // stopped by SetFollowing or a gradual ResetPosition leaves it set.
             if (isMoving && !overridePlayer) return;
             isMoving = true;
             // Keep the x,y
@@ -189,10 +187,12 @@ namespace Assets.Scripts.UI
             _scaleChanged = true;
             _updateFollow = false;
 
-            // An instant reset leaves any running MoveToTarget going, so it can keep writing the
-            // camera on later frames.
+            // An instant reset stops any running MoveToTarget, so it cannot write the camera on
+            // later frames.
             if (isInstant)
             {
+                StopAllCoroutines();
+                isMoving = false;
                 gameCamera.transform.position = targetPosition;
                 gameCamera.orthographicSize = _cameraSize;
             }

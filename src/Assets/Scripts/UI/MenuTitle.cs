@@ -33,6 +33,7 @@ namespace Assets.Scripts.UI
         public GameObject btnStartLive;
         public GameObject btnStopLive;
         public GameObject createButtonLock;
+        private Coroutine _optionsAnimation;
 
         private void Start()
         {
@@ -51,12 +52,13 @@ namespace Assets.Scripts.UI
 
         public void OnOptionsClick()
         {
-            // StopCoroutine with a fresh enumerator matches no running coroutine, so a tap during
-            // the scale animation starts a second one that runs alongside the first.
-            this.StopCoroutine(this.AnimateOptions(this.optionsPanel.activeInHierarchy));
-            this.StartCoroutine(this.AnimateOptions(!this.optionsPanel.activeInHierarchy));
-            // Manager.Audio can be missing, so every click sound is guarded; OnClickPlay and
-            // UpdateSoundButton use it unguarded.
+            // A tap during the scale animation stops it before the next one starts.
+            if (this._optionsAnimation != null)
+            {
+                this.StopCoroutine(this._optionsAnimation);
+            }
+            this._optionsAnimation = this.StartCoroutine(this.AnimateOptions(!this.optionsPanel.activeInHierarchy));
+            // Manager.Audio can be missing, so every use of it is guarded.
             if (Manager.Audio)
             {
                 Manager.Audio.PlayMenuClick();
@@ -73,7 +75,7 @@ namespace Assets.Scripts.UI
                 Manager.Audio.PlayMenuClick();
             }
 
-            // Runs outside the guard so the icons refresh even when there is no audio manager.
+            // Runs outside the guard; UpdateSoundButton checks for the audio manager itself.
             UpdateSoundButton();
         }
 
@@ -133,7 +135,10 @@ namespace Assets.Scripts.UI
             this._parent.ShowLevelSelector(true);
             MenuLevelSelector.Init(true);
 
-            Manager.Audio.PlayStageChange();
+            if (Manager.Audio)
+            {
+                Manager.Audio.PlayStageChange();
+            }
         }
 
         public void PlayTitleAnimation()
@@ -165,8 +170,11 @@ namespace Assets.Scripts.UI
         {
             // The "on" button shows while sound is off, since it is the action the player can
             // take.
-            btnSoundOn.SetActive(!Manager.Audio.SoundOn);
-            btnSoundOff.SetActive(Manager.Audio.SoundOn);
+            if (Manager.Audio)
+            {
+                btnSoundOn.SetActive(!Manager.Audio.SoundOn);
+                btnSoundOff.SetActive(Manager.Audio.SoundOn);
+            }
         }
 
         /// <summary>

@@ -151,9 +151,9 @@ namespace Assets.Scripts.UI
                 spriteRenderer.color = AreaExistsInDirection ? Color.white : _disabledColor;
                 if (!AreaExistsInDirection)
                 {
-                    // An arrow without a neighbour stays visible (faded) only while the area count
-                    // is within the creator's maximum.
-                    gameObject.SetActive(FindObjectOfType<AreaController>().areas.Count <= LevelCreatorManager._maxAreas);
+                    // An arrow without a neighbour stays visible (faded) only while another area
+                    // fits within the creator's maximum.
+                    gameObject.SetActive(FindObjectOfType<AreaController>().areas.Count < LevelCreatorManager._maxAreas);
                 }
             }
             else

@@ -247,7 +247,7 @@ namespace Assets.Scripts.Walkthrough
                             {
                                 foreach (var b in Manager.LevelManager.BlobsInLevel)
                                 {
-                                    b.uiInput.SetActive(b.Id == _currentStep.blobId);
+                                    b.uiInput.SetActive(b == _blob);
                                 }
                             }
                         }

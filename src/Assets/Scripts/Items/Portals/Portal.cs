@@ -90,9 +90,10 @@ namespace Assets.Scripts.Items.Portals
 				var vel = rg2d.velocity;
 				if (rotateSpeed)
 				{
-					// Quaternion.Angle is unsigned, so the turn is relative to facing opposite
-					// ways; for portals 90 degrees apart velocity turns by -90.
-					var angle = Quaternion.Angle(_destination.transform.rotation, transform.rotation);
+					// The turn from this portal to its destination, 0 to 360 counterclockwise, is
+					// taken relative to facing opposite ways; a destination turned 90 degrees
+					// counterclockwise turns velocity by -90, one turned clockwise by 90.
+					var angle = (_destination.transform.rotation * Quaternion.Inverse(transform.rotation)).eulerAngles.z;
 					angle -= 180f;
 					vel = Quaternion.AngleAxis(angle, Vector3.forward) * vel;
 				}
