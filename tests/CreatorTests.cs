@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Assets.Scripts.Blobs;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Items;
@@ -43,6 +44,7 @@ public class CreatorTests : IDisposable
 		GameHost.Tap("UsernameOk");
 		GameHost.Wait(1f);
 		Assert.True(GameHost.Find("UsernamePanel").activeInHierarchy);
+		Assert.True(GameHost.Find("UsernameTaken").activeInHierarchy);
 		GameHost.Tap("Username");
 		GameHost.Type(username);
 		GameHost.Tap("UsernameOk");
@@ -144,6 +146,40 @@ public class CreatorTests : IDisposable
 		LevelCreationData rated = LevelCreatorMenu.Instance.DiscoverLevels.Single(l => l.levelId == levelId);
 		Assert.Equal(0, rated.countR4);
 		Assert.Equal(1, rated.countR3);
+
+		// Played today, it is among today's and this week's most played, by the day of the year.
+		foreach (string list in new[] { "Today", "Week" })
+		{
+			GameHost.Tap(list);
+			GameHost.Wait(1f);
+			Assert.Contains(LevelCreatorMenu.Instance.DiscoverLevels, l => l.levelId == levelId
+				&& l.dayOfYear == DateTime.UtcNow.DayOfYear && l.week == DateTime.UtcNow.DayOfYear / 7);
+		}
+	}
+
+	[Fact]
+	public void APlayerWithAnOlderSaveWinsAPublishedLevelAndItIsRecorded()
+	{
+		SignIn("player-1", "alice");
+		string levelId = PublishLevel("older save");
+
+		// An older version's save: fewer levels and no list of the creator levels played.
+		string save = Path.Combine(_data, "player.dat");
+		JsonNode player = JsonNode.Parse(File.ReadAllText(save));
+		JsonObject progress = player["Progress"].AsObject();
+		progress.Remove("_levelCreatorIds");
+		JsonArray levels = progress["_levels"].AsArray();
+		while (levels.Count > 100) levels.RemoveAt(levels.Count - 1);
+		File.WriteAllText(save, player.ToJsonString());
+
+		SignIn("player-2", "bob");
+		GameHost.Tap("Newest");
+		GameHost.Wait(1f);
+		GameHost.Tap("PlayLevel");
+		GameHost.Wait(4f);
+		GameTests.Fire("Blob", Scenes.Level1.GoalPull);
+		GameHost.Wait(8f);
+		Assert.True(Manager.Data.Player.Progress.HasPlayed(levelId));
 	}
 
 	[Fact]
@@ -226,6 +262,11 @@ public class CreatorTests : IDisposable
 		GameHost.Wait(3f);
 		Assert.Equal(2, UnityEngine.Object.FindObjectOfType<Assets.Scripts.UI.AreaController>().areas.Count);
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Goal>().Length);
+		// A tap, then a drag too short to swipe somewhere else, leaves the view where it is.
+		GameHost.Tap(new Vector2(1200, 300));
+		GameHost.Drag(new Vector2(700, 300), new Vector2(720, 300), 0.3f);
+		GameHost.Wait(2f);
+		Assert.Equal(0f, Camera.main.transform.position.x, 2);
 		GameHost.Drag(new Vector2(1200, 300), new Vector2(700, 300), 0.3f);
 		GameHost.Wait(2f);
 		Assert.Equal(19.2f, Camera.main.transform.position.x, 2);

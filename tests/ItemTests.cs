@@ -128,6 +128,39 @@ public class ItemTests : IDisposable
 	}
 
 	[Fact]
+	public void AnUndoInAPlayedLevelReopensABlenderThatWasBlending()
+	{
+		Place("Blender", new Vector2(1f, -1f));
+		Place("Goal", Scenes.Level1.GoalPosition);
+		foreach (Vector2 star in new[] { new Vector2(-2.5f, -1.25f), new Vector2(-1.75f, -2f), new Vector2(-1f, -2.75f) })
+			Place("Star", star);
+		TestAndFire(GoalPull);
+		GameHost.Wait(8f);
+		GameHost.Tap("LevelName");
+		GameHost.Type("blender");
+		GameHost.Tap("Publish");
+		GameHost.Wait(3f);
+		Facebook.Unity.FB.LogOut();
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ID", "player-2");
+		GameHost.Start(_data);
+		GameHost.Tap("LevelSelectBack");
+		GameHost.Wait(1f);
+		CreatorTests.OpenCreator("bob");
+		GameHost.Tap("Newest");
+		GameHost.Wait(1f);
+		GameHost.Tap("PlayLevel");
+		GameHost.Wait(4f);
+
+		Blender blender = UnityEngine.Object.FindObjectOfType<Blender>();
+		GameTests.Fire("Blob", WallPull);
+		Assert.True(Within(() => !blender.entranceTrigger.isTrigger));
+		GameHost.Tap("Use_undo");
+		GameHost.Wait(1f);
+		Assert.True(GameHost.Find("Blob").GetComponent<BaseBlob>().IsOnRope);
+		Assert.True(blender.entranceTrigger.isTrigger);
+	}
+
+	[Fact]
 	public void APortalSendsABlobOutOfItsPartner()
 	{
 		Place("Portal", new Vector2(0f, -0.75f));
@@ -250,10 +283,18 @@ public class ItemTests : IDisposable
 	public void ASpongeHitWorksItsLever()
 	{
 		Place("Lever", new Vector2(-1f, -3.5f));
-		TestAndFire(GoalPull);
+		Place("Goal", new Vector2(6f, -4f));
+		BaseBlob first = TestAndFire(GoalPull, true);
 		Lever lever = UnityEngine.Object.FindObjectOfType<Lever>();
 		Assert.True(Within(() => lever.GetComponent<Animator>().currentState == "Lever_Activate_Left"));
 		Assert.Equal(BlobColor.Red.GetColor(), (Color32)lever.GetComponentInChildren<Sponge>().transform.Find("Fill").GetComponent<SpriteRenderer>().color);
+
+		// Both hits move right: the first mirrors the lever and the second leaves it mirrored.
+		Assert.Equal(180f, lever.transform.eulerAngles.y, 0);
+		GameObject second = UnityEngine.Object.FindObjectsOfType<BaseBlob>().Single(b => b != first).gameObject;
+		GameTests.Fire(second, GoalPull);
+		Assert.True(Within(() => !second.activeSelf));
+		Assert.Equal(180f, lever.transform.eulerAngles.y, 0);
 		GameHost.Wait(3.5f);
 		Assert.Equal("Lever_Reset_Left", lever.GetComponent<Animator>().currentState);
 	}
@@ -303,6 +344,11 @@ public class ItemTests : IDisposable
 		GameHost.Tap("ChangeSpinSpeed");
 		GameHost.Wait(1f);
 		Assert.False(GameHost.Find("subPanelRotateAmount").activeSelf);
+		// Opened again while it slides away, the speed panel comes back.
+		GameHost.Tap("ChangeRotationAmount");
+		GameHost.Tap("ChangeSpinSpeed");
+		GameHost.Wait(1f);
+		Assert.True(GameHost.Find("subPanelSpeed").activeSelf);
 		SetSlider("SpeedSlider", 0.9f);
 		Place("Path", new Vector2(0f, -2f));
 		Place("Saw", new Vector2(2f, -2f));
@@ -318,6 +364,10 @@ public class ItemTests : IDisposable
 			Assert.Equal("SawTriggered", Only<Saw>().name);
 			if (pass == 0) CreatorTests.TestAndEdit();
 		}
+		// Selecting the saw, in an editor that last saw the other type, keeps it as it is.
+		Saw saw = Only<Saw>();
+		GameHost.Tap(GameHost.ScreenPointOf((Vector2)saw.transform.position + new Vector2(0f, 0.4f)));
+		Assert.Equal(saw.gameObject, LevelCreatorManager.Instance.SelectedObject);
 	}
 
 	[Fact]
@@ -358,6 +408,7 @@ public class ItemTests : IDisposable
 	{
 		Place("Rope", new Vector2(0f, 2f));
 		GameHost.Tap("AddAnchor");
+		Assert.All(LevelCreatorManager.Instance.SelectedGroup.BaseGroup.anchors, a => Assert.Single(a.GetComponentsInChildren<AnchorHandle>(false)));
 		GameHost.Tap("CloseLoop");
 		Place("Path", new Vector2(0f, -3f));
 		GameHost.Tap("SetRightOpen");
