@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-		public static float Acos(float f) => (float)Math.Acos(f);
 		public static float Asin(float f) => (float)Math.Asin(f);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;

@@ -81,12 +81,6 @@ namespace UnityEngine
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-			return dot > 0.999999f ? 0f : Mathf.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float m = Mathf.Sqrt(Dot(q, q));
