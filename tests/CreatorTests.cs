@@ -59,6 +59,9 @@ public class CreatorTests : IDisposable
 
 	private static string Scene => SceneManager.GetActiveScene().name;
 
+	/// <summary>Three stars along the pull that drops the blob in the can.</summary>
+	internal static readonly Vector2[] Stars = { new Vector2(-2.5f, -1.25f), new Vector2(-1.75f, -2f), new Vector2(-1f, -2.75f) };
+
 	/// <summary>
 	/// Opens a new level in the editor and builds the stand-in level's shot: a blob on a rope, a
 	/// paint can, and three stars along the pull that drops the blob in the can.
@@ -71,14 +74,14 @@ public class CreatorTests : IDisposable
 		DragInto("DragRope", Scenes.Level1.RopeCentre);
 		DragInto("DragBlob", Scenes.Level1.BlobStart);
 		DragInto("DragGoal", Scenes.Level1.GoalPosition);
-		foreach (Vector2 star in new[] { new Vector2(-2.5f, -1.25f), new Vector2(-1.75f, -2f), new Vector2(-1f, -2.75f) })
+		foreach (Vector2 star in Stars)
 			DragInto("DragStar", star);
 		GameHost.Wait(1f);
 		Assert.Equal(6, LevelCreatorManager.Instance.Objects.Count());
 	}
 
 	/// <summary>Tests the level being edited and wins it with all three stars, which offers saving and publishing.</summary>
-	private static void TestAndWin()
+	internal static void TestAndWin()
 	{
 		GameHost.Tap("Test");
 		GameHost.Wait(3f);
@@ -93,6 +96,12 @@ public class CreatorTests : IDisposable
 	{
 		BuildLevel();
 		TestAndWin();
+		return Publish(name);
+	}
+
+	/// <summary>Publishes the level whose test was just won under a name; returns its id.</summary>
+	internal static string Publish(string name)
+	{
 		GameHost.Tap("LevelName");
 		GameHost.Type(name);
 		GameHost.Tap("Publish");

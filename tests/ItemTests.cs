@@ -132,14 +132,12 @@ public class ItemTests : IDisposable
 	{
 		Place("Blender", new Vector2(1f, -1f));
 		Place("Goal", Scenes.Level1.GoalPosition);
-		foreach (Vector2 star in new[] { new Vector2(-2.5f, -1.25f), new Vector2(-1.75f, -2f), new Vector2(-1f, -2.75f) })
+		foreach (Vector2 star in CreatorTests.Stars)
 			Place("Star", star);
-		TestAndFire(GoalPull);
-		GameHost.Wait(8f);
-		GameHost.Tap("LevelName");
-		GameHost.Type("blender");
-		GameHost.Tap("Publish");
-		GameHost.Wait(3f);
+		Place("Rope", Scenes.Level1.RopeCentre);
+		Place("Blob", Scenes.Level1.BlobStart);
+		CreatorTests.TestAndWin();
+		CreatorTests.Publish("blender");
 		Facebook.Unity.FB.LogOut();
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ID", "player-2");
 		GameHost.Start(_data);
