@@ -412,7 +412,7 @@ namespace Assets.Scripts.Blobs
                 _isPointerDown = false;
                 Firing.CanBeFired = false;
                 // reset fire position
-                transform.position = (Vector3)Firing.StartFirePosition;
+                transform.position = Firing.StartFirePosition;
                 Body.MovePosition(Firing.StartFirePosition);
                 spritePivot.transform.localRotation = Quaternion.identity;
 
@@ -816,12 +816,12 @@ namespace Assets.Scripts.Blobs
              */
             if (_prevFrameVelocity == Vector2.zero)
             {
-                transform.position = _ropeHitPosition = (Vector3)_startPosition;
+                transform.position = _ropeHitPosition = _startPosition;
             }
             else
             {
                 // If we were moving, we hit the rope for real and don't want to cutoff track
-                transform.position = (Vector3)(_ropeHitPosition = landing.contacts[0].point);
+                transform.position = _ropeHitPosition = landing.contacts[0].point;
             }
             // Fix physics hit shenanigans
             _freshPhysicsHit = true;
@@ -1069,7 +1069,7 @@ namespace Assets.Scripts.Blobs
                     yield return null;
                 }
                 SplatManager.IsCreatingSplat = true;
-                SplatManager.CreatePortalSplat(point, normal, this.CurrentColor, collider, 1f, 1.2f, -1);
+                SplatManager.CreatePortalSplat(point, normal, CurrentColor, collider, 1f, 1.2f, -1);
                 SplatManager.IsCreatingSplat = false;
             }
 
@@ -1101,7 +1101,7 @@ namespace Assets.Scripts.Blobs
 
         public override void DeathAnim()
         {
-            GameObject splash = Instantiate(deathSplashPrefab) as GameObject;
+            GameObject splash = Instantiate(deathSplashPrefab);
             splash.transform.position = gameObject.transform.position;
             splash.transform.forward = _dirOfTravel.normalized;
             splash.GetComponent<DeathSplash>().color = CurrentColor;

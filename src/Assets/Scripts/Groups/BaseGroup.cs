@@ -91,7 +91,7 @@ namespace Assets.Scripts.Groups
 			if (anchorPrefabs != null && anchorPrefabs.Count > 0)
 			{
 				// A prefab is picked at random, so repeated anchors may look different.
-				newAnchor = Instantiate(anchorPrefabs[UnityEngine.Random.Range(0, anchorPrefabs.Count)], spawnPos, Quaternion.identity) as GameObject;
+				newAnchor = Instantiate(anchorPrefabs[UnityEngine.Random.Range(0, anchorPrefabs.Count)], spawnPos, Quaternion.identity);
 				newAnchorScript = newAnchor.GetComponent<BaseAnchor>();
 			}
 			else
@@ -391,14 +391,7 @@ namespace Assets.Scripts.Groups
                 {
 					SetRotation(current, lookAt);
                 }
-				GameObject newLine = Instantiate(linePrefab) as GameObject;
-
-				// pos is overwritten below with the midpoint, keeping the prefab's own Z.
-				Vector3 pos = anchors[i].transform.position;
-				pos +=
-					i + 1 == anchors.Count
-						? anchors[0].transform.position
-						: anchors[i + 1].transform.position;
+				GameObject newLine = Instantiate(linePrefab);
 
 				float positionX, positionY;
 
@@ -412,7 +405,7 @@ namespace Assets.Scripts.Groups
 				positionX /= 2f;
 				positionY /= 2f;
 
-				pos = new Vector3(positionX, positionY, newLine.transform.position.z);
+				Vector3 pos = new Vector3(positionX, positionY, newLine.transform.position.z);
 
 				newLine.transform.SetParent(contentParent);
 				newLine.transform.position = pos;
@@ -459,8 +452,8 @@ namespace Assets.Scripts.Groups
 				// t runs from 0 to 1; numberOfPoints of 1 divides by zero, so pass at least 2.
 				float t = pointNumber / (float)(numberOfPoints - 1);
 				// Quadratic Bezier: point 0 and 2 are the ends, point 1 pulls the curve.
-				Vector3 point =  (Vector3)((1 - t) * (1 - t) * startingPoints[0] + 2 * (1 - t) * t * startingPoints[1] + t * t * startingPoints[2]);
-				curvePoints.Add ((Vector2)point);
+				Vector2 point = (1 - t) * (1 - t) * startingPoints[0] + 2 * (1 - t) * t * startingPoints[1] + t * t * startingPoints[2];
+				curvePoints.Add (point);
 			}
 			return curvePoints;
 		}
@@ -479,7 +472,7 @@ namespace Assets.Scripts.Groups
 			for (int i = 1; i < numberOfPoints; i++) {
 				// t stops short of 0.5, so the points cover under half a turn; for 4 points the
 				// steps are 45, 90 and 135 degrees past inputRadians.
-				float t = (float)i * 0.5f / numberOfPoints;
+				float t = i * 0.5f / numberOfPoints;
 				float rad = t * Mathf.PI * 2.0f;
 				float tX = Mathf.Sin (rad + inputRadians) * radius;
 				// Sin for X and Cos for Y make the angle start at +Y and run clockwise.
@@ -498,7 +491,7 @@ namespace Assets.Scripts.Groups
 		{
 			for (int i = 0; i < anchors.Count - 2; i += 2)
 			{
-				GameObject newLine = Instantiate(linePrefab) as GameObject;
+				GameObject newLine = Instantiate(linePrefab);
                 
 				LineRendererExtended rendExt = new LineRendererExtended();
 				rendExt.lineRenderer = newLine.GetComponent<LineRenderer>();
@@ -508,15 +501,12 @@ namespace Assets.Scripts.Groups
 				// With an even anchor count the trailing anchor starts no curve.
 				rendExt.endPos = anchors[i + 2].transform.position;
 
-				Vector3 pos = anchors[i].transform.position;
-				pos += i + 2 == anchors.Count ? anchors[i].transform.position : anchors[i + 2].transform.position;
-
 				float posX = anchors[i].transform.position.x + (i + 1 == anchors.Count ? anchors[i].transform.position : anchors[i + 2].transform.position).x;
 				float posY = anchors[i].transform.position.y + (i + 1 == anchors.Count ? anchors[i].transform.position : anchors[i + 2].transform.position).y;
 				posX /= 2f;
 				posY /= 2f;
 
-				pos = new Vector3(posX, posY, newLine.transform.position.z);
+				Vector3 pos = new Vector3(posX, posY, newLine.transform.position.z);
 
 				newLine.transform.SetParent(contentParent);
 				newLine.transform.position = pos;
@@ -574,7 +564,7 @@ namespace Assets.Scripts.Groups
 				return;
 			pos.z = -0.1f;
 
-			GameObject newAnchor = Instantiate(anchorPrefabs[Random.Range(0, anchorPrefabs.Count)], pos, Quaternion.identity) as GameObject;
+			GameObject newAnchor = Instantiate(anchorPrefabs[Random.Range(0, anchorPrefabs.Count)], pos, Quaternion.identity);
 			newAnchor.transform.SetParent(contentParent);
 			if (rotateAnchors)
 				newAnchor.transform.up = facingDir;

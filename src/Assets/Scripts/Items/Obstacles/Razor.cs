@@ -74,7 +74,7 @@ namespace Assets.Scripts.Items.Obstacles
 
                     blob.SetSpriteColor(1, false);
 
-                    BaseBlob clonedBlob = (BaseBlob)Manager.PowerUpManager.Clone(blob, colours[1]);
+                    BaseBlob clonedBlob = Manager.PowerUpManager.Clone(blob, colours[1]);
                     clonedBlob.Body.velocity = exitVelocity*0.8f;
                     // The clone takes the next id after the original.
                     clonedBlob.Id = blob.Id + 1;

@@ -14,15 +14,13 @@ namespace Assets.Scripts.Items.Portals
 
         /// <summary>
         /// Exit velocity always points along this portal's right axis at exitSpeed, whatever the
-        /// incoming speed; the first read of velocity is overwritten.
+        /// incoming speed.
         /// </summary>
         public override void SendObject(GameObject go)
         {
             base.SendObject(go);
             var rg2d = go.GetComponent<Rigidbody2D>();
-            var vel = rg2d.velocity;
-            vel = transform.right*exitSpeed;
-            rg2d.velocity = vel;
+            rg2d.velocity = transform.right*exitSpeed;
         }
 
         #endregion
