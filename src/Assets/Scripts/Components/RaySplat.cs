@@ -25,7 +25,7 @@ namespace Assets.Scripts.Components
         private Color32 _color;
         private Color32 _clear = new Color32(255,255,255,0);
         private BlobColor _currentColor;
-        private int _gate = 0;
+        private int _runningSweeps = 0;
         private bool _colorUpdated = false;
         private Coroutine _dryOut;
 
@@ -137,7 +137,7 @@ namespace Assets.Scripts.Components
         private IEnumerator RaycastColors(int startX, int startY, int goX, int goY, int minX, int maxX, int minY, int maxY, int width)
         {
             // Counts running sweeps so the dry-out starts only once the last quadrant finishes.
-            _gate++;
+            _runningSweeps++;
             for (int y = startY; y >= minY && y < maxY; y += goY)
             {
                 for (int x = startX; x >= minX && x < maxX; x+=goX)
@@ -164,8 +164,8 @@ namespace Assets.Scripts.Components
                 _mesh.colors32 = _colors;
                 yield return null;
             }
-            _gate--;
-            if (_gate == 0)
+            _runningSweeps--;
+            if (_runningSweeps == 0)
             {
                 _dryOut = StartCoroutine(ChangeColorOverTime());
 

@@ -51,13 +51,13 @@ namespace Assets.Scripts.Components
 				{
 					// Moving left so we need the next waypoing which is the destination
 					closestWaypoint =
-						new Waypoint((Vector2)
+						new Waypoint(
 							ropeHit.transform.TransformPoint(
 								((EdgeCollider2D)ropeHit).points.Last()));
 				}
 				else
 				{
-					closestWaypoint = new Waypoint((Vector2)
+					closestWaypoint = new Waypoint(
 						ropeHit.transform.TransformPoint(((EdgeCollider2D)ropeHit).points[0]));
 				}
 			}
@@ -92,7 +92,7 @@ namespace Assets.Scripts.Components
 		/// The index only advances after arriving within 0.01 units, or when forced. Without
 		/// looping, running past either end returns null and leaves the index out of range.
 		/// </summary>
-		public Waypoint GetNextWaypoint(Transform transform, Direction _movementDirection,
+		public Waypoint GetNextWaypoint(Transform transform, Direction movementDirection,
 			bool shouldLoop, bool isStart = false, bool force = false)
 		{
 			if (isStart)
@@ -103,7 +103,7 @@ namespace Assets.Scripts.Components
 			float distance = Vector2.Distance(transform.position, _waypoints[_currentWaypointIndex].point);
 			if (force || distance < 0.01f)
 			{
-				if (_movementDirection == Direction.Left)
+				if (movementDirection == Direction.Left)
 				{
 					_currentWaypointIndex++;
 				}
@@ -116,7 +116,7 @@ namespace Assets.Scripts.Components
 				{
 					if (shouldLoop)
 					{
-						if (_movementDirection == Direction.Left)
+						if (movementDirection == Direction.Left)
 						{
 							_currentWaypointIndex = 0;
 						}
@@ -132,16 +132,14 @@ namespace Assets.Scripts.Components
 				}
 			}
 
-			Waypoint waypoint = _waypoints[_currentWaypointIndex];
-
-			return waypoint;
+			return _waypoints[_currentWaypointIndex];
 		}
 
-		public Waypoint GetNextWaypoint(Transform transform, Direction _movementDirection,
+		public Waypoint GetNextWaypoint(Transform transform, Direction movementDirection,
 			ref Quaternion targetRotation,
 			bool shouldLoop, bool force)
 		{
-			Waypoint waypoint = GetNextWaypoint(transform, _movementDirection, shouldLoop,false,force);
+			Waypoint waypoint = GetNextWaypoint(transform, movementDirection, shouldLoop,false,force);
 			if (waypoint != null)
 			{
 				SetTargetRotation(transform, ref targetRotation);

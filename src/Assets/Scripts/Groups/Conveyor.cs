@@ -140,15 +140,14 @@ namespace Assets.Scripts.Groups
         }
 
         /// <summary>
-        /// The names are swapped: deltaX holds the y difference, so Atan2 gets its usual (y, x)
-        /// order; the result is the negated angle in degrees.
+        /// The negated angle from a to b in degrees.
         /// </summary>
         private static float angleBetweenPoints(Vector2 a, Vector2 b)
         {
-            float deltaX = b.y - a.y;
-            float deltaY = b.x - a.x;
+            float deltaY = b.y - a.y;
+            float deltaX = b.x - a.x;
 
-            return -Mathf.Atan2(deltaX, deltaY) * 180 / Mathf.PI;
+            return -Mathf.Atan2(deltaY, deltaX) * Mathf.Rad2Deg;
         }
         #region LevelCreator methods
 

@@ -44,7 +44,7 @@ namespace Assets.Scripts.Items
         private bool _isBlending;
         private int _timerCount;
         public BoxCollider2D entranceTrigger;
-        private float _timeSinceLastBlob;
+        private float _lastBlobTime;
         private BaseBlob _spawnedBlob;
 
         public void ManageZIndex()
@@ -68,8 +68,8 @@ namespace Assets.Scripts.Items
 
         void Update()
         {
-            // Each added blob resets _timeSinceLastBlob, so every new blob restarts the wait.
-            if (_containedBlobs.Count > 0 && Time.time - _timeSinceLastBlob > delayStart && !_isBlending)
+            // Each added blob sets _lastBlobTime, so every new blob restarts the wait.
+            if (_containedBlobs.Count > 0 && Time.time - _lastBlobTime > delayStart && !_isBlending)
                 StartBlend();
         }
 
@@ -80,7 +80,7 @@ namespace Assets.Scripts.Items
                 return false;
 
             _containedBlobs.Add(blob);
-            _timeSinceLastBlob = Time.time;
+            _lastBlobTime = Time.time;
             // Every new blob clears the button progress. The button coroutine starts only with the
             // first blob, while _numberToSpawn is 0.
             ResetTimer();
