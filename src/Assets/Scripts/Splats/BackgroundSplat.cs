@@ -3,6 +3,7 @@ using System.Collections;
 using Assets.Scripts.Enums;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Components;
+using Assets.Scripts.Managers;
 
 namespace Assets.Scripts.Splats
 {
@@ -68,10 +69,10 @@ namespace Assets.Scripts.Splats
         IEnumerator ResizeOverTime(float finalSize)
         {
             float elapsedTime = 0f;
-            while (elapsedTime < 0.1f)
+            while (elapsedTime < SplatManager.splatGrowthInSeconds)
             {
                 elapsedTime += Time.deltaTime;
-                float size = Mathf.Lerp(0.1f, finalSize, elapsedTime / 0.1f);
+                float size = Mathf.Lerp(0.1f, finalSize, elapsedTime / SplatManager.splatGrowthInSeconds);
                 transform.localScale = new Vector3(size, size);
                 yield return null;
             }
@@ -81,7 +82,7 @@ namespace Assets.Scripts.Splats
             float elapsedTime = 0f;
             Color32 startColor = currentColor.GetColor();
             Color32 endColor = currentColor.GetDriedColor();
-            yield return new WaitForSeconds(0.1f);
+            yield return new WaitForSeconds(SplatManager.splatGrowthInSeconds);
             _colorUpdated = false;
             while (elapsedTime < 3f && !_colorUpdated)
             {
