@@ -6,8 +6,8 @@ namespace Assets.Scripts.Extensions
 	public static class BlobColorExtensions
 	{
 		/// <summary>
-		/// A muted shade for each colour, probably used for dried paint. Water and any other
-		/// unlisted colour give white.
+		/// A muted shade for each colour, that its paint dries to. Water and any other unlisted
+		/// colour give white.
 		/// </summary>
 		public static Color32 GetDriedColor(this BlobColor blobColor)
 		{

@@ -18,14 +18,14 @@ namespace Assets.Scripts.Extensions
 
 		public static int FirstIndexMatch<TItem>(this IEnumerable<TItem> items, Func<TItem, bool> matchCondition)
 		{
-			int memoryIndexAddress = 0;
-			foreach (var memoryItem in items)
+			int index = 0;
+			foreach (var item in items)
 			{
-				if (matchCondition(memoryItem))
+				if (matchCondition(item))
 				{
-					return memoryIndexAddress;
+					return index;
 				}
-				memoryIndexAddress++;
+				index++;
 			}
 
 			return -1;
@@ -33,18 +33,18 @@ namespace Assets.Scripts.Extensions
 		
 		public static int LastIndexMatch<TItem>(this IEnumerable<TItem> items, Func<TItem, bool> matchCondition)
 		{
-			int memoryIndexAddress = 0;
-			int lastIndexAddress = -1;
-			foreach (var memoryItem in items)
+			int index = 0;
+			int lastIndex = -1;
+			foreach (var item in items)
 			{
-				if (matchCondition(memoryItem))
+				if (matchCondition(item))
 				{
-					lastIndexAddress = memoryIndexAddress;
+					lastIndex = index;
 				}
-				memoryIndexAddress++;
+				index++;
 			}
 
-			return lastIndexAddress;
+			return lastIndex;
 		}
 		
 		public static int FirstIndexMatch<TItem>(this TItem[] items, Func<TItem, bool> matchCondition)

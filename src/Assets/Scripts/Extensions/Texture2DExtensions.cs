@@ -19,17 +19,14 @@ namespace Assets.Scripts.Extensions
 			// last band runs to the top row, so a height that is no multiple of 10, or below 10,
 			// is painted whole.
 			int heightBatchSize = height/10;
-			int widthBatchSize = width/10;
 
-			int tempHeight = 0;
-			int tempWidth = 0;
+			int bandTop = 0;
 
 			for (int batch = 0; batch <= 10; batch++)
 			{
-				tempHeight += heightBatchSize;
-				tempWidth += widthBatchSize;
+				bandTop += heightBatchSize;
 
-				for (int h = tempHeight - heightBatchSize; (h <= tempHeight || batch == 10) && h < height; h++)
+				for (int h = bandTop - heightBatchSize; (h <= bandTop || batch == 10) && h < height; h++)
 				{
 					for (int w = 0; w < width; w++)
 					{

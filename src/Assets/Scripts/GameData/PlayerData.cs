@@ -214,17 +214,17 @@ namespace Assets.Scripts.GameData
 		{
 			// Returns the index of the first Unlocked level. If none is Unlocked it returns Count
 			// - 1, and -1 on an empty list.
-			int highestUnlocked = 0;
+			int index = 0;
 			foreach (var item in _levels)
 			{
 				if (item.Status == LevelStatus.Unlocked)
 				{
-					return highestUnlocked;
+					return index;
 				}
-				highestUnlocked++;
+				index++;
 			}
 			// Reached only when no level is Unlocked, so every level is Completed or Locked.
-			return highestUnlocked-1;
+			return index-1;
 		}
 
 		public bool HasBeenAnimated(int index)
@@ -296,7 +296,7 @@ namespace Assets.Scripts.GameData
 				bestScore += Scoring.PerStarValue (scoringLevel) * _levels [index].BestNumberOfStars;
 
 				int timeScore = Scoring.PerSecondValue (scoringLevel);
-				float secondDuration = (float)Scoring.GetTimeForLevel(_levels [index].Name);
+				float secondDuration = Scoring.GetTimeForLevel(_levels [index].Name);
 				int timeTaken = _levels[index].TimeTakenToComplete;
 				// Rounds the time bonus down to a multiple of 10. Example: per-second value 50,
 				// par 60 s, taken 40 s gives 50*1.5/10 = 7.5, truncated to 7, then 70. A level never

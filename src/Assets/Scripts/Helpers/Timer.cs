@@ -209,42 +209,42 @@ namespace Assets.Scripts.Helpers
 
         public string CurrentCountdownFormatted()
         {
-            float elapsed;
+            float remaining;
 
             if (_isPaused || _isDone)
             {
-                elapsed = (_duration - (_stopTime - _startTime));
+                remaining = (_duration - (_stopTime - _startTime));
             }
             else
             {
-                elapsed = (_duration - (Time.time - _startTime));
+                remaining = (_duration - (Time.time - _startTime));
             }
 
-            return BuildTimeSpan(elapsed);
+            return BuildTimeSpan(remaining);
         }
 
         private string BuildTimeSpan(float secs)
         {
             TimeSpan timeSpan;
-            int MS;
+            int tenths;
             
             timeSpan = TimeSpan.FromSeconds(secs);
             // Tenths of a second, e.g. 750 ms gives 7.
-            MS = timeSpan.Milliseconds / 100;
+            tenths = timeSpan.Milliseconds / 100;
 
             // Hours:minutes:seconds.tenths. For example, 3725.4 s gives "01:02:05.4".
-            return (String.Format("{0:D2}:{1:D2}:{2:D2}.{3:D1}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, MS));
+            return (String.Format("{0:D2}:{1:D2}:{2:D2}.{3:D1}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, tenths));
         }
 
         private string BuildLapSpan(float secs)
         {
             TimeSpan timeSpan;
-            int MS;
+            int tenths;
 
             timeSpan = TimeSpan.FromSeconds(secs);
-            MS = timeSpan.Milliseconds / 100;
+            tenths = timeSpan.Milliseconds / 100;
 
-            return (String.Format("{0:D2}:{1:D2}.{2:D1}", timeSpan.Minutes, timeSpan.Seconds, MS));
+            return (String.Format("{0:D2}:{1:D2}.{2:D1}", timeSpan.Minutes, timeSpan.Seconds, tenths));
         }
 
 
