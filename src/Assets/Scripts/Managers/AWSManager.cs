@@ -321,8 +321,7 @@ namespace Assets.Scripts.Managers
 
 		public void GetUsername(Action<bool> AfterTry)
 		{
-			var buttonCopyUser = LocalAuthorId;
-			_context.LoadAsync<LCUsername>(buttonCopyUser, result =>
+			_context.LoadAsync<LCUsername>(LocalAuthorId, result =>
 			{
 				if (result.Exception != null)
 				{
@@ -846,8 +845,8 @@ namespace Assets.Scripts.Managers
 					// verify it's really gone
 					_context.LoadAsync<LevelCreationMetaTable>(levelId, result =>
 					{
-						var souvenir = result.Result;
-						if (souvenir == null)
+						var level = result.Result;
+						if (level == null)
 						{
 							// Level is really gone
 							afterRemove();
@@ -890,7 +889,6 @@ namespace Assets.Scripts.Managers
 		
 		public void QueryCreate(Action<bool> Complete)
 		{
-			var localAuthorId = LocalAuthorId;
 			_dbClient.QueryAsync(new QueryRequest
 			{
 				TableName = TABLE_LEVELS,
@@ -899,7 +897,7 @@ namespace Assets.Scripts.Managers
 				ExclusiveStartKey = _lastCreateKeyEvaluated,
 				ReturnConsumedCapacity = "TOTAL",
 				KeyConditionExpression = "AuthorId = :v_auth",
-				ExpressionAttributeValues = new Dictionary<string, AttributeValue> {{":v_auth", new AttributeValue {S = localAuthorId}}}
+				ExpressionAttributeValues = new Dictionary<string, AttributeValue> {{":v_auth", new AttributeValue {S = LocalAuthorId}}}
 			}, result =>
 			{
 				if (result.Exception != null)

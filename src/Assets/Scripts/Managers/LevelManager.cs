@@ -368,10 +368,10 @@ namespace Assets.Scripts.Managers {
 			// Load & init user created level
 			} else if (name.Equals ("DynamicLevel")) {
 
-				int m = PlayerPrefs.GetInt ("LevelCreatorMode", 0);
-				if (m == 0) {
+				int mode = PlayerPrefs.GetInt ("LevelCreatorMode", 0);
+				if (mode == 0) {
 					LevelCreatorUI.Instance.ShowTestUI (true);
-				} else if (m == 1) {
+				} else if (mode == 1) {
 					LevelCreatorUI.Instance.ShowTestUI (false);
 					Manager.MainMenu.ShowLevelUI (true, false, true);
 				}
@@ -987,10 +987,10 @@ namespace Assets.Scripts.Managers {
 			Manager.InputManager.ResetPosition (false);
 
 			yield return new WaitForSeconds (won ? Defaults.GameWonDelay : Defaults.GameLostDelay);
-			int m = PlayerPrefs.GetInt ("LevelCreatorMode", 0);
+			int mode = PlayerPrefs.GetInt ("LevelCreatorMode", 0);
 			// In creator mode 0 a dynamic level shows the creator's test result UI instead of the
 			// game over panel. A pass there needs a win with all 3 stars.
-			if (!IsDynamicLevel || m != 0) {
+			if (!IsDynamicLevel || mode != 0) {
 				StartCoroutine (ShowGameOver (won));
 				while (Manager.MainMenu.posters.IsAnimating) {
 					yield return null;

@@ -72,7 +72,7 @@ namespace Assets.Scripts.Managers
         /// </summary>
         public BaseBlob Clone(BaseBlob blob, BlobColor blobColor)
         {
-            GameObject blobGO = (GameObject)Instantiate(blobPrefab);
+            GameObject blobGO = Instantiate(blobPrefab);
             BaseBlob clonedBlob = blobGO.GetComponent<BaseBlob>();
             if (blob.movingInDirection == Direction.Left)
             {

@@ -22,7 +22,7 @@ namespace Assets.Scripts.Managers
 
         private const float minorZDiff = .0001f;
 
-        private float _splatZIndex = 24;
+        private float _splatZIndex = GetZIndex(Enums.ObjectName.Splat_BG);
 
         /// <summary>
         /// Each call returns a slightly lower value, 23.9999, then 23.9998, so each new splat gets
