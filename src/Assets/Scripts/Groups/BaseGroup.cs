@@ -516,9 +516,9 @@ namespace Assets.Scripts.Groups
 					anchors [i].ShowSprite (false);
 					anchors [i + 2].ShowSprite (false);
 				}
-				Vector3 tempForword = anchors [i].transform.position;
+				Vector3 previousPosition = anchors [i].transform.position;
 				// Offset so the first sample's facing direction is not a zero vector.
-				tempForword.z += 0.1f;//*********************forwardTo for new anchor prefab rotation
+				previousPosition.z += 0.1f;//*********************forwardTo for new anchor prefab rotation
 
 				List<Vector2> edgeColliderlistOfPoints = new List<Vector2>(2);
 
@@ -539,7 +539,7 @@ namespace Assets.Scripts.Groups
 
 
 					if (showAllAnchors) {
-						Vector3 facingTo = tempForword - position;
+						Vector3 facingTo = previousPosition - position;
 						if (j + 1 < points) {
 							float t2 = (j + 1) / (points - 1f);
 							Vector3 position2 = (1 - t2) * (1 - t2) * anchors[i].transform.position + 2 * (1 - t2) * t2 * anchors[i + 1].transform.position + t2 * t2 * anchors[i + 2].transform.position;
@@ -550,7 +550,7 @@ namespace Assets.Scripts.Groups
 						AddAnchorGraphic (position, facingTo);
 					}
 
-					tempForword = position;
+					previousPosition = position;
 				}
 				if (eCollider)
 					eCollider.points = edgeColliderlistOfPoints.ToArray();

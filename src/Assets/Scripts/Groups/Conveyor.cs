@@ -191,9 +191,9 @@ namespace Assets.Scripts.Groups
             _collider = conveyorGraphicScale.GetComponent<EdgeCollider2D>();
             // The collider only uses the two caps; the straight runs between them are implied by
             // the edge between consecutive points.
-            List<Vector2> temp = semiCircle1.Concat(semiCircle2).ToList();
-            temp.Add(temp[0]); // looping the last one
-            _collider.points = temp.ToArray();
+            List<Vector2> colliderPoints = semiCircle1.Concat(semiCircle2).ToList();
+            colliderPoints.Add(colliderPoints[0]); // looping the last one
+            _collider.points = colliderPoints.ToArray();
 
             // Pin count along each straight run, e.g. 1.0 units apart at 0.1 spacing gives 10, so
             // points at i/10 for i from 1 to 9; a fractional count adds one more step.
