@@ -88,10 +88,10 @@ namespace LevelCreator
 			if (_dragging)
 			{
 				var bo = _dragging.GetComponent<Assets.Scripts.Components.BaseObject>();
-				var retVal = GroupCreator.CenterObject(bo);
+				var centered = GroupCreator.CenterObject(bo);
 
 				//If we couldn't link the object to a valid track, destroy
-				if (!retVal)
+				if (!centered)
 				{
 					// Snapping failed, so the new object is discarded and the user is told why.
 					bo.DeathAnim();
@@ -156,15 +156,14 @@ namespace LevelCreator
 			else
 			{
 				//Move it with the mouse
-				var point = Vector3.zero;
-				point = _cam.ScreenToWorldPoint(eventData.position);
+				var point = _cam.ScreenToWorldPoint(eventData.position);
 				point.z = _dragging.transform.position.z;
 				_dragging.transform.position = point;
 				// Ungrouped objects are clamped so their whole sprite bounds stay inside the play
 				// area; groups move freely and then redraw their track.
 				if (!_group)
 				{
-					point = (Vector3)LevelCreatorManager.Instance.GetClampedPosition(QuickHits.GetAggregateSpriteBounds(_dragging), point);
+					point = LevelCreatorManager.Instance.GetClampedPosition(QuickHits.GetAggregateSpriteBounds(_dragging), point);
 				}
 				point.z = _dragging.transform.position.z;
 				_dragging.transform.position = point;

@@ -182,7 +182,7 @@ namespace LevelCreator
             var last = _baseGroup.anchors[_baseGroup.anchors.Count - 1];
             var point = last.transform.position;
 			// The new last anchor is clamped into the play area, keeping its z.
-			point = (Vector3)LevelCreatorManager.Instance.GetClampedPosition(point);
+			point = LevelCreatorManager.Instance.GetClampedPosition(point);
 			point.z = last.transform.position.z;
 			last.transform.position = point;
             UpdateGroup();
@@ -427,7 +427,7 @@ namespace LevelCreator
 		private static Vector3 GetClosestPoint(Vector3 currentPos, BaseGroup bg)
 		{
 			Vector3 closestPoint = Vector2.zero;
-			Vector3 n_closestPoint;
+			Vector3 segmentPoint;
 			var conveyor = bg.GetComponent<Conveyor>();
 			if (conveyor != null)
 			{
@@ -452,23 +452,23 @@ namespace LevelCreator
 						// so far is final.
 						return closestPoint;
 					}
-					n_closestPoint = GetClosestPointInLine(bg.anchors[i].transform.position,
+					segmentPoint = GetClosestPointInLine(bg.anchors[i].transform.position,
 						bg.anchors[0].transform.position, currentPos);
 				}
 				else
 				{
-					n_closestPoint = GetClosestPointInLine(bg.anchors[i].transform.position,
+					segmentPoint = GetClosestPointInLine(bg.anchors[i].transform.position,
 						bg.anchors[i + 1].transform.position, currentPos);
 				}
 				if (i == 0)
 				{
-					closestPoint = n_closestPoint;
+					closestPoint = segmentPoint;
 				}
 				else
 				{
-					if (Vector2.Distance(currentPos, n_closestPoint) < Vector2.Distance(currentPos, closestPoint))
+					if (Vector2.Distance(currentPos, segmentPoint) < Vector2.Distance(currentPos, closestPoint))
 					{
-						closestPoint = n_closestPoint;
+						closestPoint = segmentPoint;
 					}
 				}
 			}
@@ -488,9 +488,7 @@ namespace LevelCreator
 				return beginLine;
 			if (distance >= lineLength)
 				return endLine;
-			var beginToEndWithDist = beginToEnd*distance;
-			var output = beginLine + beginToEndWithDist;
-			return output;
+			return beginLine + beginToEnd*distance;
 		}
 	}
 }

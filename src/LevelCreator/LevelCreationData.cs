@@ -65,7 +65,7 @@ namespace LevelCreator
 
 				// No ratings returns 0 rather than dividing by zero.
 				if (totalRatings == 0)
-					return (float)totalRatings;
+					return totalRatings;
 
 				// Weighted star total, e.g. counts R1..R5 of 1,0,0,0,3 give 16 over 4 ratings,
 				// average 4.0.
@@ -81,38 +81,38 @@ namespace LevelCreator
 			{
 				// Stays 0 when every count is zero.
 				int mode = 0;
-				int previousPercent = 0;
+				int highestCount = 0;
 
 				// Strict greater-than means a tie keeps the lower star, e.g. R2=3 and R4=3 gives
 				// mode 2.
-				if (countR1 > previousPercent)
+				if (countR1 > highestCount)
 				{
 					mode = 1;
-					previousPercent = countR1;
+					highestCount = countR1;
 				}
 
-				if (countR2 > previousPercent)
+				if (countR2 > highestCount)
 				{
 					mode = 2;
-					previousPercent = countR2;
+					highestCount = countR2;
 				}
 
 
-				if (countR3 > previousPercent)
+				if (countR3 > highestCount)
 				{
 					mode = 3;
-					previousPercent = countR3;
+					highestCount = countR3;
 				}
 
 
-				if (countR4 > previousPercent)
+				if (countR4 > highestCount)
 				{
 					mode = 4;
-					previousPercent = countR4;
+					highestCount = countR4;
 				}
 
 
-				if (countR5 > previousPercent)
+				if (countR5 > highestCount)
 				{
 					mode = 5;
 

@@ -87,7 +87,7 @@ namespace LevelCreator{
 			if (txtCompletionPercentage) {
 				// Float division avoids integer truncation to zero, for example 7 completions of
 				// 20 plays gives 35; with no plays it shows 0.
-				int percentage = levelInfo.plays > 0 ? (int)(((float)levelInfo.completions / (float)levelInfo.plays) * 100) : 0;
+				int percentage = levelInfo.plays > 0 ? (int)(((float)levelInfo.completions / levelInfo.plays) * 100) : 0;
 				txtCompletionPercentage.text = string.Format("{0}%", percentage);
 			}
 
@@ -252,7 +252,7 @@ namespace LevelCreator{
 			playsPanel.alpha = 1;
 			highNamePanel.alpha = 0;
 			highScorePanel.alpha = 0;
-			while (1 == 1) {
+			while (true) {
 				yield return new WaitForSeconds (3);
 
 				float amt = 1.0f;

@@ -197,10 +197,10 @@ namespace LevelCreator{
 				LevelCreatorManager.Instance.SelectedObject.GetComponent<DeathSprayCans>().SetColor(sprayCanInQuestion - 1, (BlobColor)colorIndex);
 			} else {
 				var goal = LevelCreatorManager.Instance.SelectedObject.GetComponent<Goal> ();
-				// Picking the colour a goal already has clears it by setting index 8 and
-				// deselecting this button.
+				// Picking the colour a goal already has clears it to White and deselects this
+				// button.
 				if (goal != null && (int)goal.CurrentColor == colorIndex) {
-					colorIndex = 8;
+					colorIndex = (int)BlobColor.White;
 					Selected = false;
 				}
 				LevelCreatorManager.Instance.SelectedObject.GetComponent<Colorable>().SetColor ((BlobColor)colorIndex, 1.0f, false);

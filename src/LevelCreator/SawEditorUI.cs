@@ -36,25 +36,25 @@ namespace LevelCreator{
 		}
 
 		public void SwapObject(){
-			var selectedObject = LevelCreatorManager.Instance.SelectedObject.GetComponent<Saw> ();
+			var selectedSaw = LevelCreatorManager.Instance.SelectedObject.GetComponent<Saw> ();
 
-			var newObject = LevelCreatorManager.Instance.GenerateAreaObject (IsTriggered ? prefabTriggeredSaw : prefabSmoothSaw, selectedObject.transform.position);
+			var newObject = LevelCreatorManager.Instance.GenerateAreaObject (IsTriggered ? prefabTriggeredSaw : prefabSmoothSaw, selectedSaw.transform.position);
 			var newSaw = newObject.GetComponent<Saw> ();
 			// Position and rotation are copied after parenting because SetParent with false keeps
 			// local values.
-			newSaw.transform.SetParent (selectedObject.transform.parent, false);
-			newSaw.transform.position = selectedObject.transform.position;
-			newSaw.transform.rotation = selectedObject.transform.rotation;
+			newSaw.transform.SetParent (selectedSaw.transform.parent, false);
+			newSaw.transform.position = selectedSaw.transform.position;
+			newSaw.transform.rotation = selectedSaw.transform.rotation;
 			// Speed, direction and track settings are copied so swapping the type keeps the saw's
 			// motion.
-			newSaw.RotationsPerSecond = selectedObject.RotationsPerSecond;
-			newSaw.RotateClockwise = selectedObject.RotateClockwise;
-			newSaw.movingInDirection = selectedObject.movingInDirection;
-			newSaw.trackToFollow = selectedObject.trackToFollow;
-			newSaw.trackStartIndex = selectedObject.trackStartIndex;
+			newSaw.RotationsPerSecond = selectedSaw.RotationsPerSecond;
+			newSaw.RotateClockwise = selectedSaw.RotateClockwise;
+			newSaw.movingInDirection = selectedSaw.movingInDirection;
+			newSaw.trackToFollow = selectedSaw.trackToFollow;
+			newSaw.trackStartIndex = selectedSaw.trackStartIndex;
 
 			LevelCreatorManager.Instance.RemoveObject (LevelCreatorManager.Instance.SelectedBase);
-			Destroy (selectedObject.gameObject);
+			Destroy (selectedSaw.gameObject);
 
 			LevelCreatorManager.Instance.AddGameObject (newSaw.gameObject);
 			LevelCreatorManager.Instance.SelectedObject = newSaw.gameObject;
