@@ -72,7 +72,7 @@ namespace PageTurn
 
                 // Angle of _backPos in degrees. Outside 0–90 exclusive nothing moves, so
                 // transforms keep last frame's pose.
-                _theta = Mathf.Atan2(_backPos.y, _backPos.x) * 180.0f / Mathf.PI;
+                _theta = Mathf.Atan2(_backPos.y, _backPos.x) * Mathf.Rad2Deg;
                 if (_theta > 0 && _theta < 90)
                 {
                     // Back face turns by twice the angle to vertical; e.g. theta 60 gives -60, and

@@ -151,10 +151,10 @@ namespace Assets.Scripts.UI
 
         public void SetFollowing(GameObject follow, bool shouldUpdate = false)
         {
-            var ctrl = follow.GetComponentInParent<Area>();
-            if (ctrl && ctrl.id != Controller.currentSelectedArea.id)
+            var area = follow.GetComponentInParent<Area>();
+            if (area && area.id != Controller.currentSelectedArea.id)
             {
-                var pos = Controller.MoveToArea(ctrl.id);
+                var pos = Controller.MoveToArea(area.id);
                 // The camera is snapped into the target's area before the follow zoom starts, so
                 // the lerp begins inside that area.
                 pos.z = -10;
@@ -276,18 +276,10 @@ namespace Assets.Scripts.UI
         private void SetRelativeBounds()
         {
             // Clamp Bounds
-            _relativeBounds0 = new Vector2[2]{
-				//Bottom Left
-				new Vector2{ x= _bounds0.x + gameCamera.orthographicSize * gameCamera.aspect, y = _bounds0.y + gameCamera.orthographicSize },
-				//Top Right
-				new Vector2{ x= _bounds1.x - gameCamera.orthographicSize * gameCamera.aspect, y = _bounds1.y - gameCamera.orthographicSize }
-			}[0];
-            _relativeBounds1 = new Vector2[2]{
-				//Bottom Left
-				new Vector2{ x= _bounds0.x + gameCamera.orthographicSize * gameCamera.aspect , y = _bounds0.y + gameCamera.orthographicSize},
-				//Top Right
-				new Vector2{ x= _bounds1.x - gameCamera.orthographicSize * gameCamera.aspect , y = _bounds1.y - gameCamera.orthographicSize }
-			}[1];
+            //Bottom Left
+            _relativeBounds0 = new Vector2{ x= _bounds0.x + gameCamera.orthographicSize * gameCamera.aspect, y = _bounds0.y + gameCamera.orthographicSize };
+            //Top Right
+            _relativeBounds1 = new Vector2{ x= _bounds1.x - gameCamera.orthographicSize * gameCamera.aspect, y = _bounds1.y - gameCamera.orthographicSize };
         }
     }
 }

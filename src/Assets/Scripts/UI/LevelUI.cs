@@ -138,14 +138,14 @@ namespace Assets.Scripts.UI
             {
                 for (int i = 0; i < LevelCreatorUI.Instance.stars.Length; i++)
                 {
-                    LevelCreatorUI.Instance.stars[i].GetChild(0).gameObject.SetActive(i < starCount ? true : false);
+                    LevelCreatorUI.Instance.stars[i].GetChild(0).gameObject.SetActive(i < starCount);
                 }
             }
             else
             {
                 for (int i = 0; i < stars.Length; i++)
                 {
-                    stars[i].GetChild(0).gameObject.SetActive(i < starCount ? true : false);
+                    stars[i].GetChild(0).gameObject.SetActive(i < starCount);
                 }
             }
         }

@@ -92,7 +92,7 @@ namespace Assets.Scripts.UI
 
             for (int i = 0; i < stars.Length; i++)
             {
-                stars[i].SetActive(i < starsToShow ? true : false);
+                stars[i].SetActive(i < starsToShow);
             }
         }
 

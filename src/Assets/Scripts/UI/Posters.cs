@@ -81,7 +81,7 @@ namespace Assets.Scripts.UI
             _isAnimating = false;
         }
 
-        private IEnumerator Hide(CanvasSwitcher nextPoster)
+        private IEnumerator Hide(CanvasSwitcher poster)
         {
             while (_isAnimating)
             {
@@ -90,8 +90,8 @@ namespace Assets.Scripts.UI
 
             _isAnimating = true;
             Manager.Audio.PlayCurl(false);
-            yield return nextPoster.animator.HidePoster();
-            nextPoster.Hide();
+            yield return poster.animator.HidePoster();
+            poster.Hide();
             _currentPoster = null;
             _isAnimating = false;
         }

@@ -558,8 +558,8 @@ namespace Assets.Scripts.Walkthrough
 
         public void SetPointActive(int pointId)
         {
-            pointOneAnim.enabled = pointId == 1 ? true : false;
-            pointTwoAnim.enabled = pointId == 2 ? true : false;
+            pointOneAnim.enabled = pointId == 1;
+            pointTwoAnim.enabled = pointId == 2;
         }
 
         public void CheckForStarCollect()
@@ -788,7 +788,7 @@ namespace Assets.Scripts.Walkthrough
 
             // The target is where the blob came to rest, which is where playback shows the target
             // marker.
-            _step.targetPoint = new WalkthroughPosition((Vector2)blob.transform.position);
+            _step.targetPoint = new WalkthroughPosition(blob.transform.position);
             _walkthrough.stepsInWalkthrough.Add(_step);
             _step = null;
         }
