@@ -13,8 +13,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The player's jobs, each played through the host's scenes and the game's own managers, each
-/// with its own data folder.
+/// What the player does, each played through the host's scenes and the game's own managers,
+/// each with its own data folder.
 /// </summary>
 public class GameTests : IDisposable
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The title screen's other jobs: signing in for the creator, sharing, and the store's special offer.</summary>
+/// <summary>The title screen's other buttons: signing in for the creator, sharing, and the store's special offer.</summary>
 public class MenuTests : IDisposable
 {
 	private readonly string _data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
