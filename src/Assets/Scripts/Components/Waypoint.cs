@@ -17,10 +17,10 @@ namespace Assets.Scripts.Components
 			point = waypoint;
 		}
 
-		public Waypoint(Vector2 waypoint, bool iEnd)
+		public Waypoint(Vector2 waypoint, bool isEnd)
 		{
 			point = waypoint;
-			isEnd = iEnd;
+			this.isEnd = isEnd;
 		}
 
 		public override bool Equals(object obj)

@@ -32,9 +32,9 @@ namespace Assets.Scripts.Items.Obstacles
         /// <summary>
         /// Reconnects the walls every frame while the razor object still exists.
         /// </summary>
-        public IEnumerator UpdateWalls(Razor obj)
+        public IEnumerator UpdateWalls(Razor razor)
         {
-            while (obj)
+            while (razor)
             {
                 foreach (BaseGroup w in walls)
                 {
