@@ -17,10 +17,10 @@ namespace LevelCreator
 		/// <summary>
 		/// Must be called before dragging; Camera.main is cached here.
 		/// </summary>
-		public void Init(Transform t, GroupCreator g)
+		public void Init(Transform anchor, GroupCreator group)
 		{
-			_anchor = t;
-			_group = g;
+			_anchor = anchor;
+			_group = group;
 			_cam = Camera.main;
 		}
 

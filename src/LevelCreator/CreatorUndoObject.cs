@@ -197,10 +197,10 @@ namespace LevelCreator
         public string name;
         public object myValue;
 
-        public SavedValue(string n, object v)
+        public SavedValue(string name, object value)
         {
-            name = n;
-            myValue = v;
+            this.name = name;
+            myValue = value;
         }
     }
 
