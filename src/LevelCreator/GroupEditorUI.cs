@@ -44,24 +44,14 @@ namespace LevelCreator
 				btnOpenGroup.SetActive(false);				
 				btnCloseGroup.SetActive(false);
 			}
-			if(SelectedGroup.BaseGroup.groupType == GroupType.Path)
+			if(SelectedGroup.BaseGroup.groupType == GroupType.Path && !SelectedGroup.IsClosed)
 			{
-				if (!SelectedGroup.IsClosed)
-				{
-					// Each button is hidden when the path is already in the state it would set;
-					// all four are hidden on a closed loop.
-					btnCloseAll.SetActive(!(SelectedGroup.PathClosedLeft && SelectedGroup.PathClosedRight));
-					btnOpenAll.SetActive(!(!SelectedGroup.PathClosedLeft && !SelectedGroup.PathClosedRight));
-					btnCloseLeft.SetActive(!(SelectedGroup.PathClosedLeft && !SelectedGroup.PathClosedRight));
-					btnCloseRight.SetActive(!(!SelectedGroup.PathClosedLeft && SelectedGroup.PathClosedRight));
-				}
-				else
-				{
-					btnCloseAll.SetActive(false);
-					btnOpenAll.SetActive(false);
-					btnCloseLeft.SetActive(false);
-					btnCloseRight.SetActive(false);
-				}
+				// Each button is hidden when the path is already in the state it would set; all
+				// four are hidden on a closed loop and on any other kind of group.
+				btnCloseAll.SetActive(!(SelectedGroup.PathClosedLeft && SelectedGroup.PathClosedRight));
+				btnOpenAll.SetActive(!(!SelectedGroup.PathClosedLeft && !SelectedGroup.PathClosedRight));
+				btnCloseLeft.SetActive(!(SelectedGroup.PathClosedLeft && !SelectedGroup.PathClosedRight));
+				btnCloseRight.SetActive(!(!SelectedGroup.PathClosedLeft && SelectedGroup.PathClosedRight));
 			}
 			else
 			{

@@ -187,18 +187,17 @@ namespace Assets.Scripts.UI
             _scaleChanged = true;
             _updateFollow = false;
 
-            // An instant reset stops any running MoveToTarget, so it cannot write the camera on
-            // later frames.
+            // Any running MoveToTarget is stopped, so it cannot write the camera on later frames
+            // after an instant reset.
+            StopAllCoroutines();
             if (isInstant)
             {
-                StopAllCoroutines();
                 isMoving = false;
                 gameCamera.transform.position = targetPosition;
                 gameCamera.orthographicSize = _cameraSize;
             }
             else
             {
-                StopAllCoroutines();
                 StartCoroutine(MoveToTarget());
             }
         }
